@@ -1,0 +1,30 @@
+using UnityEngine;
+
+public class CharacterButtonHandler : MonoBehaviour
+{
+
+    // Use this for initialization
+    void Start()
+    {
+        
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+        
+    }
+
+    void clickListener()
+    {
+    }
+
+    public void OnPointerDown()
+    {
+    }
+
+    
+    void OnDestroy()
+    {
+    }
+}

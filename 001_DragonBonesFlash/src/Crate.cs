@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/**
+ * Optional class for crate
+ */
+public class Crate : MonoBehaviour
+{
+}

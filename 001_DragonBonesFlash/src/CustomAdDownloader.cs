@@ -1,0 +1,8 @@
+using MiniJSON;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class CustomAdDownloader : MonoBehaviour
+{
+
+}

@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class DailyService {
+	public static DailyManager Manager { get{ return DailyManager.Instance; } }
+}

@@ -1,0 +1,118 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.SocialPlatforms;
+
+#if UNITY_IPHONE
+using UnityEngine.SocialPlatforms.GameCenter;
+using FuseMisc;
+#endif
+
+public class GSGameCenter : GSInterface
+{
+	private Dictionary<string, IAchievement> _currentAchievements = null;
+
+	public override void Initialize()
+	{
+		initIDs();
+	}
+
+	private void initIDs()
+	{
+		_achievementID = new Dictionary<string, string>();
+
+		_achievementID.Add(AchievementManager.ACHIEVEMENT_ELIMINATE, 	AchievementManager.ACHIEVEMENT_ELIMINATE);
+		_achievementID.Add(AchievementManager.ACHIEVEMENT_CIVILIANS, 	AchievementManager.ACHIEVEMENT_CIVILIANS);
+		_achievementID.Add(AchievementManager.ACHIEVEMENT_OBJECTS, 		AchievementManager.ACHIEVEMENT_OBJECTS);
+		_achievementID.Add(AchievementManager.ACHIEVEMENT_UPGRADES, 	AchievementManager.ACHIEVEMENT_UPGRADES);
+		_achievementID.Add(AchievementManager.ACHIEVEMENT_MODS, 		AchievementManager.ACHIEVEMENT_MODS);
+		_achievementID.Add(AchievementManager.ACHIEVEMENT_STAGES, 		AchievementManager.ACHIEVEMENT_STAGES);
+		_achievementID.Add(AchievementManager.ACHIEVEMENT_BOSSES, 		AchievementManager.ACHIEVEMENT_BOSSES);
+	}
+
+	public override void Authenticate(Action<bool> didAuthenticate)
+	{
+		// authenticate user:
+		Action<bool> callback = (bool success) =>
+		{
+			if(success == true)
+			{
+				Social.LoadAchievements(ProcessLoadedAchievements);
+				didAuthenticate(true);
+			} else
+			{
+				didAuthenticate(false);
+			}
+		};
+		
+		Social.localUser.Authenticate(callback);
+	}
+
+	private void ProcessLoadedAchievements (IAchievement[] achievements)
+	{
+		if (achievements.Length == 0)
+			UnityEngine.Debug.Log ("Error: no achievements found");
+		else
+		{
+			UnityEngine.Debug.Log ("Got "+achievements.Length+" achievements");
+		
+			_currentAchievements = new Dictionary<string, IAchievement>();
+		
+			foreach (IAchievement achievement in achievements)
+			{
+				UnityEngine.Debug.Log(achievement.id + " " + achievement.percentCompleted);
+				_currentAchievements.Add(achievement.id, achievement);
+			}
+		}
+	}
+
+	public override void SignOut()
+	{
+
+	}
+
+	public override void IncrementAchievement(string id)
+	{
+		if(_currentAchievements == null)
+		{
+			UnityEngine.Debug.Log("No Interface detected.");
+			return;
+		}
+
+		IAchievement _a = _currentAchievements[id];
+
+		AchievementManager.AchievementData _ad = AchievementManager.Instance.GetAchievements()[id];
+
+		float _pct = (float)_ad.progress / (float)_ad.tiers[_ad.tiers.Count-1];
+
+		if(_a.percentCompleted < _pct)
+		{
+            Social.ReportProgress(_achievementID[id],
+                                  _pct, (bool result)=>
+            {
+                if(result)
+                {
+                    UnityEngine.Debug.Log("Successfully reported achievement progress");
+                } else
+                {
+                    UnityEngine.Debug.Log("Failed to report achievement");
+                }
+            });
+		}
+
+		Social.LoadAchievements(ProcessLoadedAchievements);
+	}
+
+	public override void SyncAchievements()
+	{
+		foreach(string id in _achievementID.Keys)
+		{
+			IncrementAchievement(id);
+		}
+	}
+
+	public override void OpenNativeAchievements()
+	{
+        Social.ShowAchievementsUI();
+	}
+}

@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class GameServicesService {
+	public static GamesServicesManager Manager { get{ return GamesServicesManager.Instance; } }
+}

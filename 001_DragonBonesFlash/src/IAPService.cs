@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class IAPService {
+	public static IAPManager Manager { get{ return IAPManager.Instance; } }
+}

@@ -1,0 +1,18 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class MainMenuScores : MonoBehaviour
+{
+    // Use this for initialization
+    void Start()
+    {
+        // high
+        gameObject.transform.Find("High").GetComponent<Text>().text = "BEST SCORE:\nLVL " + SaveManager.Instance.GetHighLvlEndless() + " - " + SaveManager.Instance.GetHighScoreEndless().ToString("D6");
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+        
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class OpenURLHandler : MonoBehaviour {
+
+	public void BrowserLink (string link) {
+		Application.OpenURL(link);
+	}
+}

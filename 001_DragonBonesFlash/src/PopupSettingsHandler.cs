@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class PopupSettingsHandler : MonoBehaviour {
+    void Start() {
+
+        
+		UISelector.Instance.SelectOnPopup(gameObject, gameObject.transform.Find("Image/Horizontal/Sound")?.gameObject);
+    }
+}

@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class ReplayService {
+	public static ReplayManager Manager { get{ return ReplayManager.Instance; } }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class ReplayStop : MonoBehaviour {
+	
+	public void DoStop() {
+        ReplayManager.Instance.AutoRecording = false;
+        ReplayManager.Instance.StopRecording();
+	}
+}
