@@ -481,7 +481,7 @@ namespace bravaTro
 			timeOut = false;
 			// After a 200 reply the coroutine waits up to another TIMEOUT seconds for the push
 			// message. The longest total is 5 + 60 + 60 seconds.
-			if (result.httpStatus.statusCode == 200) {
+			if ((int)result.httpStatus.statusCode == 200) {
 				while (!Instance.hasMsg)
 				{
 					if (timer > TIMEOUT)
@@ -687,7 +687,7 @@ namespace bravaTro
 				result = ResultParser.ParseResult<LoginGCMResult, GCMInfo>(request);
 				// Only a 200 reply marks the login done. The result reaches no delegate, so a
 				// failure shows only as gcmDone staying false.
-				if (result.httpStatus.statusCode == 200) {
+				if ((int)result.httpStatus.statusCode == 200) {
 					Instance.gcmDone = true;
 					Debug.Log("valrolix.cs Instance.gcmDone true");
 
