@@ -4,7 +4,7 @@
  */
 namespace UnityEngine
 {
-    public static class Time
+    public static partial class Time
     {
         static float s_TimeScale = 1f;
 
