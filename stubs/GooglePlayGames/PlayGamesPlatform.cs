@@ -30,11 +30,10 @@ namespace GooglePlayGames
             s_Instance = new PlayGamesPlatform();
         }
 
-        public static PlayGamesPlatform Activate()
+        public static void Activate()
         {
             Social.Active = Instance;
             Debug.Log("[GooglePlayGames] activated");
-            return Instance;
         }
 
         public void SignOut() { m_LocalUser.authenticated = false; }
