@@ -1,10 +1,10 @@
 /*
  * Stand-in for the Fuse ad SDK; the ad service is not rebuilt. StartSession opens a session and
  * raises SessionStartReceived and GameConfigurationReceived at the next frame (a session always
- * opens, so SessionLoginError is never raised). Within a session
- * every zone is filled and rewarded: a preload answers AdAvailabilityResponse at the next frame,
- * and a shown ad is watched to the end (RewardedAdCompletedWithObject, then AdWillClose, at the
- * next frame). Outside a session no zone is filled and a shown ad only closes. Nothing is drawn.
+ * opens, so SessionLoginError is never raised). Within a session every zone is filled and
+ * rewarded: a preload answers AdAvailabilityResponse at the next frame, and a shown ad is watched
+ * to the end (RewardedAdCompletedWithObject, then AdWillClose, at the next frame). Outside a
+ * session no zone is filled and a shown ad only closes. Nothing is drawn.
  */
 using System;
 using System.Collections.Generic;
