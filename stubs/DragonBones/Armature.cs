@@ -8,6 +8,7 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Runtime.ExceptionServices;
 using DragonBonesFlash.Textures;
 
 namespace DragonBonesFlash
@@ -97,7 +98,7 @@ namespace DragonBonesFlash
             if (m_UpdateDisplay != null)
             {
                 try { m_UpdateDisplay.Invoke(m_Display, new object[] { m_Slots }); }
-                catch (TargetInvocationException e) { throw e.InnerException ?? e; }
+                catch (TargetInvocationException e) { ExceptionDispatchInfo.Capture(e.InnerException ?? e).Throw(); }
             }
         }
     }
