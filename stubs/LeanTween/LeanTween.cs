@@ -4,7 +4,7 @@
  * waits out its delay, takes its start value from the target at that moment, applies the eased
  * value each frame, applies the end value and then calls its OnComplete. Tweens of an object that
  * has been destroyed are dropped. Colour and alpha tweens set the "color" property of the target's
- * first component that has one (Image, Text, SpriteRenderer...). Nothing else is drawn.
+ * first component that has one (Image, Text...). Nothing is drawn.
  */
 using System;
 using System.Collections.Generic;
@@ -284,11 +284,6 @@ public class LeanTween
     public static LTDescr color(RectTransform rectTrans, Color to, float time)
     {
         return TweenColor(rectTrans.gameObject, time, to, false, false);
-    }
-
-    public static LTDescr color(GameObject gameObject, Color to, float time)
-    {
-        return TweenColor(gameObject, time, to, false, false);
     }
 
     public static LTDescr delayedCall(float delayTime, Action callback)

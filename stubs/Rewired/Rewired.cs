@@ -23,7 +23,7 @@ namespace Rewired
             Player player;
             if (!m_Players.TryGetValue(playerId, out player))
             {
-                player = new Player(playerId);
+                player = new Player();
                 m_Players[playerId] = player;
             }
             return player;
@@ -46,11 +46,8 @@ namespace Rewired
         readonly Dictionary<string, Button> m_Buttons = new Dictionary<string, Button>();
         readonly Dictionary<string, float> m_Axes = new Dictionary<string, float>();
 
-        public readonly int id;
-
-        internal Player(int id)
+        internal Player()
         {
-            this.id = id;
         }
 
         /// <summary>Presses or releases the button of an action, as a device would (not Rewired's API).</summary>
