@@ -1,6 +1,6 @@
 /*
  * Stand-ins for Unity's rendering types. Nothing is drawn: textures, sprites, materials, property
- * blocks, meshes and renderers hold the values set on them and give them back. A Texture2D reads
+ * blocks, meshes and renderers hold the values set on them. A Texture2D reads
  * its size from the PNG or JPEG bytes it loads and encodes itself to PNG (those bytes, or a blank
  * image of its size). A renderer counts as visible while it is enabled, active and inside the
  * view of an enabled camera (see Camera).
@@ -14,12 +14,12 @@ namespace UnityEngine
 {
     public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
 
-    public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, ARGBHalf = 2, Default = 7 }
+    public enum RenderTextureFormat { ARGB32 = 0, ARGBHalf = 2 }
 
     public partial class Texture
     {
-        public virtual int width { get; set; }
-        public virtual int height { get; set; }
+        public int width { get; set; }
+        public int height { get; set; }
         public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
     }
 
@@ -327,7 +327,7 @@ namespace UnityEngine
 
         public Mesh sharedMesh { get { return m_Mesh; } set { m_Mesh = value; } }
 
-        /// <summary>The filter's own mesh: a copy of a shared mesh, or a new empty one, made on first use.</summary>
+        /// <summary>The filter's mesh; a new empty one when it has none.</summary>
         public Mesh mesh
         {
             get
@@ -343,7 +343,8 @@ namespace UnityEngine
     {
         Material m_SharedMaterial;
         Material m_Material;
-        readonly MaterialPropertyBlock m_Block = new MaterialPropertyBlock();
+        Renderer m_MaterialOwner;
+        MaterialPropertyBlock m_Block = new MaterialPropertyBlock();
 
         public bool enabled { get; set; } = true;
         public string sortingLayerName { get; set; } = "Default";
@@ -359,15 +360,18 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>This renderer's own material: made on first use as a copy of the shared one (or a blank one).</summary>
+        /// <summary>This renderer's own material: made on first use as a copy of the one it draws with (or a
+        /// blank one); a copy of this renderer makes its own in turn.</summary>
         public Material material
         {
             get
             {
-                if (m_Material == null)
+                if (m_Material == null || (object)m_MaterialOwner != this)
                 {
-                    m_Material = m_SharedMaterial != null ? new Material(m_SharedMaterial) : new Material((Shader)null) { name = "Default-Material" };
+                    Material source = m_Material ?? m_SharedMaterial;
+                    m_Material = source != null ? new Material(source) : new Material((Shader)null) { name = "Default-Material" };
                     m_Material.name = m_Material.name + " (Instance)";
+                    m_MaterialOwner = this;
                 }
                 return m_Material;
             }
@@ -375,10 +379,15 @@ namespace UnityEngine
             {
                 m_SharedMaterial = value;
                 m_Material = value;
+                m_MaterialOwner = this;
             }
         }
 
-        public void SetPropertyBlock(MaterialPropertyBlock properties) { m_Block.CopyFrom(properties); }
+        public void SetPropertyBlock(MaterialPropertyBlock properties)
+        {
+            m_Block = new MaterialPropertyBlock();
+            m_Block.CopyFrom(properties);
+        }
 
         public void GetPropertyBlock(MaterialPropertyBlock dest) { dest.CopyFrom(m_Block); }
 
