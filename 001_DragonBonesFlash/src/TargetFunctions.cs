@@ -7,6 +7,11 @@
 using UnityEngine;
 
 public static class TargetFunctions {
+	// A quarter turn in radians, the rotation between a bullet's sprite and its flight
+	public const float PA90 = Mathf.PI / 2;
+	// Converts radians to degrees
+	public const float Rad2Deg = 180.0f / Mathf.PI;
+
 	//====================
 	// Calculates the spriteOffset for a gameObject, given that its sprite is
 	// defined in a child of it.
