@@ -48,7 +48,7 @@ public class ShootBase : MonoBehaviour, IPreloadable {
 
 	public void PreloadAssets() {
 		_bulletPrefab = AssetManager.Instance.Load("Bullet");
-		_explodeParticle = AssetManager.Instance.Load("Particles/AlienImpact");
+		_explodeParticle = AssetManager.Instance.Load("Particles/GalakZ/GalakZ");
 		_enemyImpact = AssetManager.Instance.Load("Particles/GalakZ/EnemyBulletExp");
 		preloadVirtual();
 	}
