@@ -41,6 +41,7 @@ public class ShootBase : MonoBehaviour, IPreloadable {
 	protected Vector2 _spriteOffset;
 	protected GameObject _currentTarget;
 
+	private Entity _entity;
 	private bool _isShooting;
 	private bool _isManual;
 	private GameObject _dummyTarget;
@@ -65,8 +66,8 @@ public class ShootBase : MonoBehaviour, IPreloadable {
 
 	protected void Start() {
 		PreloadAssets();
-		Entity entity = gameObject.GetComponent<Entity>();
-		if (entity != null) { entity.EntityOnHealthDamage += EntityOnHealthDamage; }
+		_entity = gameObject.GetComponent<Entity>();
+		if (_entity != null) { _entity.EntityOnHealthDamage += EntityOnHealthDamage; }
 		Reinitialize();
 	}
 
@@ -141,7 +142,9 @@ public class ShootBase : MonoBehaviour, IPreloadable {
 	}
 
 	private bool readyToFire() {
-		return !_isShooting && _currentCooldown >= Cooldown && _currentRate >= FireRate;
+		// the dead hold their fire
+		return !_isShooting && _currentCooldown >= Cooldown && _currentRate >= FireRate
+			&& (_entity == null || !_entity.IsDead());
 	}
 
 	private void fire() {
