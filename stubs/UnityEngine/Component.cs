@@ -74,7 +74,7 @@ namespace UnityEngine
 
     public partial class Behaviour : Component
     {
-        bool m_Enabled = true;
+        internal bool m_Enabled = true;
         internal bool m_Awoken;
         internal bool m_Started;
 

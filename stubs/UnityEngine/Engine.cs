@@ -2,8 +2,8 @@
  * The stand-in's player loop: what Unity itself does between the game's scripts. It keeps every
  * live GameObject, wakes components, and each call of Step runs one frame: queued main-thread
  * work, Start for new behaviours, FixedUpdate, Update, coroutines and Invoke, LateUpdate,
- * end-of-frame coroutines, then the destroys that are due. A host or a test drives time by
- * calling Step; Reset empties the world.
+ * end-of-frame coroutines, then the destroys that are due and the scene loads asked for. A host or
+ * a test drives time by calling Step; Reset empties the world.
  */
 using System;
 using System.Collections;
@@ -63,6 +63,7 @@ namespace UnityEngine
             {
                 Time.fixedTime += Time.fixedDeltaTime;
                 Broadcast("FixedUpdate");
+                Physics2D.Simulate(Time.fixedDeltaTime);
                 if (FixedStep != null) Guard(FixedStep);
             }
             Broadcast("Update");
@@ -71,6 +72,7 @@ namespace UnityEngine
             Broadcast("LateUpdate");
             RunCoroutines(true);
             RunDestroys();
+            SceneManagement.SceneManager.FinishLoads();
         }
 
         /// <summary>Hook for parts of the stand-in that work on the fixed step (physics).</summary>
@@ -79,8 +81,12 @@ namespace UnityEngine
         /// <summary>Queues work, from any thread, for the start of the next frame on the main thread.</summary>
         public static void Post(Action work) { s_MainThread.Enqueue(work); }
 
-        /// <summary>Destroys every object at once and forgets all coroutines, invokes and time.</summary>
-        public static void Reset()
+        /// <summary>Destroys every object at once and forgets all coroutines, invokes, time, scenes,
+        /// registered prefabs and the PlayerPrefs in memory (the next use reads their file again).</summary>
+        public static void Reset() { Reset(""); }
+
+        /// <summary>Reset, with the fresh first scene named sceneName.</summary>
+        public static void Reset(string sceneName)
         {
             foreach (var go in s_Objects.ToArray())
                 if ((object)go.transform.parent == null) DestroyNow(go);
@@ -91,6 +97,10 @@ namespace UnityEngine
             Action ignored;
             while (s_MainThread.TryDequeue(out ignored)) { }
             Time.Reset();
+            PlayerPrefs.Forget();
+            Resources.Forget();
+            Physics2D.Forget();
+            SceneManagement.SceneManager.Reset(sceneName);
         }
 
         internal static IEnumerable<GameObject> AllGameObjects() { return s_Objects.ToArray(); }

@@ -2,7 +2,9 @@
  * Stand-in for UnityEngine.GameObject: a named object in the scene holding a Transform and its
  * components. AddComponent wakes the component (Awake, then OnEnable) when the object is active;
  * SetActive raises OnEnable/OnDisable through the hierarchy; Find, the tag searches, the
- * GetComponent family and SendMessage/BroadcastMessage work as in the engine.
+ * GetComponent family and SendMessage/BroadcastMessage work as in the engine. An object remembers
+ * the scene it was made in; a prefab registered with Resources.Register is an asset, outside the
+ * scene: never active in the hierarchy, so nothing in it wakes or is found.
  */
 using System;
 using System.Collections.Generic;
@@ -16,6 +18,8 @@ namespace UnityEngine
     {
         internal readonly List<Component> m_Components = new List<Component>();
         internal bool m_ActiveSelf = true;
+        internal int m_Scene = SceneManagement.SceneManager.ActiveHandle;
+        internal bool m_Asset;
         string m_Tag = "Untagged";
 
         public GameObject() : this("New Game Object") { }
@@ -40,11 +44,13 @@ namespace UnityEngine
 
         public bool activeSelf { get { return m_ActiveSelf; } }
 
+        public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
+
         public bool activeInHierarchy
         {
             get
             {
-                if (m_Destroyed) return false;
+                if (m_Destroyed || m_Asset) return false;
                 var p = transform.parent;
                 return m_ActiveSelf && ((object)p == null || p.gameObject.activeInHierarchy);
             }

@@ -14,7 +14,7 @@ namespace UnityEngine
     public partial class Object
     {
         static int s_NextId;
-        readonly int m_InstanceID = ++s_NextId;
+        int m_InstanceID = ++s_NextId;
         internal bool m_Destroyed;
         internal bool m_DontDestroyOnLoad;
 

@@ -14,10 +14,10 @@ namespace UnityEngine
     public partial class Transform : Component, IEnumerable
     {
         internal readonly List<Transform> m_Children = new List<Transform>();
-        Transform m_Parent;
-        Vector3 m_LocalPosition;
-        Quaternion m_LocalRotation = Quaternion.identity;
-        Vector3 m_LocalScale = Vector3.one;
+        internal Transform m_Parent;
+        internal Vector3 m_LocalPosition;
+        internal Quaternion m_LocalRotation = Quaternion.identity;
+        internal Vector3 m_LocalScale = Vector3.one;
 
         protected Transform() { }
 
@@ -183,6 +183,9 @@ namespace UnityEngine
             position = point + q * (position - point);
             rotation = q * rotation;
         }
+
+        /// <summary>The old form of Rotate about a local axis, with the angle in radians.</summary>
+        public void RotateAroundLocal(Vector3 axis, float angle) { localRotation = localRotation * Quaternion.AngleAxis(angle * Mathf.Rad2Deg, axis); }
 
         public void LookAt(Transform target) { LookAt(target.position); }
 

@@ -2,7 +2,7 @@
  * Stand-ins for UnityEngine.WWW and WWWForm, doing real HTTP through System.Net.Http. A WWW starts
  * its request when it is made: a GET, a POST of form fields, or a POST of raw bytes with headers.
  * isDone turns true when the whole answer has arrived; text, bytes, error and responseHeaders
- * are read from it as in the engine (an HTTP status of 400 or more gives an error such as
+ * (and texture) are read from it as in the engine (an HTTP status of 400 or more gives an error such as
  * "404 Not Found" and keeps the body in text). Yielding a WWW waits until it is done.
  */
 using System;
@@ -95,6 +95,19 @@ namespace UnityEngine
         public byte[] bytes { get { return m_Done ? m_Bytes : new byte[0]; } }
 
         public string text { get { return m_Done ? Encoding.UTF8.GetString(m_Bytes) : ""; } }
+
+        /// <summary>A new texture from the downloaded image: the stand-in's Texture2D reads the bytes
+        /// through its LoadImage(byte[]), where it has one.</summary>
+        public Texture2D texture
+        {
+            get
+            {
+                var t = (Texture2D)Activator.CreateInstance(typeof(Texture2D), true);
+                var load = typeof(Texture2D).GetMethod("LoadImage", new[] { typeof(byte[]) });
+                if (load != null) load.Invoke(t, new object[] { bytes });
+                return t;
+            }
+        }
 
         public Dictionary<string, string> responseHeaders { get { return m_Done ? m_ResponseHeaders : new Dictionary<string, string>(); } }
 
