@@ -18,7 +18,23 @@ namespace UnityEngine
         internal bool m_Destroyed;
         internal bool m_DontDestroyOnLoad;
 
-        public string name { get; set; }
+        string m_Name;
+
+        /// <summary>A component's name is its GameObject's.</summary>
+        public string name
+        {
+            get
+            {
+                var c = this as Component;
+                return (object)c != null && (object)c.m_GameObject != null ? c.m_GameObject.m_Name : m_Name;
+            }
+            set
+            {
+                var c = this as Component;
+                if ((object)c != null && (object)c.m_GameObject != null) c.m_GameObject.m_Name = value;
+                else m_Name = value;
+            }
+        }
         public HideFlags hideFlags { get; set; }
 
         public int GetInstanceID() { return m_InstanceID; }
