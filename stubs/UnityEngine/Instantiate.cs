@@ -4,8 +4,9 @@
  * reference to the original object, one of its children or one of their components is pointed at
  * the clone's counterpart; arrays, lists and [Serializable] classes are copied as Unity's
  * serializer does, other references are kept. The clone is named "<name>(Clone)", is made in the
- * active scene and wakes (Awake, OnEnable) if it is active. Instantiating a component clones its
- * GameObject and returns the matching component; any other object is copied member by member.
+ * active scene, where the original stands in the world unless a parent or a place is given, and
+ * wakes (Awake, OnEnable) if it is active. Instantiating a component clones its GameObject and
+ * returns the matching component; any other object is copied member by member.
  */
 using System;
 using System.Collections;
@@ -19,13 +20,13 @@ namespace UnityEngine
     {
         const BindingFlags FieldFlags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
-        public static Object Instantiate(Object original) { return Clone(original, null, false, null); }
+        public static Object Instantiate(Object original) { return Clone(original, null, null); }
 
-        public static Object Instantiate(Object original, Transform parent) { return Clone(original, parent, false, null); }
+        public static Object Instantiate(Object original, Transform parent) { return Clone(original, parent, null); }
 
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Clone(original, null, true, new KeyValuePair<Vector3, Quaternion>(position, rotation)); }
+        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Clone(original, null, new KeyValuePair<Vector3, Quaternion>(position, rotation)); }
 
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) { return Clone(original, parent, true, new KeyValuePair<Vector3, Quaternion>(position, rotation)); }
+        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) { return Clone(original, parent, new KeyValuePair<Vector3, Quaternion>(position, rotation)); }
 
         public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
 
@@ -35,7 +36,7 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Instantiate((Object)original, position, rotation, parent); }
 
-        static Object Clone(Object original, Transform parent, bool placed, KeyValuePair<Vector3, Quaternion>? pose)
+        static Object Clone(Object original, Transform parent, KeyValuePair<Vector3, Quaternion>? pose)
         {
             if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
             GameObject source = original as GameObject ?? (original as Component)?.gameObject;
@@ -53,6 +54,7 @@ namespace UnityEngine
             clone.name = source.name + "(Clone)";
             if ((object)parent != null) clone.transform.SetParent(parent, false);
             if (pose.HasValue) clone.transform.SetPositionAndRotation(pose.Value.Key, pose.Value.Value);
+            else if ((object)parent == null) clone.transform.SetPositionAndRotation(source.transform.position, source.transform.rotation);
             if (clone.activeInHierarchy) Engine.ActiveChanged(clone, true);
             return (Object)objects[original];
         }

@@ -3,8 +3,8 @@
  * RaycastHit2D and the Physics2D queries. Queries are answered from the enabled colliders of active
  * objects in world space: a box is its size scaled by the transform's lossyScale, turned by its
  * rotation about z, at the offset from its transform; a circle's radius is scaled by the larger of
- * x and y. Each fixed step moves the bodies (MovePosition, velocity, gravity and drag on dynamic
- * bodies, constraints honoured) and sends OnTriggerEnter2D/Stay2D/Exit2D to the scripts of both
+ * x and y. Each fixed step moves the bodies (MovePosition, velocity; gravity, drag and constraints
+ * on dynamic bodies) and sends OnTriggerEnter2D/Stay2D/Exit2D to the scripts of both
  * objects of an overlapping pair where one collider is a trigger and one object has a body. Bodies
  * do not push each other. The project's own layer names are not written: a name that is not one of
  * the engine's built-in layers is given the next free layer from 8 on when first asked for.
@@ -90,27 +90,25 @@ namespace UnityEngine
 
         public void WakeUp() { m_Asleep = false; }
 
+        /// <summary>One fixed step: a MovePosition asked for is carried out; else the body moves by its
+        /// velocity, which gravity and drag change on a dynamic body, whose constraints hold.</summary>
         internal void Move(float dt)
         {
             if (!simulated || bodyType == RigidbodyType2D.Static) return;
-            Vector2 start = position;
-            Vector2 target;
             if (m_MoveTo.HasValue)
             {
-                target = m_MoveTo.Value;
+                position = m_MoveTo.Value;
                 m_MoveTo = null;
+                return;
             }
-            else
-            {
-                if (m_Asleep) return;
-                if (bodyType == RigidbodyType2D.Dynamic)
-                    velocity = (velocity + Physics2D.gravity * gravityScale * dt) * (1f / (1f + dt * drag));
-                target = start + velocity * dt;
-            }
-            if ((constraints & RigidbodyConstraints2D.FreezePositionX) != 0) target.x = start.x;
-            if ((constraints & RigidbodyConstraints2D.FreezePositionY) != 0) target.y = start.y;
-            if (target != start) position = target;
-            if ((constraints & RigidbodyConstraints2D.FreezeRotation) == 0 && angularVelocity != 0f) rotation += angularVelocity * dt;
+            if (m_Asleep) return;
+            bool dynamic = bodyType == RigidbodyType2D.Dynamic;
+            if (dynamic) velocity = (velocity + Physics2D.gravity * gravityScale * dt) * (1f / (1f + dt * drag));
+            Vector2 v = velocity;
+            if (dynamic && (constraints & RigidbodyConstraints2D.FreezePositionX) != 0) v.x = 0f;
+            if (dynamic && (constraints & RigidbodyConstraints2D.FreezePositionY) != 0) v.y = 0f;
+            if (v != Vector2.zero) position += v * dt;
+            if ((!dynamic || (constraints & RigidbodyConstraints2D.FreezeRotation) == 0) && angularVelocity != 0f) rotation += angularVelocity * dt;
         }
     }
 
