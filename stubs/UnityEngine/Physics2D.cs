@@ -39,9 +39,9 @@ namespace UnityEngine
 
         public static int NameToLayer(string layerName)
         {
+            if (string.IsNullOrEmpty(layerName)) return -1;
             int i = s_Names.IndexOf(layerName);
-            if (i >= 0 || string.IsNullOrEmpty(layerName)) return i;
-            if (s_Names.Count == 32) return -1;
+            if (i >= 0 || s_Names.Count == 32) return i;
             s_Names.Add(layerName);
             return s_Names.Count - 1;
         }
