@@ -3,7 +3,8 @@
  * UISceneHandler look up. Main Camera (tagged MainCamera) with Camera and UISceneHandler; the
  * splash canvas with SplashScreenHandler and its Background, Version and Gaming children;
  * CanvasTransition with LoadingTransition, its doors and the FadeLoad panel with the children that
- * LoadingTransition finds.
+ * LoadingTransition finds. The one prefab the start loads, the analytics object UI/GAv4, is
+ * registered with Resources.
  */
 using UnityEngine;
 using UnityEngine.UI;
@@ -14,6 +15,10 @@ public static class FirstScene
 
     public static void Build()
     {
+        var analytics = new GameObject("GAv4");
+        Resources.Register("UI/GAv4", analytics);
+        analytics.AddComponent<GoogleAnalyticsV4>();
+
         var camera = new GameObject("Main Camera");
         camera.tag = "MainCamera";
         camera.AddComponent<Camera>();

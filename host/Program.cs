@@ -30,8 +30,7 @@ public static class Program
     /// <summary>Builds the first scene and runs frames until another scene is active; gives its name, or null after timeoutSeconds of game time.</summary>
     public static string Run(Action frame, float timeoutSeconds)
     {
-        SceneManager.LoadScene(FirstScene.Name);
-        Engine.Step(0f);
+        Engine.Reset(FirstScene.Name);
         FirstScene.Build();
         while (Time.unscaledTime < timeoutSeconds)
         {
