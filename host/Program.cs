@@ -14,7 +14,7 @@ public static class Program
     {
         Application.logMessageReceived += (condition, stackTrace, type) =>
         {
-            Console.WriteLine(type == LogType.Log ? condition : type + ": " + condition);
+            Console.WriteLine(type == LogType.Log ? condition : type + ": " + condition + (type == LogType.Exception ? "\n" + stackTrace : ""));
         };
         string next = Run(() => { Engine.Step(); Thread.Sleep(16); }, 60f);
         PlayerPrefs.Save();
@@ -32,7 +32,8 @@ public static class Program
     {
         Engine.Reset(FirstScene.Name);
         FirstScene.Build();
-        while (Time.unscaledTime < timeoutSeconds)
+        float start = Time.unscaledTime;
+        while (Time.unscaledTime - start < timeoutSeconds)
         {
             frame();
             string active = SceneManager.GetActiveScene().name;

@@ -52,7 +52,7 @@ public class AchievementLoader : MonoBehaviour
 
         LeanTween.delayedCall(0.016f, delegate
         {
-            gameObject.GetComponent<ScrollFilmLayer>().DrawItems();
+            gameObject.GetComponent<CarouselFilmLayer>().DrawItems();
 
         });
     }

@@ -178,7 +178,7 @@ public class CharInfoHandler : MonoBehaviour
                 return;
 
             if (_currentIndex != index)
-                gameObject.transform.Find("Scroll View").gameObject.GetComponent<ScrollFilmLayer>().SnapToIndex(0);
+                gameObject.transform.Find("Scroll View").gameObject.GetComponent<CarouselFilmLayer>().SnapToIndex(0);
             _currentIndex = index;
 
             SaveManager.CharacterData charData = SaveManager.Instance.CharData[_currentIndex];
@@ -380,6 +380,6 @@ public class CharInfoHandler : MonoBehaviour
     
     public void DoSnapFirst()
     {
-        gameObject.transform.Find("Scroll View").gameObject.GetComponent<ScrollFilmLayer>().SnapToIndex(0);
+        gameObject.transform.Find("Scroll View").gameObject.GetComponent<CarouselFilmLayer>().SnapToIndex(0);
     }
 }

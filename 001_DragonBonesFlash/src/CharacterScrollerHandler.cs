@@ -134,9 +134,9 @@ public class CharacterScrollerHandler : MonoBehaviour
 			initCharDisplay();
 		});
 
-		if (gameObject.GetComponent<ScrollFilmLayer>() != null)
+		if (gameObject.GetComponent<CarouselFilmLayer>() != null)
 		{
-			gameObject.GetComponent<ScrollFilmLayer>().SnapToIndex(LastSelectedChar);
+			gameObject.GetComponent<CarouselFilmLayer>().SnapToIndex(LastSelectedChar);
 		}
 
 		if (gameObject.GetComponent<CarouselFilmLayer>() != null)

@@ -80,6 +80,7 @@ public class GameManager
 	public List<int> BossRushList = new List<int>();
 
 	public bool GameStarted;
+	public bool HadFinalBoss = false;
 	public bool FirstTutorial = false;
 
 	private static GameManager _instance;

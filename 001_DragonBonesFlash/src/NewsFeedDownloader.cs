@@ -8,7 +8,7 @@ public class NewsFeedDownloader : MonoBehaviour
 
     public static bool DidUpdateNews {
         get {
-            return DataMaskManager.GetDecryptedInt("UpdatedNews") == 1;
+            return DataMaskManager.GetDecryptedInt("UpdatedNews", 0) == 1;
         }
         set {
             DataMaskManager.SetEncryptedInt("UpdatedNews", value ? 1 : 0);

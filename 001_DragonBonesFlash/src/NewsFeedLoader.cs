@@ -71,7 +71,7 @@ public class NewsFeedLoader : MonoBehaviour
         links.transform.SetParent(feed.transform);
         links.SetScale(1,1,1);
 
-        gameObject.GetComponent<ScrollFilmLayer>().DrawItems();
+        gameObject.GetComponent<CarouselFilmLayer>().DrawItems();
         feed.SetActive(true);
     }
 

@@ -1,5 +1,22 @@
 using UnityEngine;
 
+// DESC: A coin; a temporary one fades out when it is not picked up in time
 public class PickUpCoin : PickUpBase
 {
+	public bool Temporary = false;
+	private float _timeOut = 0f;
+
+	void Update()
+	{
+		if (!Temporary || _owner != null) return;
+		_timeOut += Time.deltaTime;
+		if (_timeOut > 7)
+			Destroy(gameObject);
+	}
+
+	protected override void doPickup(GameObject go)
+	{
+		base.doPickup(go);
+		SaveManager.Instance.AddCoins(1);
+	}
 }

@@ -43,7 +43,7 @@ public class UISceneHandler : MonoBehaviour
 
         if (GameObject.Find("CanvasTransition"))
         {
-            GameObject.Find("CanvasTransition").GetComponent<LoadingTransition>().StartTransition();
+            GameObject.Find("CanvasTransition").GetComponent<LoadingTransition>().StartTransition(false);
         }
 
         LeanTween.delayedCall(0.7f, () =>
@@ -79,7 +79,7 @@ public class UISceneHandler : MonoBehaviour
 
     public void StartEndlessGameManager()
     {
-        GameObject.Find("CanvasTransition").GetComponent<LoadingTransition>().StartTransition();
+        GameObject.Find("CanvasTransition").GetComponent<LoadingTransition>().StartTransition(false);
 
         LeanTween.delayedCall(0.7f, () =>
         {
@@ -108,7 +108,7 @@ public class UISceneHandler : MonoBehaviour
 
     public void StartBossGameManager()
     {
-        GameObject.Find("CanvasTransition").GetComponent<LoadingTransition>().StartTransition();
+        GameObject.Find("CanvasTransition").GetComponent<LoadingTransition>().StartTransition(false);
         LeanTween.delayedCall(0.7f, () =>
         {
             GameManager.Instance.StartNewBossGame();
@@ -123,7 +123,7 @@ public class UISceneHandler : MonoBehaviour
 
     public void StartSurvivalGameManager()
     {
-        GameObject.Find("CanvasTransition").GetComponent<LoadingTransition>().StartTransition();
+        GameObject.Find("CanvasTransition").GetComponent<LoadingTransition>().StartTransition(false);
         LeanTween.delayedCall(0.7f, () =>
         {
             GameManager.Instance.StartNewSurvivalGame();
@@ -135,7 +135,7 @@ public class UISceneHandler : MonoBehaviour
         if (SaveManager.WebDemoMode)
             return;
 
-        GameObject popup = Instantiate(AssetManager.Instance.Load("UI/Popup/PopupShop"), Vector3.zero, default(Quaternion));
+        GameObject popup = Instantiate((GameObject)AssetManager.Instance.Load("UI/Popup/PopupShop"), Vector3.zero, default(Quaternion));
         popup.transform.SetParent(GameObject.Find("CanvasTransition").transform, false);
     }
 
@@ -196,7 +196,7 @@ public class UISceneHandler : MonoBehaviour
 
     public void DeleteSaveData()
     {
-        GameObject popup = Instantiate(AssetManager.Instance.Load("UI/Popup/PopupConfirm"), Vector3.zero, default(Quaternion));
+        GameObject popup = Instantiate((GameObject)AssetManager.Instance.Load("UI/Popup/PopupConfirm"), Vector3.zero, default(Quaternion));
         popup.transform.SetParent(GameObject.Find("CanvasTransition").transform, false);
         popup.GetComponent<PopupConfirmHandler>().SetText("Reset Save Data?", "Delete Player Preferences file.");
         popup.GetComponent<PopupConfirmHandler>().SetCallBacks(() =>
@@ -210,7 +210,7 @@ public class UISceneHandler : MonoBehaviour
 
     public void DoSettings()
     {
-        GameObject popup = Instantiate(AssetManager.Instance.Load("UI/Popup/PopupSettings"), Vector3.zero, default(Quaternion));
+        GameObject popup = Instantiate((GameObject)AssetManager.Instance.Load("UI/Popup/PopupSettings"), Vector3.zero, default(Quaternion));
         popup.transform.SetParent(GameObject.Find("CanvasTransition").transform, false);
     }
 
@@ -224,7 +224,7 @@ public class UISceneHandler : MonoBehaviour
         {
             GameObject canvas = GameObject.Find("CanvasTransition");
 
-            GameObject coins = Instantiate(AssetManager.Instance.Load("UI/UICoins"), canvas.transform);
+            GameObject coins = Instantiate((GameObject)AssetManager.Instance.Load("UI/UICoins"), canvas.transform);
             coins.transform.Find("Coins").gameObject.GetComponent<Text>().text = SaveManager.Instance.GetCoins().ToString("D6");
             GameObject buyButton = coins.transform.Find("BuyCoins").gameObject;
             buyButton.GetComponent<Image>().color = Color.gray;
@@ -280,12 +280,12 @@ public class UISceneHandler : MonoBehaviour
             {   
                 if (coins < 0)
                 {
-                    GameObject sparks = Instantiate(AssetManager.Instance.Load("UI/CoinSparks"), start, default(Quaternion), parentCanvas.transform);
+                    GameObject sparks = Instantiate((GameObject)AssetManager.Instance.Load("UI/CoinSparks"), start, default(Quaternion), parentCanvas.transform);
                     sparks.transform.localPosition = start;
                     Destroy(sparks, 1f);
                 }
  
-                GameObject coin = Instantiate(AssetManager.Instance.Load("UI/CoinAnim"), start, default(Quaternion), parentCanvas.transform);
+                GameObject coin = Instantiate((GameObject)AssetManager.Instance.Load("UI/CoinAnim"), start, default(Quaternion), parentCanvas.transform);
                 coin.transform.localPosition = start;
 
                 GOMacros.SetColor(coin, 255, 255, 255, 0);
@@ -297,7 +297,7 @@ public class UISceneHandler : MonoBehaviour
                 {
                     if (coins > 0)
                     {
-                        GameObject sparks = Instantiate(AssetManager.Instance.Load("UI/CoinSparks"), end, default(Quaternion), parentCanvas.transform);
+                        GameObject sparks = Instantiate((GameObject)AssetManager.Instance.Load("UI/CoinSparks"), end, default(Quaternion), parentCanvas.transform);
                         sparks.transform.localPosition = end;
                         Destroy(sparks, 1f);
                     }
@@ -312,7 +312,7 @@ public class UISceneHandler : MonoBehaviour
     public void RateUsButton()
     {
         GameObject parentCanvas = GameObject.Find("CanvasTransition");
-        GameObject popup = Instantiate(AssetManager.Instance.Load("UI/Popup/PopupRate"), parentCanvas.transform);
+        GameObject popup = Instantiate((GameObject)AssetManager.Instance.Load("UI/Popup/PopupRate"), parentCanvas.transform);
         popup.SetActive(true);
     }
 

@@ -68,7 +68,7 @@ public class UISelector : MonoBehaviour
         
         if (_selectImage == null)
         {
-            _selectImage = Instantiate(AssetManager.Instance.Load("UI/UISelectorCurrent"));
+            _selectImage = Instantiate((GameObject)AssetManager.Instance.Load("UI/UISelectorCurrent"));
             _selectImage.name = "UISelectorCurrent";
         }
 
@@ -159,7 +159,7 @@ public class UISelector : MonoBehaviour
 
         }
 
-        ScrollFilmLayer listLayer = mask.GetComponentInParent<ScrollFilmLayer>();
+        CarouselFilmLayer listLayer = mask.GetComponentInParent<CarouselFilmLayer>();
         if (listLayer)
         {
 

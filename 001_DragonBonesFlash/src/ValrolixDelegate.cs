@@ -55,7 +55,7 @@ public class ValrolixDelegate : MonoBehaviour, bravaTro.Iw00tListener
 
     public void OnPurchaseFinished(bravaTro.PurchaseResult pResult, bravaTro.HttpStatus status, bravaTro.GCMResponse gcmMsg)
     {
-        if(status.statusCode == 200)
+        if((int)status.statusCode == 200)
         { 
             if(gcmMsg != null)
             {

@@ -25,7 +25,7 @@ public class WhatsNew : MonoBehaviour
 
     public void Popup()
     {
-        GameObject popup = Instantiate(AssetManager.Instance.Load("UI/Popup/PopupNotif"), Vector3.zero, default(Quaternion));
+        GameObject popup = Instantiate((GameObject)AssetManager.Instance.Load("UI/Popup/PopupNotif"), Vector3.zero, default(Quaternion));
 		popup.transform.SetParent(GameObject.Find("CanvasTransition").transform, false);
 		
 		GameObject content = popup.transform.Find("Image").gameObject;

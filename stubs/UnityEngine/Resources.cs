@@ -67,6 +67,16 @@ namespace UnityEngine
             return found;
         }
 
+        /// <summary>The assets of type T registered under the folder or sheet at path (a sprite sheet's
+        /// cells are art, so only a host or a test that registered them finds any).</summary>
+        public static T[] LoadAll<T>(string path) where T : Object
+        {
+            var found = new List<T>();
+            foreach (var pair in s_Registered)
+                if (pair.Key.StartsWith(path + "/") && pair.Value is T) found.Add((T)pair.Value);
+            return found.ToArray();
+        }
+
         static string FindFile(string path)
         {
             string full = Path.Combine(Folder, path.Replace('/', Path.DirectorySeparatorChar));

@@ -1,0 +1,20 @@
+using UnityEngine;
+using GAF.Core;
+using GAFInternal.Core;
+
+// DESC: Shows the current movie of the popup and plays it from its first frame; its end moves on to the next
+public partial class PopupMovieHandler : MonoBehaviour {
+
+    void addMovie() {
+        if (_cancelled || _currentIndex >= _movieObjects.Count) return;
+        GameObject movie = _movieObjects[_currentIndex];
+        movie.SetActive(true);
+        GAFBaseClip clip = movie.GetComponentInChildren<GAFBaseClip>(true);
+        if (clip == null) {
+            onMovieEnd(null);
+            return;
+        }
+        clip.on_finish_sequence += onMovieEnd;
+        clip.gotoAndPlay(1);
+    }
+}
