@@ -1,4 +1,4 @@
-// Test helper: drives the stand-in's frames until a condition holds.
+// Test helpers: drive the stand-in's frames until a condition holds; start a fresh game.
 using System;
 using System.Threading;
 using UnityEngine;
@@ -18,5 +18,31 @@ public static class Frames
             Thread.Sleep(1);
         }
         Assert.True(done(), "condition not met after " + maxFrames + " frames");
+    }
+}
+
+public static class FreshGame
+{
+    /// <summary>A new game process as far as the tests go: an empty data folder, an empty scene,
+    /// and the game's singletons forgotten so that the next Instance starts from the saved data.</summary>
+    public static string Start(string sceneName = "")
+    {
+        string data = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.IO.Path.GetRandomFileName());
+        System.IO.Directory.CreateDirectory(data);
+        System.Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", data);
+        Engine.Reset(sceneName);
+        ForgetSingletons();
+        return data;
+    }
+
+    /// <summary>Forgets the game's singletons (static _instance or Instance of their own type).</summary>
+    public static void ForgetSingletons()
+    {
+        const System.Reflection.BindingFlags all = System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic;
+        foreach (Type type in typeof(SaveManager).Assembly.GetTypes())
+            foreach (var field in type.GetFields(all))
+                if ((field.Name == "_instance" || field.Name == "Instance") && field.FieldType == type && !field.IsInitOnly)
+                    field.SetValue(null, null);
+        UISceneHandler.DidInitServices = false;
     }
 }

@@ -24,6 +24,19 @@ public static class FuseSDK
     /// <summary>Zones shown, in order.</summary>
     public static readonly List<string> Shown = new List<string>();
 
+    /// <summary>Forgets the session, the ads shown and the listeners (Engine.Reset).</summary>
+    internal static void Forget()
+    {
+        s_SessionStarted = false;
+        Shown.Clear();
+        SessionStartReceived = null;
+        SessionLoginError = null;
+        GameConfigurationReceived = null;
+        AdAvailabilityResponse = null;
+        RewardedAdCompletedWithObject = null;
+        AdWillClose = null;
+    }
+
     public static void StartSession()
     {
         s_SessionStarted = true;

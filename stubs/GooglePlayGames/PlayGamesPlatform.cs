@@ -25,6 +25,8 @@ namespace GooglePlayGames
             get { return s_Instance ?? (s_Instance = new PlayGamesPlatform()); }
         }
 
+        internal static void Forget() { s_Instance = null; }
+
         public static void InitializeInstance(PlayGamesClientConfiguration configuration)
         {
             s_Instance = new PlayGamesPlatform();

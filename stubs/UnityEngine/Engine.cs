@@ -101,6 +101,13 @@ namespace UnityEngine
             Resources.Forget();
             Physics2D.Forget();
             SceneManagement.SceneManager.Reset(sceneName);
+            // The outside SDKs' stand-ins start again too, as in a new process.
+            FuseSDK.Forget();
+            Advertisements.Advertisement.Forget();
+            GooglePlayGames.PlayGamesPlatform.Forget();
+            Social.Forget();
+            LocalNotification.Sent.Clear();
+            LocalNotification.Cancelled.Clear();
         }
 
         internal static IEnumerable<GameObject> AllGameObjects() { return s_Objects.ToArray(); }

@@ -1,6 +1,5 @@
 // The start job: the host's first scene runs until the game loads its next scene.
 using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -9,10 +8,7 @@ public class StartTests
     [Fact]
     public void FreshStartOpensTheMapAndASavedControlSchemeTheMenuWithServicesStartedOnce()
     {
-        string data = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-        Directory.CreateDirectory(data);
-        System.Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", data);
-        UISceneHandler.DidInitServices = false;
+        FreshGame.Start();
         var log = new List<string>();
         Application.LogCallback keep = (condition, stackTrace, type) => log.Add(type + " " + condition);
         Application.logMessageReceived += keep;

@@ -29,6 +29,12 @@ namespace UnityEngine.Advertisements
 
         public static bool isInitialized { get; private set; }
 
+        internal static void Forget()
+        {
+            isInitialized = false;
+            Shown.Clear();
+        }
+
         public static void Initialize(string gameId, bool testMode)
         {
             isInitialized = true;

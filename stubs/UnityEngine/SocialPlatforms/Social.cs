@@ -22,6 +22,8 @@ namespace UnityEngine
             set { s_Active = value; }
         }
 
+        internal static void Forget() { s_Active = null; }
+
         public static ILocalUser localUser { get { return Active.localUser; } }
 
         public static void ReportProgress(string achievementID, double progress, Action<bool> callback)
