@@ -71,8 +71,8 @@ public class NewsFeedLoader : MonoBehaviour
         links.transform.SetParent(feed.transform);
         links.SetScale(1,1,1);
 
-        gameObject.GetComponent<CarouselFilmLayer>().DrawItems();
         feed.SetActive(true);
+        gameObject.GetComponent<CarouselFilmLayer>().DrawItems();
     }
 
 

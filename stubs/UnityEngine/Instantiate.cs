@@ -2,8 +2,8 @@
  * Stand-in for UnityEngine.Object.Instantiate. A GameObject is cloned with its children and
  * components; each component's fields are copied (public and private, base types included), and a
  * reference to the original object, one of its children or one of their components is pointed at
- * the clone's counterpart; arrays, lists and [Serializable] classes are copied as Unity's
- * serializer does, other references are kept. The clone is named "<name>(Clone)", is made in the
+ * the clone's counterpart; arrays, lists, UnityEvents (a new event with the same listeners) and
+ * [Serializable] classes are copied as Unity's serializer does, other references are kept. The clone is named "<name>(Clone)", is made in the
  * active scene, where the original stands in the world unless a parent or a place is given, and
  * wakes (Awake, OnEnable) if it is active. Instantiating a component clones its GameObject and
  * returns the matching component; any other object is copied member by member.
@@ -119,6 +119,12 @@ namespace UnityEngine
             if (objects.TryGetValue(value, out mapped)) return mapped;
             if (value is Object || value is Delegate) return value;
             var type = value.GetType();
+            if (value is Events.UnityEventBase unityEvent)
+            {
+                var eventCopy = (Events.UnityEventBase)Activator.CreateInstance(type, true);
+                eventCopy.m_Calls.AddRange(unityEvent.m_Calls);
+                return eventCopy;
+            }
             if (value is Array array)
             {
                 var copy = Array.CreateInstance(type.GetElementType(), array.Length);

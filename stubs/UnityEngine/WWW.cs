@@ -3,10 +3,14 @@
  * its request when it is made: a GET, a POST of form fields, or a POST of raw bytes with headers.
  * isDone turns true when the whole answer has arrived; text, bytes, error and responseHeaders
  * (and texture) are read from it as in the engine (an HTTP status of 400 or more gives an error such as
- * "404 Not Found" and keeps the body in text). Yielding a WWW waits until it is done.
+ * "404 Not Found" and keeps the body in text). Yielding a WWW waits until it is done. A file:// URL
+ * reads that file on this machine. The setting UNITY_WWW_MAP points addresses elsewhere: pairs
+ * "prefix=replacement" separated by ';' (a URL that starts with prefix is fetched from replacement
+ * and the rest of the URL), so that a host the game names can be served on this machine.
  */
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Net;
 using System.Net.Http;
 using System.Text;
@@ -33,6 +37,14 @@ namespace UnityEngine
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
             this.url = url;
+            url = Mapped(url);
+            if (url.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
+            {
+                try { m_Bytes = File.ReadAllBytes("/" + url.Substring(7).TrimStart('/')); }
+                catch (Exception e) { m_Error = e.Message; }
+                m_Done = true;
+                return;
+            }
             HttpRequestMessage request;
             try
             {
@@ -57,6 +69,19 @@ namespace UnityEngine
             if (request.Content != null)
                 request.Content.Headers.TryAddWithoutValidation("Content-Type", contentType ?? "application/x-www-form-urlencoded");
             s_Client.SendAsync(request, m_Cancel.Token).ContinueWith(t => Finish(t));
+        }
+
+        static string Mapped(string url)
+        {
+            string map = System.Environment.GetEnvironmentVariable("UNITY_WWW_MAP");
+            if (string.IsNullOrEmpty(map)) return url;
+            foreach (string pair in map.Split(';'))
+            {
+                int at = pair.IndexOf('=');
+                if (at > 0 && url.StartsWith(pair.Substring(0, at), StringComparison.Ordinal))
+                    return pair.Substring(at + 1) + url.Substring(at);
+            }
+            return url;
         }
 
         void Finish(System.Threading.Tasks.Task<HttpResponseMessage> t)

@@ -1,0 +1,194 @@
+// The news feed, house ad and What's New jobs, downloading from the file host stand-in that
+// UNITY_WWW_MAP points the game's addresses at; then the error paths they rest on.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Runtime.CompilerServices;
+using StudioFiles;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+public class NewsTests : IDisposable
+{
+    static readonly string Data = Path.GetDirectoryName(SourceFile());
+
+    readonly string served = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+    readonly FileHost host;
+    readonly List<string> log = new List<string>();
+
+    static string SourceFile([CallerFilePath] string path = "") { return path; }
+
+    public NewsTests()
+    {
+        FreshGame.Start();
+        host = new FileHost(served);
+        System.Environment.SetEnvironmentVariable("UNITY_WWW_MAP", "https://files.studio.example/=" + host.BaseUrl);
+        Application.logMessageReceived += Keep;
+        Application.OpenedURLs.Clear();
+    }
+
+    public void Dispose()
+    {
+        Application.logMessageReceived -= Keep;
+        System.Environment.SetEnvironmentVariable("UNITY_WWW_MAP", null);
+        host.Dispose();
+    }
+
+    void Keep(string condition, string stackTrace, LogType type) { log.Add(type + " " + condition); }
+
+    static string Local(string file) { return Application.persistentDataPath + "/" + file; }
+
+    static string Manifest(string file) { return File.ReadAllText(Path.Combine(Data, file)); }
+
+    /// <summary>Puts the manifest in the host's folder under folder, and the tiny image under each name.</summary>
+    void Serve(string folder, string manifestFile, string manifest, params string[] images)
+    {
+        string dir = Path.Combine(served, folder);
+        Directory.CreateDirectory(dir);
+        File.WriteAllText(Path.Combine(dir, manifestFile), manifest);
+        foreach (string image in images)
+            File.Copy(Path.Combine(Data, "tiny.png"), Path.Combine(dir, image), true);
+    }
+
+    void ServeNews(string manifest, params string[] images) { Serve("agentaliens/news", NewsFeedDownloadRoutine.JSON_FILENAME, manifest, images); }
+
+    /// <summary>The scene's NewsFeedDownloader wakes; frames run until its routine has finished or logged an error.</summary>
+    void DownloadNews()
+    {
+        new GameObject("NewsFeed").AddComponent<NewsFeedDownloader>();
+        var routine = GameObject.Find("CustomNewsDownloader");
+        Frames.RunUntil(() => routine == null || log.Exists(l => l.StartsWith("Error") || l.StartsWith("Exception")));
+    }
+
+    static GameObject UI(string name, GameObject parent, params Type[] components)
+    {
+        var go = new GameObject(name, typeof(RectTransform));
+        if (parent != null) go.transform.SetParent(parent.transform, false);
+        foreach (var c in components) go.AddComponent(c);
+        return go;
+    }
+
+    /// <summary>CanvasTransition/IndigoAds as the menu holds it, inactive: CustomAd, its panel and its button.</summary>
+    CustomAd HouseAd()
+    {
+        var canvas = UI("CanvasTransition", null, typeof(Canvas));
+        var ad = UI("IndigoAds", canvas);
+        ad.SetActive(false);
+        var panel = UI("Panel", ad);
+        var button = UI("Button", panel, typeof(Image), typeof(Button), typeof(CustomAdButton));
+        var customAd = ad.AddComponent<CustomAd>();
+        customAd.serverURL = host.BaseUrl + "ads/";
+        customAd.parentObject = panel;
+        customAd.button = button.GetComponent<CustomAdButton>();
+        customAd.button.targetImage = customAd.buttonImage = button.GetComponent<Image>();
+        customAd.button.xImage = UI("X", button, typeof(Image)).GetComponent<Image>();
+        customAd.button.xImage.rectTransform.sizeDelta = new Vector2(40, 20);
+        return customAd;
+    }
+
+    static void DownloadAd(CustomAd ad)
+    {
+        ad.StartDownloader();
+        Frames.RunUntil(() => CustomAd._customAdDownloader == null);
+    }
+
+    [Fact]
+    public void NewsDownloadSavesManifestAndImagesReplacesTheOldOnesAndFlagsTheUpdate()
+    {
+        string first = Manifest("newsdata.json");
+        ServeNews(first, "raz_icon.png", "raz_image.png");
+        DownloadNews();
+
+        Assert.Equal(first, File.ReadAllText(Local("newsdata.json")));
+        Assert.Equal(File.ReadAllBytes(Path.Combine(Data, "tiny.png")), File.ReadAllBytes(Local("raz_image.png")));
+        Assert.True(File.Exists(Local("raz_icon.png")));
+        Assert.False(File.Exists(Local("temp_raz_icon.png")));
+        Assert.True(NewsFeedDownloader.DidUpdateNews);
+
+        NewsFeedDownloader.DidUpdateNews = false;
+        string next = first.Replace("raz_", "maps_");
+        ServeNews(next, "maps_icon.png", "maps_image.png");
+        DownloadNews();
+
+        Assert.Equal(next, File.ReadAllText(Local("newsdata.json")));
+        Assert.True(File.Exists(Local("maps_icon.png")) && File.Exists(Local("maps_image.png")));
+        Assert.False(File.Exists(Local("raz_icon.png")) || File.Exists(Local("raz_image.png")));
+        Assert.True(NewsFeedDownloader.DidUpdateNews);
+        Assert.DoesNotContain(log, l => l.StartsWith("Error") || l.StartsWith("Exception"));
+    }
+
+    [Fact]
+    public void NewsManifestNamingAPathOutsideTheDataFolderIsRefused()
+    {
+        ServeNews(Manifest("newsdata.json").Replace("raz_icon.png", "../escaped.png"), "raz_image.png");
+        Serve("agentaliens", "escaped.png", "not an image");
+        DownloadNews();
+        Frames.RunUntil(() => GameObject.Find("CustomNewsDownloader") == null);
+
+        Assert.Contains("Error [NewsFeed] Invalid image path: ../escaped.png", log);
+        Assert.False(File.Exists(Path.Combine(Path.GetDirectoryName(Application.persistentDataPath), "escaped.png")));
+        Assert.False(File.Exists(Path.Combine(Path.GetDirectoryName(Application.persistentDataPath), "temp_escaped.png")));
+        Assert.True(File.Exists(Local("raz_image.png")));
+    }
+
+    [Fact]
+    public void NewsPopupListsEachSavedEntryWithItsTextLinkAndImagesThroughTheScrollLayer()
+    {
+        File.WriteAllText(Local("newsdata.json"), Manifest("newsdata.json").Replace("[{", "[{\"icon\": \"raz_icon.png\", \"image\": \"raz_image.png\", \"message\": \"\", \"link\": \"https://news.example/maps\"}, {"));
+        File.Copy(Path.Combine(Data, "tiny.png"), Local("raz_icon.png"));
+        File.Copy(Path.Combine(Data, "tiny.png"), Local("raz_image.png"));
+
+        var item = UI("NewsFeedItem", null);
+        Resources.Register("NewsFeed/NewsFeedItem", item);
+        UI("Text", item, typeof(Text));
+        UI("Icon", item, typeof(Image));
+        UI("Image", UI("Mask", item), typeof(Image));
+        UI("Button", item, typeof(Button), typeof(CustomAdButton));
+
+        var scroll = UI("Scroll", null, typeof(ScrollRect), typeof(EventTrigger));
+        var content = UI("Content", UI("Viewport", scroll));
+        UI("Links", content);
+        scroll.AddComponent<CarouselFilmLayer>().DrawImmediately = false;
+        scroll.AddComponent<NewsFeedLoader>();
+        Frames.RunUntil(() => content.activeSelf && scroll.GetComponent<CarouselFilmLayer>().GetItems().Count > 0);
+
+        var items = scroll.GetComponent<CarouselFilmLayer>().GetItems();
+        Assert.Equal(new[] { "NewsFeedItem(Clone)", "NewsFeedItem(Clone)", "Links" }, items.ConvertAll(i => i.name).ToArray());
+        Assert.Equal("Raz, the free Alien, has landed.", items[1].transform.Find("Text").GetComponent<Text>().text);
+        Assert.Equal(3, items[1].transform.Find("Mask/Image").GetComponent<Image>().sprite.texture.width);
+        Assert.Equal(2, items[0].transform.Find("Icon").GetComponent<Image>().sprite.texture.height);
+        Assert.Equal(new Vector2(480, 360), items[1].transform.Find("Mask").GetComponent<RectTransform>().sizeDelta);
+        Assert.NotEqual(new Vector2(480, 360), items[0].transform.Find("Mask").GetComponent<RectTransform>().sizeDelta);
+
+        Engine.Step(1f / 60f);
+        items[1].transform.Find("Button").GetComponent<Button>().onClick.Invoke();
+        Assert.Equal(new List<string> { "https://news.example/raz" }, Application.OpenedURLs);
+    }
+
+    [Fact]
+    public void HouseAdDownloadsItsManifestAndImagesShowsTheBannerAndOpensItsLink()
+    {
+        Serve("ads", CustomAd.JSON_FILENAME, Manifest("addata.json"), "ad_banner.png", "ad_close.png");
+        var ad = HouseAd();
+        DownloadAd(ad);
+
+        Assert.Equal(Manifest("addata.json"), File.ReadAllText(Local("addata.json")));
+        Assert.True(File.Exists(Local("ad_banner.png")) && File.Exists(Local("ad_close.png")));
+
+        ad.gameObject.SetActive(true);
+        Assert.True(ad.WillDisplayAd);
+        Frames.RunUntil(() => ad.parentObject.activeSelf && ad.button.targetImage.sprite != null, 600);
+        Engine.Step();
+        Engine.Step();
+
+        Assert.Equal(3, ad.button.targetImage.sprite.texture.width);
+        Assert.Equal(new Vector2(20, -10), ad.button.xImage.rectTransform.anchoredPosition);
+        Assert.Equal("ad_banner.png", PlayerPrefs.GetString(CustomAd.LASTSHOWN_FILE));
+        ad.button.GetComponent<Button>().onClick.Invoke();
+        new GameObject("About").AddComponent<OpenURLHandler>().BrowserLink("https://store.example/about");
+        Assert.Equal(new List<string> { "https://store.example/ad", "https://store.example/about" }, Application.OpenedURLs);
+        Assert.DoesNotContain(log, l => l.StartsWith("Error") || l.StartsWith("Exception"));
+    }
+}
