@@ -191,4 +191,92 @@ public class NewsTests : IDisposable
         Assert.Equal(new List<string> { "https://store.example/ad", "https://store.example/about" }, Application.OpenedURLs);
         Assert.DoesNotContain(log, l => l.StartsWith("Error") || l.StartsWith("Exception"));
     }
+
+    /// <summary>The main menu as its scene holds it: the canvas with MainMenuAnimator and WhatsNew and the parts
+    /// that they animate and look up, CanvasTransition with the house ad, and the prefabs they load.</summary>
+    void MainMenu()
+    {
+        var popup = UI("PopupNotif", null);
+        Resources.Register("UI/Popup/PopupNotif", popup);
+        var image = UI("Image", popup);
+        UI("Title", image, typeof(Text));
+        UI("Text", image, typeof(Text));
+        UI("Dim", popup, typeof(Image), typeof(Button));
+        popup.AddComponent<PopupConfirmHandler>();
+        Resources.Register("UI/NotifIcon", UI("NotifIcon", null));
+        HouseAd();
+
+        var canvas = UI("Canvas", null, typeof(Canvas));
+        var center = UI("Center", canvas);
+        foreach (string name in new[] { "Ehdi", "Raffa", "Queen", "Lucy", "Matta", "Ballsy", "Title", "Boost" })
+            UI(name, center, typeof(Image));
+        foreach (string name in new[] { "Story", "Modes", "Achievements" })
+            UI(name, canvas.transform.Find("Left") ? canvas.transform.Find("Left").gameObject : UI("Left", canvas), typeof(Image));
+        foreach (string name in new[] { "Tutorial", "Activities", "About" })
+            UI(name, canvas.transform.Find("Right") ? canvas.transform.Find("Right").gameObject : UI("Right", canvas), typeof(Image));
+        UI("ActivitiesNotif", canvas, typeof(NotifIconHandler));
+        canvas.AddComponent<WhatsNew>();
+        canvas.AddComponent<MainMenuAnimator>();
+    }
+
+    [Fact]
+    public void WhatsNewShowsTheChangeListWhenTheSavedVersionDiffersFromTheAppsVersion()
+    {
+        Serve("ads", CustomAd.JSON_FILENAME, "[]");
+        SaveManager.Instance.SetGamepad(1);
+        Assert.NotEqual(Application.version, SaveManager.Instance.LastVersion);
+        MainMenu();
+        var transition = GameObject.Find("CanvasTransition").transform;
+        Frames.RunUntil(() => transition.Find("PopupNotif(Clone)") != null, 600);
+
+        var popup = transition.Find("PopupNotif(Clone)");
+        Assert.Equal("What's New: " + Application.version + "?", popup.Find("Image/Title").GetComponent<Text>().text);
+        Assert.StartsWith("- Updated with the free Alien, Raz.\n", popup.Find("Image/Text").GetComponent<Text>().text);
+        Assert.Equal(Application.version, SaveManager.Instance.LastVersion);
+        Assert.False(transition.Find("IndigoAds").gameObject.activeSelf);
+        Assert.DoesNotContain(log, l => l.StartsWith("Error") || l.StartsWith("Exception"));
+    }
+
+    [Fact]
+    public void WhatsNewIsNotShownToAFreshPlayer()
+    {
+        Serve("ads", CustomAd.JSON_FILENAME, "[]");
+        MainMenu();
+        Frames.RunUntil(() => Time.time > 2f);
+
+        Assert.Null(GameObject.Find("CanvasTransition").transform.Find("PopupNotif(Clone)"));
+        Assert.NotEqual(Application.version, SaveManager.Instance.LastVersion);
+    }
+
+    [Fact]
+    public void ManifestsThatCannotBeFetchedChangeNothingAndShowNoAd()
+    {
+        DownloadNews();
+        Assert.Contains("Error [NewsFeed] Failed to download manifest: 404 Not Found", log);
+        Assert.False(File.Exists(Local("newsdata.json")));
+        Assert.False(NewsFeedDownloader.DidUpdateNews);
+
+        var ad = HouseAd();
+        ad.StartDownloader();
+        Frames.RunUntil(() => log.Contains("Error [CustomAd] Failed to download manifest: 404 Not Found"));
+        ad.gameObject.SetActive(true);
+        Assert.False(ad.WillDisplayAd);
+        Assert.False(ad.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void BrokenManifestsKeepTheSavedOnes()
+    {
+        File.WriteAllText(Local("newsdata.json"), Manifest("newsdata.json"));
+        ServeNews("[{\"icon\": \"raz_icon.png\",");
+        DownloadNews();
+        Assert.Equal(Manifest("newsdata.json"), File.ReadAllText(Local("newsdata.json")));
+        Assert.False(NewsFeedDownloader.DidUpdateNews);
+
+        Serve("ads", CustomAd.JSON_FILENAME, "<html>moved</html>");
+        var ad = HouseAd();
+        ad.StartDownloader();
+        Frames.RunUntil(() => log.FindAll(l => l.StartsWith("Exception")).Count == 2);
+        Assert.Equal("[]", File.ReadAllText(Local("addata.json")).Trim());
+    }
 }
