@@ -179,7 +179,7 @@ public class NewsTests : IDisposable
 
         ad.gameObject.SetActive(true);
         Assert.True(ad.WillDisplayAd);
-        Frames.RunUntil(() => ad.parentObject.activeSelf && ad.button.targetImage.sprite != null, 600);
+        Frames.RunUntil(() => ad.parentObject.activeSelf && ad.button.targetImage.sprite != null);
         Engine.Step();
         Engine.Step();
 
@@ -190,6 +190,31 @@ public class NewsTests : IDisposable
         new GameObject("About").AddComponent<OpenURLHandler>().BrowserLink("https://store.example/about");
         Assert.Equal(new List<string> { "https://store.example/ad", "https://store.example/about" }, Application.OpenedURLs);
         Assert.DoesNotContain(log, l => l.StartsWith("Error") || l.StartsWith("Exception"));
+    }
+
+    /// <summary>The menu enables the ad again; gives the ad file it shows, or null when it hides itself.</summary>
+    static string Show(CustomAd ad)
+    {
+        ad.gameObject.SetActive(false);
+        ad.gameObject.SetActive(true);
+        if (!ad.WillDisplayAd) return null;
+        Assert.False(ad.parentObject.activeSelf);
+        Frames.RunUntil(() => ad.parentObject.activeSelf);
+        return PlayerPrefs.GetString(CustomAd.LASTSHOWN_FILE);
+    }
+
+    [Fact]
+    public void HouseAdShowsTheNextAdEachTimeAndNoneWithinItsInterval()
+    {
+        string one = Manifest("addata.json").Trim();
+        Serve("ads", CustomAd.JSON_FILENAME, one.TrimEnd(']') + ", " + one.TrimStart('[').Replace("ad_banner", "ad_other"), "ad_banner.png", "ad_other.png", "ad_close.png");
+        var ad = HouseAd();
+        DownloadAd(ad);
+
+        Assert.Equal(new[] { "ad_banner.png", "ad_other.png", "ad_banner.png" }, new[] { Show(ad), Show(ad), Show(ad) });
+        ad.showInterval = 60;
+        Assert.Null(Show(ad));
+        Assert.False(ad.gameObject.activeSelf);
     }
 
     /// <summary>The main menu as its scene holds it: the canvas with MainMenuAnimator and WhatsNew and the parts
@@ -227,7 +252,7 @@ public class NewsTests : IDisposable
         Assert.NotEqual(Application.version, SaveManager.Instance.LastVersion);
         MainMenu();
         var transition = GameObject.Find("CanvasTransition").transform;
-        Frames.RunUntil(() => transition.Find("PopupNotif(Clone)") != null, 600);
+        Frames.RunUntil(() => transition.Find("PopupNotif(Clone)") != null);
 
         var popup = transition.Find("PopupNotif(Clone)");
         Assert.Equal("What's New: " + Application.version + "?", popup.Find("Image/Title").GetComponent<Text>().text);
