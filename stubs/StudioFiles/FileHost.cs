@@ -16,15 +16,13 @@ namespace StudioFiles
     public class FileHost : IDisposable
     {
         readonly HttpListener m_Listener = new HttpListener();
-
-        /// <summary>The folder whose files are served.</summary>
-        public string Folder { get; private set; }
+        readonly string m_Folder;
 
         public string BaseUrl { get; private set; }
 
         public FileHost(string folder)
         {
-            Folder = Path.GetFullPath(folder);
+            m_Folder = Path.GetFullPath(folder);
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             int port = ((IPEndPoint)probe.LocalEndpoint).Port;
@@ -55,8 +53,8 @@ namespace StudioFiles
 
         void Answer(HttpListenerContext context)
         {
-            string file = Path.GetFullPath(Path.Combine(Folder, Uri.UnescapeDataString(context.Request.Url.AbsolutePath).TrimStart('/')));
-            if (context.Request.HttpMethod != "GET" || !file.StartsWith(Folder + Path.DirectorySeparatorChar, StringComparison.Ordinal) || !File.Exists(file))
+            string file = Path.GetFullPath(Path.Combine(m_Folder, Uri.UnescapeDataString(context.Request.Url.AbsolutePath).TrimStart('/')));
+            if (context.Request.HttpMethod != "GET" || !file.StartsWith(m_Folder + Path.DirectorySeparatorChar, StringComparison.Ordinal) || !File.Exists(file))
             {
                 context.Response.StatusCode = 404;
                 return;

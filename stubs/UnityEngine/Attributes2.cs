@@ -1,6 +1,7 @@
 /*
  * Stand-ins for the UnityEngine attributes that the game's components carry. RequireComponent
- * names the types that AddComponent adds first where they are missing; ExecuteInEditMode marks nothing, as there is no editor.
+ * names the types that AddComponent adds first where they are missing; ExecuteInEditMode marks
+ * nothing, as there is no editor.
  */
 using System;
 

@@ -3,8 +3,9 @@
  * components; each component's fields are copied (public and private, base types included), and a
  * reference to the original object, one of its children or one of their components is pointed at
  * the clone's counterpart; arrays, lists, UnityEvents (a new event with the same listeners) and
- * [Serializable] classes are copied as Unity's serializer does, other references are kept. The clone is named "<name>(Clone)", is made in the
- * active scene, where the original stands in the world unless a parent or a place is given, and
+ * [Serializable] classes are copied as Unity's serializer does, other references are kept. The
+ * clone is named "<name>(Clone)", is made in the active scene, where the original stands in the
+ * world unless a parent or a place is given, and
  * wakes (Awake, OnEnable) if it is active. Instantiating a component clones its GameObject and
  * returns the matching component; any other object is copied member by member.
  */
