@@ -263,6 +263,28 @@ public class NewsTests : IDisposable
     }
 
     [Fact]
+    public void MenuOpensTheNewsFeedOnceAfterAnUpdate()
+    {
+        Serve("ads", CustomAd.JSON_FILENAME, "[]");
+        var feed = UI("PopupNewsFeed", null);
+        Resources.Register("NewsFeed/PopupNewsFeed", feed);
+        UI("Image", feed);
+        UI("Dim", feed, typeof(Image), typeof(Button));
+        feed.AddComponent<PopupConfirmHandler>();
+        SaveManager.Instance.SetGamepad(1);
+        SaveManager.Instance.LastVersion = Application.version;
+        DailyManager.Instance.DidDailyLogin = 2;
+        NewsFeedDownloader.DidUpdateNews = true;
+        MainMenu();
+        var transition = GameObject.Find("CanvasTransition").transform;
+        Frames.RunUntil(() => transition.Find("PopupNewsFeed(Clone)") != null);
+
+        Assert.Null(transition.Find("PopupNotif(Clone)"));
+        Assert.False(NewsFeedDownloader.DidUpdateNews);
+        Assert.DoesNotContain(log, l => l.StartsWith("Error") || l.StartsWith("Exception"));
+    }
+
+    [Fact]
     public void WhatsNewIsNotShownToAFreshPlayer()
     {
         Serve("ads", CustomAd.JSON_FILENAME, "[]");
