@@ -98,6 +98,10 @@ namespace UnityEngine
     {
         internal byte[] m_Bytes = new byte[0];
 
+        public TextAsset() { }
+
+        public TextAsset(string text) { m_Bytes = Encoding.UTF8.GetBytes(text); }
+
         public string text { get { return Encoding.UTF8.GetString(m_Bytes).TrimStart('\uFEFF'); } }
 
         public byte[] bytes { get { return m_Bytes; } }
