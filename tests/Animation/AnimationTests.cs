@@ -163,4 +163,33 @@ public class AnimationTests
         Assert.Equal(new Vector3(4, 2, 0), quad.transform.localPosition);
         Assert.True(quad.GetComponent<Renderer>().material.HasProperty("_MainTex_ST"));
     }
+
+    [Fact]
+    public void ACarouselSnapsToAnIndexAndShowsItWithItsNeighbours()
+    {
+        FreshGame.Start();
+        var carousel = new GameObject("Scroll View", typeof(RectTransform), typeof(ScrollRect), typeof(UnityEngine.EventSystems.EventTrigger));
+        var viewport = new GameObject("Viewport", typeof(RectTransform));
+        viewport.transform.SetParent(carousel.transform, false);
+        viewport.GetComponent<RectTransform>().sizeDelta = new Vector2(300, 100);
+        var content = new GameObject("Content", typeof(RectTransform));
+        content.transform.SetParent(viewport.transform, false);
+        var items = new GameObject[5];
+        for (int i = 0; i < items.Length; i++)
+        {
+            items[i] = new GameObject("Item" + i, typeof(RectTransform));
+            items[i].transform.SetParent(content.transform, false);
+        }
+        var layer = carousel.AddComponent<CarouselFilmLayer>();
+        Engine.Step(1f / 60f);
+        Assert.Same(items[0], layer.GetCurrentItem());
+
+        layer.SnapToIndex(2);
+        Frames.RunUntil(() => carousel.GetComponent<ScrollRect>().enabled, 600);
+        Assert.Same(items[2], layer.GetCurrentItem());
+        Assert.Equal(new[] { false, true, true, true, false }, System.Array.ConvertAll(items, item => item.activeSelf));
+        float centre = items[2].GetComponent<RectTransform>().anchoredPosition.x;
+        Assert.Equal(centre + 300, items[3].GetComponent<RectTransform>().anchoredPosition.x);
+        Assert.Equal(centre - 300, items[1].GetComponent<RectTransform>().anchoredPosition.x);
+    }
 }
