@@ -82,11 +82,31 @@ namespace UnityEngine
                 if (m_Components.Count > 0 && m_Components[0] is RectTransform) return m_Components[0];
                 if (m_Components.Count > 0) return ((Transform)m_Components[0]).ToRectTransform();
             }
+            foreach (RequireComponent r in componentType.GetCustomAttributes(typeof(RequireComponent), true))
+                foreach (var required in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
+                    if (required != null && typeof(Component).IsAssignableFrom(required) && GetComponent(required) == null)
+                        AddComponentInternal(required);
             var c = (Component)Activator.CreateInstance(componentType, true);
             c.m_GameObject = this;
             c.name = name;
+            if (c is MonoBehaviour) Deserialize(c);
             m_Components.Add(c);
             return c;
+        }
+
+        /// <summary>As the engine's serializer leaves them: a public string,
+        /// array or List field of a script is empty, never null.</summary>
+        static void Deserialize(Component c)
+        {
+            const BindingFlags fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly;
+            for (var t = c.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+                foreach (var f in t.GetFields(fields))
+                {
+                    if (f.IsInitOnly || !f.IsPublic || f.GetValue(c) != null) continue;
+                    if (f.FieldType == typeof(string)) f.SetValue(c, "");
+                    else if (f.FieldType.IsArray) f.SetValue(c, Array.CreateInstance(f.FieldType.GetElementType(), 0));
+                    else if (f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(c, Activator.CreateInstance(f.FieldType));
+                }
         }
 
         public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
@@ -154,17 +174,19 @@ namespace UnityEngine
         public Component[] GetComponentsInChildren(Type type, bool includeInactive)
         {
             var list = new List<Component>();
-            CollectInChildren(this, type, includeInactive, list);
+            CollectInChildren(this, true, type, includeInactive, list);
             return list.ToArray();
         }
 
-        static void CollectInChildren(GameObject go, Type type, bool includeInactive, List<Component> list)
+        /// <summary>The object searched from is searched even while inactive (the game asks an
+        /// inactive prefab clone for its parts); below it, inactive children are skipped unless asked.</summary>
+        static void CollectInChildren(GameObject go, bool root, Type type, bool includeInactive, List<Component> list)
         {
-            if (!includeInactive && !go.activeInHierarchy) return;
+            if (!includeInactive && !root && !go.activeSelf) return;
             foreach (var c in go.m_Components)
                 if (!c.m_Destroyed && type.IsInstanceOfType(c)) list.Add(c);
             foreach (var child in go.transform.m_Children.ToArray())
-                CollectInChildren(child.gameObject, type, includeInactive, list);
+                CollectInChildren(child.gameObject, false, type, includeInactive, list);
         }
 
         public T GetComponentInParent<T>() { return (T)(object)GetComponentInParent(typeof(T)); }

@@ -1,0 +1,93 @@
+// Test helper: the objects that a level's scene and its prefabs would hold, built with the
+// stand-ins (scenes and prefabs are not written). Prefabs are registered under the Resources
+// paths that the game loads.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static class GameScene
+{
+    static GameObject Child(GameObject parent, string name, params Type[] components)
+    {
+        var go = new GameObject(name, components);
+        if (parent != null) go.transform.SetParent(parent.transform, false);
+        return go;
+    }
+
+    static GameObject Prefab(string path, params Type[] components)
+    {
+        var go = new GameObject(path.Substring(path.LastIndexOf('/') + 1));
+        Resources.Register(path, go);
+        foreach (Type t in components) go.AddComponent(t);
+        return go;
+    }
+
+    /// <summary>The prefabs that aliens, enemies and their weapons load.</summary>
+    public static void RegisterPrefabs()
+    {
+        var lifebar = Prefab("Sprites/Lifebar/Lifebar");
+        Child(lifebar, "Dim", typeof(SpriteRenderer));
+        var bar = lifebar.AddComponent<LifebarScript>();
+        bar.HealthBar = Child(lifebar, "Health", typeof(SpriteRenderer));
+        bar.ShieldBar = Child(lifebar, "Shield", typeof(SpriteRenderer));
+        foreach (string path in new[] { "Particles/AlienImpact", "Particles/CoinGet", "Particles/EnemyShoot", "Particles/GalakZ/AlienDeath",
+            "Particles/GalakZ/EnemyBulletExp", "Particles/GalakZ/GalakZ", "Particles/GalakZ/StarPop", "Particles/JumpDust/JumpDust",
+            "Particles/abduct/abduct_anim", "Particles/disintegrate/Disintegrate", "Particles/teleport/teleport_anim",
+            "Particles/teleport_weld/tp_anim", "Particles/x2", "Jetpack", "YellowExplosion", "FireBlast" })
+            Prefab(path, typeof(ParticleSystem), typeof(ParticleSystemRenderer));
+        Prefab("WallJumpIndicator", typeof(SpriteRenderer));
+        var floating = Prefab("UI/InGame/FloatingText", typeof(RectTransform));
+        Child(floating, "Text", typeof(RectTransform), typeof(Text));
+        floating.AddComponent<FloatingTextScript>();
+        Prefab("UI/InGame/EnemyPointer", typeof(RectTransform), typeof(Image)).AddComponent<EnemyLocator>();
+        // The projectiles' sprite sheet: its cells are art, so blank sprites stand in.
+        foreach (string cell in new[] { "Brick", "razor_projectile", "boss_missile_big", "boss_rocket" })
+        {
+            var sprite = Sprite.Create(new Texture2D(8, 8), new Rect(0, 0, 8, 8), new Vector2(0.5f, 0.5f));
+            sprite.name = cell;
+            Resources.Register("Atlases/Projectiles/" + cell, sprite);
+        }
+
+        var coin = Prefab("LevelDesign/GameStage/Objects/Coins", typeof(BoxCollider2D), typeof(CollisionControl2D));
+        coin.AddComponent<PickUpCoin>();
+        var powerup = Prefab("PowerUp", typeof(BoxCollider2D), typeof(CollisionControl2D));
+        Child(powerup, "Icon", typeof(SpriteRenderer));
+        powerup.AddComponent<PickupPowerup>();
+
+        var bullet = Prefab("Bullet", typeof(SpriteRenderer), typeof(Animator));
+        bullet.AddComponent<Bullet>();
+
+        // The alien: its body with physics, life and control, and the rig that DragonBones draws.
+        var alien = Prefab("PlayerSprite", typeof(BoxCollider2D));
+        alien.tag = "Player";
+        alien.layer = LayerMask.NameToLayer("Players");
+        var head = Child(alien, "HeadRotation");
+        Child(head, "PlayerSprite", typeof(SpriteRenderer), typeof(Animator));
+        alien.AddComponent<CollisionControl2D>();
+        alien.AddComponent<PreloadInterface>();
+        alien.AddComponent<Entity>();
+        alien.AddComponent<AnimatorAliens>();
+        alien.AddComponent<CharControl>();
+    }
+
+    /// <summary>A level's scene: Main Camera with its handlers, the stage, the canvases.</summary>
+    public static void Build()
+    {
+        var camera = new GameObject("Main Camera", typeof(Camera), typeof(AudioManager), typeof(CameraTarget), typeof(RoomManager), typeof(UISceneHandler));
+        camera.tag = "MainCamera";
+        new GameObject("DragonBones", typeof(DragonBonesManager));
+        var stage = new GameObject("GameStage");
+        Child(stage, "Objects");
+        Child(stage, "Enemies");
+        var ui = new GameObject("CanvasUI", typeof(RectTransform), typeof(Canvas));
+        Child(ui, "HitFlash", typeof(RectTransform), typeof(Image));
+        Child(ui, "LVL", typeof(RectTransform), typeof(Text));
+        Child(ui, "Coins", typeof(RectTransform), typeof(Text));
+        Child(ui, "Locators", typeof(RectTransform));
+        var powers = Child(ui, "Power List", typeof(RectTransform));
+        Child(powers, "Text", typeof(RectTransform), typeof(Text));
+        powers.AddComponent<PowerListHandler>();
+        new GameObject("CanvasTransition", typeof(RectTransform), typeof(Canvas));
+    }
+}
