@@ -26,6 +26,7 @@ public static class GameScene
     /// <summary>The prefabs that aliens, enemies and their weapons load.</summary>
     public static void RegisterPrefabs()
     {
+        Prefab("UI/GAv4", typeof(GoogleAnalyticsV4));
         var lifebar = Prefab("Sprites/Lifebar/Lifebar");
         Child(lifebar, "Dim", typeof(SpriteRenderer));
         var bar = lifebar.AddComponent<LifebarScript>();
@@ -55,8 +56,10 @@ public static class GameScene
         Child(powerup, "Icon", typeof(SpriteRenderer));
         powerup.AddComponent<PickupPowerup>();
 
-        var bullet = Prefab("Bullet", typeof(SpriteRenderer), typeof(Animator));
-        bullet.AddComponent<Bullet>();
+        var bullet = Prefab("Bullet", typeof(SpriteRenderer), typeof(Animator), typeof(BoxCollider2D), typeof(CollisionControl2D));
+        var shot = bullet.AddComponent<Bullet>();
+        shot.ParticleSmoke = Child(bullet, "Smoke", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+        shot.ParticleTrail = Child(bullet, "Trail", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
 
         // The alien: its body with physics, life and control, and the rig that DragonBones draws.
         var alien = Prefab("PlayerSprite", typeof(BoxCollider2D));
@@ -66,9 +69,24 @@ public static class GameScene
         Child(head, "PlayerSprite", typeof(SpriteRenderer), typeof(Animator));
         alien.AddComponent<CollisionControl2D>();
         alien.AddComponent<PreloadInterface>();
-        alien.AddComponent<Entity>();
+        alien.AddComponent<Entity>().timeOut = -1;
         alien.AddComponent<AnimatorAliens>();
-        alien.AddComponent<CharControl>();
+        alien.AddComponent<PlayerControl>();
+        var control = alien.AddComponent<CharControl>();
+        control.CloneNumber = -1;
+        control.ReceivePlayerInput = true;
+    }
+
+    /// <summary>An alien as GameManager makes it, placed on the stage and started as OnSceneStart starts the one that the player controls.</summary>
+    public static GameObject Alien(int index, Vector3 position)
+    {
+        var alien = GameManager.Instance.CreateAlien(index);
+        alien.SetActive(true);
+        alien.transform.SetParent(GameObject.Find("GameStage").transform);
+        alien.transform.position = position;
+        Engine.Step(1f / 60f);
+        alien.GetComponent<CharControl>().CloneInit();
+        return alien;
     }
 
     /// <summary>A level's scene: Main Camera with its handlers, the stage, the canvases.</summary>
@@ -78,6 +96,11 @@ public static class GameScene
         camera.tag = "MainCamera";
         new GameObject("DragonBones", typeof(DragonBonesManager));
         var stage = new GameObject("GameStage");
+        // The level's bounds: a unit outside every room is out of the world.
+        var room = Child(stage, "Room", typeof(BoxCollider2D));
+        room.layer = LayerMask.NameToLayer("Rooms");
+        room.GetComponent<BoxCollider2D>().isTrigger = true;
+        room.GetComponent<BoxCollider2D>().size = new Vector2(100000, 100000);
         Child(stage, "Objects");
         Child(stage, "Enemies");
         var ui = new GameObject("CanvasUI", typeof(RectTransform), typeof(Canvas));
