@@ -9,6 +9,64 @@ using Xunit;
 public class AdTests
 {
     [Fact]
+    public void FreeCoinsButtonOffersAVideoWhoseAdsPopupPlaysItThroughFuseAndPays100()
+    {
+        using (var scene = new AdScene())
+        {
+            var button = scene.Button<AdButtonHandler>();
+            Frames.RunUntil(() => AdScene.HasIcon(button));
+            int coins = SaveManager.Instance.GetCoins();
+
+            button.OnWatch();
+            Engine.Step();
+            GameObject popup = Assert.Single(scene.Popups("PopupMultipleAds"));
+            Assert.False(AdScene.HasIcon(button));
+            popup.GetComponent<AdMultiple>().DoTryMultipleAds(1);
+            Frames.RunUntil(() => popup == null);
+
+            Assert.Equal(coins + 100, SaveManager.Instance.GetCoins());
+            Assert.Equal(new[] { AppAdsSettings.AndroidDailyZoneIdFuse }, FuseSDK.Shown);
+            Assert.Empty(Advertisement.Shown);
+            Assert.Contains("event Lobby Ads > Ads > FusePowered > 0", scene.Analytics.Hits);
+            Assert.Single(scene.Popups("PopupNotif"));
+            Assert.Contains("Log Fuse Session Started Successfully", scene.Log);
+            scene.AssertNoErrors();
+        }
+    }
+
+    [Fact]
+    public void HalfHourAdPays100ThenLocksItsButtonUntilTheHalfHourHasRunOut()
+    {
+        using (var scene = new AdScene())
+        {
+            var button = scene.Button<AdHalfHour>();
+            Frames.RunUntil(() => AdScene.HasIcon(button));
+            int coins = SaveManager.Instance.GetCoins();
+
+            button.DoActivateHalfAds();
+            Frames.RunUntil(() => DailyManager.Instance.IsHalfAdsWaiting());
+            Engine.Step();
+            Assert.Equal(coins + 100, SaveManager.Instance.GetCoins());
+            Assert.Single(FuseSDK.Shown);
+            Assert.False(button.GetComponent<Button>().interactable);
+            Assert.Null(button.GetComponent<GenericButton>());
+            Assert.StartsWith(LocalizableText.getLocalTextAt("button_next_ad") + "\n", button.GetComponentInChildren<Text>().text);
+            AdScene.Run(600);
+            Assert.False(button.GetComponent<Button>().interactable);
+            Assert.False(AdScene.HasIcon(button));
+
+            // Half an hour on: the lock's last boundary is an hour back.
+            DataMaskManager.SetEncryptedString("DAILY_ADS", DateTime.Now.AddHours(-1).Ticks.ToString());
+            Frames.RunUntil(() => button.GetComponent<Button>().interactable, 120);
+            Assert.NotNull(button.GetComponent<GenericButton>());
+            Assert.Equal(LocalizableText.getLocalTextAt("main_video"), button.GetComponentInChildren<Text>().text);
+            // The lock's steps count whole hours, so one set in the first hour of a day holds until 01:00.
+            Assert.Equal(DateTime.Now.Hour == 0, DailyManager.Instance.IsHalfAdsWaiting());
+            scene.AssertNoErrors();
+        }
+    }
+
+    [Fact]
     public void MultiAdPopupOpensOnItsOwnPlaysThreeVideosAndPays400AsAdsCoins()
     {
         using (var scene = new AdScene())
