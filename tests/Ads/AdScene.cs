@@ -93,7 +93,12 @@ public class AdScene : System.IDisposable
         return found;
     }
 
-    public void Dispose() { Application.logMessageReceived -= _keep; }
+    /// <summary>Forgets the log, and the Fuse flag that outlives a process in no other way.</summary>
+    public void Dispose()
+    {
+        Application.logMessageReceived -= _keep;
+        AdHandlerFuse.DidInitialize = false;
+    }
 
     public void AssertNoErrors()
     {

@@ -90,4 +90,63 @@ public class AdTests
             scene.AssertNoErrors();
         }
     }
+
+    [Fact]
+    public void AnAdAskedForBeforeItsServiceHasStartedFailsOrFallsToTheNextProvider()
+    {
+        using (var scene = new AdScene(startServices: false))
+        {
+            AdHandler.Result? result = null;
+            AdHandlerUnityAds.Instance.Show(3, r => result = r);
+            Assert.Equal(AdHandler.Result.FAILED, result);
+
+            // A tap before any poll has found a video gets the no-ads notice.
+            var button = scene.Button<AdHalfHour>();
+            int coins = SaveManager.Instance.GetCoins();
+            button.DoActivateHalfAds();
+            Assert.Single(scene.Popups("PopupNotif"));
+            Assert.Contains("event Failed Ads > Lobby Ads 0 > Unity > 0", scene.Analytics.Hits);
+
+            // Fuse marked as started while no session is open has no ad: AppAds reloads it and plays Unity Ads.
+            AdHandlerFuse.DidInitialize = true;
+            Camera.main.GetComponent<UISceneHandler>().InitializeServices();
+            Frames.RunUntil(() => AdScene.HasIcon(button));
+            button.DoActivateHalfAds();
+            Frames.RunUntil(() => DailyManager.Instance.IsHalfAdsWaiting());
+
+            Assert.Equal(coins + 100, SaveManager.Instance.GetCoins());
+            Assert.Empty(FuseSDK.Shown);
+            Assert.Equal(new[] { AppAdsSettings.RewardedZoneIdUnity }, Advertisement.Shown);
+            Assert.Contains("Log [AdHandler] FusePowered is not ready!", scene.Log);
+            Assert.Contains("event Lobby Ads > Ads > UnityAds > 0", scene.Analytics.Hits);
+            scene.AssertNoErrors();
+        }
+    }
+
+    [Fact]
+    public void WhileTheirCooldownsRunTheHalfHourButtonStaysLockedAndTheMultiAdPopupStaysShut()
+    {
+        using (var scene = new AdScene())
+        {
+            DailyManager.Instance.ActivateHalfAds();
+            DailyManager.Instance.ActivateMultiAds();
+            var button = scene.Button<AdHalfHour>();
+            new GameObject("MultiAds").AddComponent<AdMultipleOnce>();
+            int coins = SaveManager.Instance.GetCoins();
+
+            AdScene.Run(400);
+            Assert.False(button.GetComponent<Button>().interactable);
+            Assert.False(AdScene.HasIcon(button));
+            Assert.StartsWith(LocalizableText.getLocalTextAt("button_next_ad") + "\n", button.GetComponentInChildren<Text>().text);
+            Assert.Empty(scene.Popups("PopupMultipleAds"));
+
+            button.DoActivateHalfAds();
+            Assert.Single(scene.Popups("PopupNotif"));
+            AdScene.Run(60);
+            Assert.Equal(coins, SaveManager.Instance.GetCoins());
+            Assert.Empty(FuseSDK.Shown);
+            Assert.Empty(Advertisement.Shown);
+            scene.AssertNoErrors();
+        }
+    }
 }
