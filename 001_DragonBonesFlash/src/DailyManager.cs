@@ -659,8 +659,14 @@ public class DailyManager
         }
     }
 
+    /// <summary>
+    /// Replaces any pending login reminder with one DAILY_HOURS out, scheduled as the roulette's is.
+    /// </summary>
     public void DailyLoginReminder()
     {
+        LocalNotification.CancelNotification(DAILY_PLAY_NOTIF);
+        LeanTween.delayedCall(0.16f, new System.Action(() =>
+            LocalNotification.SendNotification(DAILY_PLAY_NOTIF, (long)TimeSpan.FromHours(DAILY_HOURS).TotalSeconds, "Daily reward", "Your daily reward is ready!", new Color32(0xff, 0x44, 0x44, 255), true, true, true, "app_icon", LocalNotification.NotificationExecuteMode.ExactAndAllowWhileIdle)));
     }
     #endregion
 
