@@ -135,4 +135,94 @@ public class DailyTests : IDisposable
         Assert.Equal(plain, GameManager.Instance.CoinSpawnRate(where));
         Assert.True(Daily.GetGameBoostWillReset());
     }
+
+    [Fact]
+    public void TheSpinnerTurnsLessEachStepByItsFrictionUntilItStops()
+    {
+        DailyScene.Build(Morning);
+        var roulette = DailyScene.Node(GameObject.Find("Canvas"), "Roulette");
+        DailyScene.Node(roulette, "Spinner");
+        var spinner = roulette.AddComponent<RoulleteSpinner>();
+        Engine.Step(1f / 60f);
+        spinner.InitialForce = 100f;
+        Frames.RunUntil(() => spinner.InitialForce == 0f, 200, Time.fixedDeltaTime);
+        // 100, 95, ... 5 degrees a second, each for one fixed step.
+        Assert.Equal(1050f * Time.fixedDeltaTime, roulette.transform.Find("Spinner").eulerAngles.z, 2);
+    }
+
+    // The rules that the jobs rest on.
+
+    [Fact]
+    public void TheDayTurnsAtLocalMidnightSeveralDaysCountOnceAndAFailedTimeKeepsTheLastOne()
+    {
+        var evening = new DateTime(2026, 3, 10, 23, 50, 0, DateTimeKind.Local);
+        DailyScene.Build(evening);
+        CheckResets();
+        Daily.DidDailyLogin = 2;
+        DailyScene.SetNow(evening.AddMinutes(9));
+        CheckResets();
+        Assert.Equal(2, Daily.DidDailyLogin);
+
+        DailyScene.SetNow(evening.AddMinutes(11));
+        CheckResets();
+        Assert.Equal(0, Daily.DidDailyLogin);
+        Assert.Equal(2, Daily.CurrentLogins);
+
+        Daily.DidDailyLogin = 2;
+        DailyScene.SetNow(evening.AddDays(5));
+        CheckResets();
+        CheckResets();
+        Assert.Equal(0, Daily.DidDailyLogin);
+        Assert.Equal(3, Daily.CurrentLogins);
+
+        Daily.DidDailyLogin = 2;
+        System.Environment.SetEnvironmentVariable("UTIME_NOW", "no time server");
+        CheckResets();
+        Assert.Equal(evening.AddDays(5), Daily.GetNetworkTimeSaved());
+        Assert.Equal(2, Daily.DidDailyLogin);
+    }
+
+    [Fact]
+    public void ACollectedRewardIsNotPaidAgain()
+    {
+        DailyScene.Build(Morning);
+        var screen = DailyScene.Screen();
+        Frames.RunUntil(() => Daily.DidDailyLogin == 2);
+        screen.DoLogins();
+        Frames.RunUntil(() => GameObject.Find("CanvasTransition").GetComponentsInChildren<PopupDailyLoginHandler>().Length == 2);
+        Daily.UpdateDailyStory();
+        Daily.PopupDailyQuests(false);
+        Frames.RunUntil(() => Daily.DidDailyStory == 2);
+        Assert.Equal(150 + 150, Coins);
+
+        Daily.PopupDailyQuests(false);
+        Engine.Step(1f / 60f);
+        Assert.Single(GameObject.Find("CanvasTransition").GetComponentsInChildren<PopupDailyQuestsHandler>());
+        screen.DoQuests();
+        Daily.UpdateDailyStory();
+        Frames.RunUntil(() => GameObject.Find("CanvasTransition").GetComponentsInChildren<PopupDailyQuestsHandler>().Length == 2);
+        Engine.Step(1f / 60f);
+        Assert.Equal(150 + 150, Coins);
+        Assert.Equal(2, Daily.DidDailyStory);
+        Assert.Single(LocalNotification.Cancelled);
+    }
+
+    [Fact]
+    public void TheRoulettePaysItsPrizeTableAndItsLastSpinStartsNoTimer()
+    {
+        DailyScene.Build(Morning);
+        foreach (int[] spin in new[] { new[] { 0, 5 }, new[] { 0, -1 }, new[] { 1, -1 }, new[] { 2, -1 }, new[] { 3, -1 }, new[] { 4, -1 }, new[] { 5, -1 } })
+            Daily.RouletteReward(spin[0], spin[1]);
+
+        Assert.Equal(1, SaveManager.Instance.GetTicketsAlien(5));
+        Assert.Equal(1500 + 700 + 100 + 300, Coins);
+        Assert.Equal(1 + 3, SaveManager.Instance.TicketsContinue);
+        Assert.Equal(0, Daily.CurrentRoulette);
+        Frames.RunUntil(() => Time.time > 1f);
+        Assert.Equal(2, LocalNotification.Sent.Count);
+
+        Daily.RouletteShow();
+        Assert.Null(DailyScene.Open<RoulleteAnimator>());
+        Assert.NotNull(DailyScene.Open<PopupConfirmHandler>());
+    }
 }
