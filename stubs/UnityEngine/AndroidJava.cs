@@ -1,8 +1,12 @@
 /*
  * Stand-ins for UnityEngine.AndroidJavaObject and AndroidJavaClass. There is no JVM: a call that
  * returns a Java object gives an empty AndroidJavaObject, any other call gives the type's default.
+ * Each object records the calls made on it (Calls), so that what reached the device can be seen.
  */
 using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -12,9 +16,16 @@ namespace UnityEngine
 
         internal string className { get; private set; }
 
-        public void Call(string methodName, params object[] args) { }
+        /// <summary>Not in the engine: the calls made on this object, in order, as "method(arg, ...)".</summary>
+        public readonly List<string> Calls = new List<string>();
 
-        public T Call<T>(string methodName, params object[] args) { return Default<T>(); }
+        public void Call(string methodName, params object[] args) { Record(methodName, args); }
+
+        public T Call<T>(string methodName, params object[] args)
+        {
+            Record(methodName, args);
+            return Default<T>();
+        }
 
         public void CallStatic(string methodName, params object[] args) { }
 
@@ -29,6 +40,18 @@ namespace UnityEngine
         public void SetStatic<T>(string fieldName, T val) { }
 
         public void Dispose() { }
+
+        void Record(string methodName, object[] args)
+        {
+            Calls.Add(methodName + "(" + string.Join(", ", (args ?? new object[0]).Select(Show)) + ")");
+        }
+
+        static string Show(object arg)
+        {
+            var list = arg as IEnumerable;
+            if (list == null || arg is string) return arg == null ? "null" : arg.ToString();
+            return "[" + string.Join(", ", list.Cast<object>()) + "]";
+        }
 
         static T Default<T>()
         {

@@ -108,6 +108,7 @@ namespace UnityEngine
             Social.Forget();
             LocalNotification.Sent.Clear();
             LocalNotification.Cancelled.Clear();
+            UniAndroidPermission.Forget();
         }
 
         internal static IEnumerable<GameObject> AllGameObjects() { return s_Objects.ToArray(); }
