@@ -44,5 +44,6 @@ public static class FreshGame
                 if ((field.Name == "_instance" || field.Name == "Instance") && field.FieldType == type && !field.IsInitOnly)
                     field.SetValue(null, null);
         UISceneHandler.DidInitServices = false;
+        AdHandlerFuse.DidInitialize = false;
     }
 }

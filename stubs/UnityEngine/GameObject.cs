@@ -73,7 +73,7 @@ namespace UnityEngine
             // The components that the type's RequireComponent names come first, where missing.
             foreach (RequireComponent r in componentType.GetCustomAttributes(typeof(RequireComponent), true))
                 foreach (Type required in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
-                    if (required != null && GetComponent(required) == null) AddComponent(required);
+                    if (required != null && typeof(Component).IsAssignableFrom(required) && GetComponent(required) == null) AddComponent(required);
             var c = AddComponentInternal(componentType);
             if (activeInHierarchy) Engine.Wake(c);
             return c;
