@@ -50,13 +50,13 @@ public class GSGameCenter : GSInterface
 
 	private void ProcessLoadedAchievements (IAchievement[] achievements)
 	{
+		_currentAchievements = new Dictionary<string, IAchievement>();
+
 		if (achievements.Length == 0)
 			UnityEngine.Debug.Log ("Error: no achievements found");
 		else
 		{
 			UnityEngine.Debug.Log ("Got "+achievements.Length+" achievements");
-		
-			_currentAchievements = new Dictionary<string, IAchievement>();
 		
 			foreach (IAchievement achievement in achievements)
 			{
@@ -79,13 +79,14 @@ public class GSGameCenter : GSInterface
 			return;
 		}
 
-		IAchievement _a = _currentAchievements[id];
+		IAchievement _a;
+		_currentAchievements.TryGetValue(_achievementID[id], out _a);
 
 		AchievementManager.AchievementData _ad = AchievementManager.Instance.GetAchievements()[id];
 
 		float _pct = (float)_ad.progress / (float)_ad.tiers[_ad.tiers.Count-1];
 
-		if(_a.percentCompleted < _pct)
+		if(_a == null || _a.percentCompleted < _pct)
 		{
             Social.ReportProgress(_achievementID[id],
                                   _pct, (bool result)=>

@@ -1,8 +1,8 @@
 /*
- * Wraps a Google Play games-service backend behind one shared object and tracks whether
- * authentication succeeded. Initialize must run first: it creates the backend and clears both
- * flags. Every authenticate request reports back through didAuthenticate, which sets both flags to
- * the result.
+ * Wraps a games-service backend (Game Center on iOS, else Google Play) behind one shared object and
+ * tracks whether authentication succeeded. Initialize must run first: it creates the backend and
+ * clears both flags. Every authenticate request reports back through didAuthenticate, which sets
+ * both flags to the result.
  */
 using UnityEngine;
 
@@ -31,7 +31,11 @@ public class GamesServicesManager
 
     public void Initialize()
     {
+#if UNITY_IPHONE
+        _interface = new GSGameCenter();
+#else
         _interface = new GSGooglePlay();
+#endif
         _isInitialized = false;
 
         _isSignedIn = false;
