@@ -473,6 +473,7 @@ public class AnalyticsManager
 		labels.Add (AnalyticsManager.LabelCampaign);
 		labels.Add (AnalyticsManager.LabelBoss);
 		labels.Add (AnalyticsManager.LabelSurvival);
+		labels.Add (AnalyticsManager.LabelAds);
 
 		_sdk.LogEvent(new EventHitBuilder().SetEventCategory(CatDaily+day).SetEventAction(CatCoinsFromGame).SetEventLabel(labels[sessionType]).SetEventValue(coins));
 	}
