@@ -27,11 +27,17 @@ public class AchievementTests
         new GameObject("Civilian").AddComponent<PickUpCivilian>();
         Frames.RunUntil(() => Get(AchievementManager.ACHIEVEMENT_CIVILIANS).progress == 1, 10);
 
-        // Kills, destroyed objects, power-ups and stages, as Entity, DoodadLife, PickupPowerup and
-        // GameEventManager count them.
+        // A crate shot to pieces (in the first sector of the campaign, where it drops no coin).
+        new GameObject("Audio").AddComponent<AudioManager>();
+        GameManager.Instance.Mode = GameMode.CAMPAIGN;
+        var crate = new GameObject("Crate", typeof(SpriteRenderer), typeof(BoxCollider2D)).AddComponent<DoodadLife>();
+        crate.Health = 1;
+        crate.OnHit();
+        Assert.Equal(1, Get(AchievementManager.ACHIEVEMENT_OBJECTS).progress);
+
+        // Kills, power-ups and stages, as Entity, PickupPowerup and GameEventManager count them.
         for (int i = 0; i < 100; i++)
             AchievementManager.Instance.AddAchievementCounter(AchievementManager.ACHIEVEMENT_ELIMINATE, 1);
-        AchievementManager.Instance.AddAchievementCounter(AchievementManager.ACHIEVEMENT_OBJECTS, 1);
         AchievementManager.Instance.AddAchievementCounter(AchievementManager.ACHIEVEMENT_MODS, 1);
         AchievementManager.Instance.AddAchievementCounter(AchievementManager.ACHIEVEMENT_STAGES, 1);
         Assert.Equal(100, Get(AchievementManager.ACHIEVEMENT_ELIMINATE).progress);
