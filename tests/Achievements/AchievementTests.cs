@@ -128,7 +128,7 @@ public class AchievementTests
     }
 
     [Fact]
-    public void ACounterPastTheLastTierStaysCompleteAtThatTier()
+    public void ACounterPastTheLastTierStaysCompleteAtThatTierAndLeavesTheShuffledList()
     {
         FreshGame.Start("MainMenu");
         RegisterSlot();
@@ -139,6 +139,12 @@ public class AchievementTests
         var slot = (GameObject)Object.Instantiate(Resources.Load("UI/AchievementSlot"));
         AchievementManager.Instance.UpdatePrefab(slot, AchievementManager.ACHIEVEMENT_MODS);
         Assert.Equal("Powered Up | Pick up power-ups | 100/100", Texts(slot.transform));
+
+        // The shuffled list offers only what is still to reach.
+        Transform shuffled = ListScreen(2).transform;
+        Assert.Equal(3, shuffled.childCount);
+        foreach (Transform offered in shuffled)
+            Assert.DoesNotContain("Powered Up", Texts(offered));
     }
 
     [Fact]
