@@ -61,6 +61,7 @@ public class AchievementTests
     static GameObject ListScreen(int sortingType)
     {
         var screen = new GameObject("Achievements", typeof(RectTransform), typeof(ScrollRect), typeof(CarouselFilmLayer));
+        screen.GetComponent<CarouselFilmLayer>().DrawImmediately = false;
         var viewport = UI("Viewport", screen);
         UI("Content", viewport);
         screen.AddComponent<AchievementLoader>().SortingType = sortingType;
