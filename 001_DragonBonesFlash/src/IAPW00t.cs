@@ -9,6 +9,12 @@ public class IAPW00t : IAPInterface
 
     public static void InitObject()
     {
+        if (_valrolixObject != null)
+            return;
+
+        _valrolixObject = new GameObject("ValrolixDelegate");
+        UnityEngine.Object.DontDestroyOnLoad(_valrolixObject);
+        _delegate = _valrolixObject.AddComponent<ValrolixDelegate>();
     }
 
     public override void InitializeWithProducts()

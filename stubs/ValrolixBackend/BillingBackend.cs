@@ -3,7 +3,8 @@
  * Billing is not rebuilt: this is a plain HTTP server on 127.0.0.1 that answers each endpoint from
  * the request it gets. Every call needs a bearer token. The catalogue lists the SKUs asked for, at
  * the prices it was given; a purchase makes an order and is then refused as unpaid through a push
- * message with status 466 (insufficient balance), so nobody has any purchases; a fulfilment notice
+ * message with status 466 (insufficient balance), so nobody has any purchases (only a test's subclass
+ * may settle an order otherwise, through Settle); a fulfilment notice
  * for a known order gets an invoice; user data comes from the users it was given.
  */
 using System;
@@ -39,6 +40,9 @@ namespace ValrolixBackend
         public readonly List<KeyValuePair<string, string>> Requests = new List<KeyValuePair<string, string>>();
 
         public string BaseUrl { get; private set; }
+
+        /// <summary>The push-message status that settles an order: every order is unpaid.</summary>
+        protected virtual int Settle(string sku) { return StatusInsufficientBalance; }
 
         public BillingBackend()
         {
@@ -144,9 +148,8 @@ namespace ValrolixBackend
                     m_Registrations.TryGetValue(token, out registration);
                 }
                 Reply(context, 200, new Dictionary<string, object> { { "id", orderId } });
-                // The carrier could not charge the user's load: the order is settled as unpaid.
                 GCM.Send(registration, new Dictionary<string, object> {
-                    { "orderid", orderId.ToString() }, { "status", StatusInsufficientBalance.ToString() }, { "sku", sku } });
+                    { "orderid", orderId.ToString() }, { "status", Settle(sku).ToString() }, { "sku", sku } });
             }
             else if (request.HttpMethod == "GET" && Regex.IsMatch(path, @"^publishers/\d+/products/\d+/users/\d+/purchases$"))
             {

@@ -1,14 +1,26 @@
 // The shop's jobs through the game's own classes: the popup over Unity IAP's unpaid stand-in,
-// restore and the content grants; then the branches.
+// restore, the content grants, and carrier billing over the backend stand-in; then the branches.
 using System;
 using System.Collections.Generic;
+using System.Reflection;
+using bravaTro;
+using RegularSDK;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.UI;
+using ValrolixBackend;
 using Xunit;
 
 public class ShopTests : IDisposable
 {
+    /// <summary>The backend stand-in, paid when a test says so.</summary>
+    class PaidBackend : BillingBackend
+    {
+        public bool Paid;
+
+        protected override int Settle(string sku) { return Paid ? 200 : base.Settle(sku); }
+    }
+
     readonly List<string> log;
     readonly Action stopLog;
 
@@ -91,6 +103,49 @@ public class ShopTests : IDisposable
         Assert.False(IAPManager.Instance.RestoreProductAction(IAPManager.Bundle2));
         Assert.Equal(124000, save.GetCoins());
         Assert.False(IAPManager.Instance.RestoreProductAction("package_unknown"));
+    }
+
+    [Fact]
+    public void CarrierBillingInitializesRefusesUnpaidAndGrantsAPaidPurchase()
+    {
+        using (var backend = new PaidBackend())
+        {
+            backend.Prices[IAPManager.CoinPack1] = 49;
+            backend.Prices[IAPManager.CoinPack2] = 1500;
+            System.Environment.SetEnvironmentVariable("REGULARSDK_CREDENTIAL", "token-7;7;09170000007");
+            System.Environment.SetEnvironmentVariable("VALROLIX_API_BASE", backend.BaseUrl);
+            typeof(valrolix).GetField("s_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            typeof(valrolix).GetField("_productData", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+
+            IAPW00t.InitObject();
+            var w00t = new IAPW00t();
+            w00t.SetManager(IAPManager.Instance);
+            w00t.InitializeWithProducts();
+            Frames.RunUntil(() => IAPManager.Instance.HasInitialized());
+            // IAPManager builds IAPUnity itself; the test makes carrier billing its backend.
+            typeof(IAPManager).GetField("_interface", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(IAPManager.Instance, w00t);
+
+            PopupShopHandler shop = ShopScene.OpenShop();
+            Assert.Equal("₱1,500.00", ShopScene.Text(shop, "Image/Scroll View/Viewport/Content/ShopSlot2/Button/Text").text);
+            Assert.Equal(IAPManager.CoinPack1, w00t.GetProductTitle(IAPManager.CoinPack1));
+            GameObject spinner = shop.transform.Find("Spinner").gameObject;
+
+            shop.OnBuyCoinPack1();
+            Frames.RunUntil(() => !spinner.activeSelf);
+            Assert.Contains("valrolix Purchase Failed, cannot be provisioned", log);
+            Assert.Equal(0, SaveManager.Instance.GetCoins());
+
+            backend.Paid = true;
+            shop.OnBuyCoinPack2();
+            Frames.RunUntil(() => log.FindAll(l => l.StartsWith("valrolix Notify Fulfillment Finished")).Count == 2);
+
+            Assert.Equal(12000, SaveManager.Instance.GetCoins());
+            Assert.False(spinner.activeSelf);
+            Assert.Contains("Modal: VALROLIX! - Payment Successful!", RegularSDKHelper.Shown);
+            Assert.Equal(2, backend.Requests.FindAll(r => r.Key.StartsWith("POST orders/")).Count);
+            for (int i = 0; i < 60; i++) Engine.Step(1f / 60f);
+            Assert.DoesNotContain(log, l => l.StartsWith("Exception"));
+        }
     }
 
     [Fact]
