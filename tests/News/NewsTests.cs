@@ -255,7 +255,7 @@ public class NewsTests : IDisposable
         Frames.RunUntil(() => transition.Find("PopupNotif(Clone)") != null);
 
         var popup = transition.Find("PopupNotif(Clone)");
-        Assert.Equal("What's New: " + Application.version + "?", popup.Find("Image/Title").GetComponent<Text>().text);
+        Assert.Equal("What's new in: " + Application.version + "?", popup.Find("Image/Title").GetComponent<Text>().text);
         Assert.StartsWith("- Updated with the free Alien, Raz.\n", popup.Find("Image/Text").GetComponent<Text>().text);
         Assert.Equal(Application.version, SaveManager.Instance.LastVersion);
         Assert.False(transition.Find("IndigoAds").gameObject.activeSelf);
