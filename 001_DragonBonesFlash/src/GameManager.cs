@@ -170,8 +170,8 @@ public class GameManager
 
 		alien.GetComponent<CharControl>().DataIndex = index;
 
-		alien.GetComponentInChildren<Animator>().runtimeAnimatorController = Resources.Load<RuntimeAnimatorController>(data.animator_key);
-		alien.GetComponentInChildren<SpriteRenderer>().sprite = Resources.Load<Sprite>(data.sprite_key);
+		alien.GetComponentInChildren<Animator>(true).runtimeAnimatorController = Resources.Load<RuntimeAnimatorController>(data.animator_key);
+		alien.GetComponentInChildren<SpriteRenderer>(true).sprite = Resources.Load<Sprite>(data.sprite_key);
 
 		alien.GetComponent<PreloadInterface>().PreloadFolders.Add(data.textures_folder);
 
@@ -182,8 +182,8 @@ public class GameManager
 			alien.AddComponent(Type.GetType(c));
 		}
 
-		alien.GetComponentInChildren<Animator>().enabled = true;
-		alien.GetComponentInChildren<SpriteRenderer>().sprite = null;
+		alien.GetComponentInChildren<Animator>(true).enabled = true;
+		alien.GetComponentInChildren<SpriteRenderer>(true).sprite = null;
 
 		DragonBonesSprite d = alien.transform.Find("HeadRotation").Find("PlayerSprite").gameObject.AddComponent<DragonBonesSprite>();
 		if(index == 0)

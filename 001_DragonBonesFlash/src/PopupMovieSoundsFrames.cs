@@ -3,10 +3,11 @@ using System.Collections.Generic;
 using GAF.Core;
 using GAFInternal.Core;
 
-// DESC: Fills the sounds per frame from SoundList and plays them as the movie's clip reaches each frame
+// DESC: Fills the sounds per frame from SoundList and plays them as the movie's clip reaches each frame;
+// hooked on waking, before the popup first plays the clip
 public partial class PopupMovieSounds : MonoBehaviour {
 
-    void Start() {
+    void Awake() {
         _soundsPerFrame = new Dictionary<int, List<AudioClip>>();
         foreach (MovieSounds s in SoundList) {
             if (!_soundsPerFrame.ContainsKey((int)s.Frame))

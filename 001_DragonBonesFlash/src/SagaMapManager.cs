@@ -12,6 +12,7 @@ public class SagaMapManager
 
 	private const string SECTOR_KEY = "SagaSector";
 	private const string LAST_SECTOR_KEY = "SagaLastSector";
+	private const string DIALOG_PORTRAIT = "UI/Dialog/alienguy_ex1";
 
 	public struct LevelData
 	{
@@ -61,7 +62,7 @@ public class SagaMapManager
 	public bool TriggerEpilogue = false;
 	public bool TriggerPostCredits = false;
 
-	// A new map: the first level of the first sector open, the rest locked
+	// A new map: the first sector open; every sector lists its first level, played once its sector is reached or bought
 	public void ResetSectors()
 	{
 		Sectors = new List<SectorData>();
@@ -70,7 +71,7 @@ public class SagaMapManager
 			SectorData sector = new SectorData();
 			sector.index = s;
 			sector.unlocked = s == 1;
-			sector.lastLevel = s == 1 ? 1 : 0;
+			sector.lastLevel = 1;
 			sector.levels = new List<LevelData>();
 			for (int l = 1; l <= LEVEL_COUNT; l++)
 			{
@@ -172,18 +173,18 @@ public class SagaMapManager
 		return false;
 	}
 
-	// The dialog that opens each sector and level, in the current language
+	// The dialog that opens each sector and level, in the current language, with the speaker's portrait
 	public void initLevelDialogs()
 	{
 		for (int s = 0; s < Sectors.Count; s++)
 		{
 			SectorData sector = Sectors[s];
-			sector.dialogSpeaker = LocalizableText.getLocalTextAt("sector" + sector.index + "_speaker");
+			sector.dialogSpeaker = DIALOG_PORTRAIT;
 			sector.dialogText = LocalizableText.getLocalTextAt("sector" + sector.index + "_dialog");
 			for (int l = 0; l < sector.levels.Count; l++)
 			{
 				LevelData level = sector.levels[l];
-				level.dialogSpeaker = LocalizableText.getLocalTextAt("s" + sector.index + "l" + level.index + "_speaker");
+				level.dialogSpeaker = DIALOG_PORTRAIT;
 				level.dialogText = LocalizableText.getLocalTextAt("s" + sector.index + "l" + level.index + "_dialog");
 				sector.levels[l] = level;
 			}

@@ -71,7 +71,10 @@ namespace UnityEngine
 
         public void PlayOneShot(AudioClip clip) { PlayOneShot(clip, 1f); }
 
-        /// <summary>A one-shot plays over the source's own clip and changes none of its state: nothing to hold.</summary>
-        public void PlayOneShot(AudioClip clip, float volumeScale) { }
+        /// <summary>Not in the engine: the clips played as one-shots, in order.</summary>
+        public System.Collections.Generic.List<AudioClip> oneShots { get; } = new System.Collections.Generic.List<AudioClip>();
+
+        /// <summary>A one-shot plays over the source's own clip and changes none of its state; it is only listed.</summary>
+        public void PlayOneShot(AudioClip clip, float volumeScale) { oneShots.Add(clip); }
     }
 }

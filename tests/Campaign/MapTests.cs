@@ -1,0 +1,122 @@
+// The campaign map job: sectors shown locked, open or done with their stars; a sector's levels listed and the chosen one started.
+using System;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+public class MapTests
+{
+    /// <summary>The map scene: Map with SagaMapHandler and its six nodes, and the level select popup.</summary>
+    internal static LevelSelectHandler BuildMap(out SagaMapHandler map)
+    {
+        var canvas = GameObject.Find("Canvas");
+        var mapObject = CampaignScene.UI("Map", canvas);
+        map = mapObject.AddComponent<SagaMapHandler>();
+        for (int i = 1; i <= 6; i++)
+        {
+            var node = CampaignScene.UI("Node" + i, mapObject, typeof(Image), typeof(Button), typeof(EventTrigger), typeof(GenericButton));
+            CampaignScene.UI("Image", node, typeof(Image));
+            var stars = CampaignScene.UI("Stars", node);
+            foreach (string s in new[] { "1", "2", "3" }) CampaignScene.UI(s, stars, typeof(Image));
+            CampaignScene.UI("Ring", node, typeof(Image));
+            CampaignScene.UI("Glow", node, typeof(Image));
+            var dots = CampaignScene.UI("Dots", mapObject);
+            CampaignScene.UI("Dot1", dots, typeof(Image));
+            CampaignScene.UI("Dot2", dots, typeof(Image));
+            node.AddComponent<MapNodeHandler>().NextDots = dots;
+            map.MapNodes.Add(node);
+        }
+
+        var select = CampaignScene.UI("LevelSelect", canvas);
+        var levels = CampaignScene.UI("Levels", select);
+        for (int l = 1; l <= 11; l++)
+        {
+            var level = CampaignScene.UI("Level" + l, levels, typeof(Image), typeof(Button));
+            foreach (string s in new[] { "1", "2", "3", "Lock" }) CampaignScene.UI(s, level, typeof(Image));
+            level.AddComponent<LevelButtonHandler>().Level = l;
+        }
+        select.SetActive(false);
+        return select.AddComponent<LevelSelectHandler>();
+    }
+
+    /// <summary>Gives the level its stars, as the level results do.</summary>
+    internal static void SetStars(int sector, int level, int stars)
+    {
+        SagaMapManager.SectorData data = SagaMapManager.Instance.Sectors[sector - 1];
+        SagaMapManager.LevelData levelData = data.levels[level - 1];
+        levelData.stars = stars;
+        data.levels[level - 1] = levelData;
+        SagaMapManager.Instance.Sectors[sector - 1] = data;
+    }
+
+    static string Sprite(GameObject node, string star)
+    {
+        return node.transform.Find("Stars/" + star).GetComponent<Image>().sprite.name;
+    }
+
+    [Fact]
+    public void MapShowsSectorsByProgressAndALevelOfAnOpenSectorStarts()
+    {
+        CampaignScene.Start("MapScreen");
+        var player = new GameObject("PlayerSprite");
+        player.SetActive(false);
+        var head = new GameObject("HeadRotation");
+        head.transform.SetParent(player.transform);
+        new GameObject("PlayerSprite", typeof(Animator), typeof(SpriteRenderer)).transform.SetParent(head.transform);
+        Resources.Register("PlayerSprite", player);
+        player.AddComponent<CharControl>();
+        player.AddComponent<PreloadInterface>();
+
+        // Sector 1 played through with two stars on average, sector 2 reached and bought level by level
+        SagaMapManager saga = SagaMapManager.Instance;
+        for (int l = 1; l <= 11; l++)
+        {
+            GameManager.Instance.CurrentSector = 1;
+            GameManager.Instance.CurrentLevel = l;
+            SetStars(1, l, l < 11 ? 3 : 0);
+            if (l < 11) GameManager.Instance.UpdateCampaignLevels();
+        }
+        SagaMapManager.SectorData sector2 = saga.Sectors[1];
+        sector2.purchased = true;
+        sector2.unlocked = true;
+        sector2.lastLevel = 2;
+        saga.Sectors[1] = sector2;
+        saga.LastSector = 2;
+        SetStars(2, 1, 2);
+        SagaMapManager.SectorData sector1 = saga.Sectors[0];
+        sector1.didDialog = true;
+        saga.Sectors[0] = sector1;
+        saga.SaveSectors();
+
+        LevelSelectHandler select = BuildMap(out SagaMapHandler map);
+        Frames.RunUntil(() => !map.MapNodes[2].transform.Find("Stars").gameObject.activeSelf, 10);
+        CampaignScene.NoErrors();
+
+        GameObject done = map.MapNodes[0], open = map.MapNodes[1], locked = map.MapNodes[2], demo = map.MapNodes[5];
+        Assert.True(done.GetComponent<Button>().interactable);
+        Assert.Equal(new[] { "icon_star_sml_full", "icon_star_sml_full", "icon_star_sml_empty" }, new[] { Sprite(done, "1"), Sprite(done, "2"), Sprite(done, "3") });
+        Assert.True(open.GetComponent<Button>().interactable);
+        Assert.True(open.transform.Find("Ring").gameObject.activeSelf);
+        Assert.False(done.transform.Find("Ring").gameObject.activeSelf);
+        Assert.False(locked.GetComponent<Button>().interactable);
+        Assert.False(locked.transform.Find("Stars").gameObject.activeSelf);
+        Assert.Equal(0.05f, demo.transform.Find("Image").GetComponent<Image>().color.r, 3);
+        Assert.Equal(0.33f, map.MapNodes[4].transform.Find("Image").GetComponent<Image>().color.r, 3);
+
+        select.PopUpLevels(2);
+        Transform levels = select.transform.Find("Levels");
+        Assert.Equal("asset_star_full", levels.Find("Level1/2").GetComponent<Image>().sprite.name);
+        Assert.Equal("asset_star_empty", levels.Find("Level1/3").GetComponent<Image>().sprite.name);
+        Assert.True(levels.Find("Level2").GetComponent<Button>().interactable);
+        Assert.False(levels.Find("Level2/Lock").gameObject.activeSelf);
+        Assert.False(levels.Find("Level3").GetComponent<Button>().interactable);
+        Assert.True(levels.Find("Level3/Lock").gameObject.activeSelf);
+
+        select.LoadLevel(2);
+        Frames.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "S2L2", 120);
+        Assert.Equal(2, GameManager.Instance.CurrentSector);
+        Assert.Equal(2, GameManager.Instance.CurrentLevel);
+        CampaignScene.NoErrors();
+    }
+}
