@@ -9,7 +9,7 @@ public static class CampaignScene
 {
     /// <summary>A fresh game with the objects every campaign scene holds: Main Camera (UISceneHandler,
     /// AudioManager), the event system with UISelector, Canvas with the coins and the spinner,
-    /// CanvasTransition with LoadingTransition, CanvasDialog; the dialog and notice prefabs registered.
+    /// CanvasTransition with LoadingTransition, CanvasDialog; the dialog, notice and coin prefabs registered.
     /// Errors and exceptions logged are kept until the next Start.</summary>
     public static void Start(string sceneName)
     {
@@ -23,6 +23,8 @@ public static class CampaignScene
 
         Prefab("UI/GAv4", typeof(GoogleAnalyticsV4));
         Prefab("UI/UISelectorCurrent", typeof(RectTransform));
+        Prefab("UI/CoinAnim", typeof(Image));
+        Prefab("UI/CoinSparks", typeof(Image));
         DialogPrefab();
         PopupPrefab("UI/Popup/PopupNotif");
         PopupPrefab("UI/Popup/PopupDailyQuests");
