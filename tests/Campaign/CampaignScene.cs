@@ -102,9 +102,9 @@ public static class CampaignScene
         foreach (Type t in new[] { typeof(Image), typeof(Button), typeof(EventTrigger), typeof(GenericButton), typeof(DialogBoxHandler) }) dialog.AddComponent(t);
     }
 
-    /// <summary>The dialogs open under CanvasDialog.</summary>
+    /// <summary>The dialogs under CanvasDialog, those waiting their turn too.</summary>
     public static List<DialogBoxHandler> Dialogs()
     {
-        return new List<DialogBoxHandler>(GameObject.Find("CanvasDialog").GetComponentsInChildren<DialogBoxHandler>());
+        return new List<DialogBoxHandler>(GameObject.Find("CanvasDialog").GetComponentsInChildren<DialogBoxHandler>(true));
     }
 }
