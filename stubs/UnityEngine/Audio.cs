@@ -1,8 +1,8 @@
 /*
  * Stand-ins for Unity's audio. Nothing is heard: an AudioSource holds its clip and settings and
  * keeps play time on the frame clock (Time.time, scaled by pitch), so it reports playing until a
- * clip that does not loop has run its length. An AudioClip has a name and a length (a blank clip
- * from Resources lasts no time).
+ * clip that does not loop has run its length; its one-shots are listed. An AudioClip has a name and
+ * a length (a blank clip from Resources lasts no time).
  */
 namespace UnityEngine
 {

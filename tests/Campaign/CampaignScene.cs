@@ -76,6 +76,19 @@ public static class CampaignScene
         return go;
     }
 
+    /// <summary>The alien prefab that GameManager.CreateAlien clones (inactive, so that nothing wakes): HeadRotation/PlayerSprite with its animator and sprite.</summary>
+    public static void PlayerPrefab()
+    {
+        var player = new GameObject("PlayerSprite");
+        player.SetActive(false);
+        var head = new GameObject("HeadRotation");
+        head.transform.SetParent(player.transform);
+        new GameObject("PlayerSprite", typeof(Animator), typeof(SpriteRenderer)).transform.SetParent(head.transform);
+        Resources.Register("PlayerSprite", player);
+        player.AddComponent<CharControl>();
+        player.AddComponent<PreloadInterface>();
+    }
+
     /// <summary>A popup prefab as PopupConfirmHandler finds it: Dim (a button), Image with Title, Text and Ok.</summary>
     public static GameObject PopupPrefab(string path, params Type[] handlers)
     {

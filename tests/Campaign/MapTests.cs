@@ -59,14 +59,7 @@ public class MapTests
     public void MapShowsSectorsByProgressAndALevelOfAnOpenSectorStarts()
     {
         CampaignScene.Start("MapScreen");
-        var player = new GameObject("PlayerSprite");
-        player.SetActive(false);
-        var head = new GameObject("HeadRotation");
-        head.transform.SetParent(player.transform);
-        new GameObject("PlayerSprite", typeof(Animator), typeof(SpriteRenderer)).transform.SetParent(head.transform);
-        Resources.Register("PlayerSprite", player);
-        player.AddComponent<CharControl>();
-        player.AddComponent<PreloadInterface>();
+        CampaignScene.PlayerPrefab();
 
         // Sector 1 played through with two stars on average, sector 2 reached and bought level by level
         SagaMapManager saga = SagaMapManager.Instance;

@@ -84,4 +84,22 @@ public class ResultsTests
         Assert.Equal(5, SagaMapManager.Instance.Sectors[0].lastLevel);
         CampaignScene.NoErrors();
     }
+
+    [Fact]
+    public void AFailedLevelShowsItsScoreAndRestartPlaysItAgain()
+    {
+        PostStoryHandler handler = PlayLevel(1, 4, 700);
+        CampaignScene.PlayerPrefab();
+        handler.OpenPopup(null);
+        Assert.True(Story().gameObject.activeSelf);
+        Assert.Equal("000700", Story().Find("Score/Coins").GetComponent<Text>().text);
+        Assert.Equal(0, SagaMapManager.Instance.Sectors[0].levels[3].stars);
+
+        handler.OnRestart();
+        Assert.Equal(700, SaveManager.Instance.GetCoins());
+        Frames.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "S1L4" && GameObject.Find("CanvasUI") == null, 120);
+        Assert.Equal(4, GameManager.Instance.CurrentLevel);
+        Assert.False(SagaMapManager.Instance.Sectors[0].levels[4].unlocked);
+        CampaignScene.NoErrors();
+    }
 }
