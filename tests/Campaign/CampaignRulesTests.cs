@@ -79,4 +79,25 @@ public class CampaignRulesTests
         Assert.NotNull(StoryPurchaseTests.Popup());
         CampaignScene.NoErrors();
     }
+
+    [Fact]
+    public void PastTheLastSectorTheStoryEndsAndTheMapPlaysTheEpilogue()
+    {
+        CampaignScene.Start("RandomMission");
+        bool played = false;
+        GameEventManager.Instance.EndCampaignLevel(6, () => played = true);
+        Assert.False(played);
+        Assert.True(SagaMapManager.Instance.TriggerPostCredits);
+        Assert.True(SaveManager.Instance.GetBossRushUnlocked());
+        Engine.Step(1f / 60f);
+
+        GameObject.Find("CanvasTransition").GetComponentInChildren<PopupConfirmHandler>().OnConfirm();
+        Frames.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "MapScreen", 120);
+        CampaignScene.Build();
+        CampaignScene.Prefab("UI/Popup/PopupMovie/6_End");
+        GameManager.Instance.FirstTutorial = true;
+        MapTests.BuildMap(out SagaMapHandler map);
+        Frames.RunUntil(() => GameObject.Find("Canvas").transform.Find("6_End(Clone)") != null, 10);
+        CampaignScene.NoErrors();
+    }
 }

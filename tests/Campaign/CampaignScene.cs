@@ -20,7 +20,12 @@ public static class CampaignScene
             if (type == LogType.Exception || type == LogType.Error) Errors.Add(condition + "\n" + stackTrace);
         };
         s_Listening = true;
+        Build();
+    }
 
+    /// <summary>The objects and prefabs of Start, in the scene loaded now.</summary>
+    public static void Build()
+    {
         Prefab("UI/GAv4", typeof(GoogleAnalyticsV4));
         Prefab("UI/UISelectorCurrent", typeof(RectTransform));
         Prefab("UI/CoinAnim", typeof(Image));
