@@ -97,6 +97,11 @@ public class MapTests
         Assert.Equal(0.05f, demo.transform.Find("Image").GetComponent<Image>().color.r, 3);
         Assert.Equal(0.33f, map.MapNodes[4].transform.Find("Image").GetComponent<Image>().color.r, 3);
 
+        Transform doneDots = done.GetComponent<MapNodeHandler>().NextDots.transform, openDots = open.GetComponent<MapNodeHandler>().NextDots.transform;
+        Frames.RunUntil(() => doneDots.Find("Dot1").GetComponent<Image>().sprite.name == "asset_tube_glow_on", 90);
+        Assert.Equal("asset_tube_glow_off", doneDots.Find("Dot2").GetComponent<Image>().sprite.name);
+        Assert.Equal("asset_tube_glow_off", openDots.Find("Dot1").GetComponent<Image>().sprite.name);
+
         select.PopUpLevels(2);
         Transform levels = select.transform.Find("Levels");
         Assert.Equal("asset_star_full", levels.Find("Level1/2").GetComponent<Image>().sprite.name);
@@ -110,6 +115,24 @@ public class MapTests
         Frames.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "S2L2", 120);
         Assert.Equal(2, GameManager.Instance.CurrentSector);
         Assert.Equal(2, GameManager.Instance.CurrentLevel);
+        CampaignScene.NoErrors();
+    }
+
+    [Fact]
+    public void TheProgressDotsLightTheAliensInTurn()
+    {
+        CampaignScene.Start("MapScreen");
+        GameObject dots = CampaignScene.UI("Progress", GameObject.Find("Canvas"));
+        foreach (string alien in new[] { "Ehdi", "Matta", "Queen", "Lucy", "Ballsy", "Raffa" }) CampaignScene.UI(alien, dots, typeof(Image));
+        dots.AddComponent<ProgressDotsHandler>();
+        Image first = dots.transform.Find("Ehdi").GetComponent<Image>(), last = dots.transform.Find("Raffa").GetComponent<Image>();
+        Assert.Equal(0f, first.color.a);
+
+        Frames.RunUntil(() => first.color.a == 1f, 60);
+        Assert.Equal(0f, last.color.a);
+        Frames.RunUntil(() => last.color.a == 1f, 60);
+        Assert.True(first.color.a < 1f);
+        Frames.RunUntil(() => first.color.a == 1f, 60);
         CampaignScene.NoErrors();
     }
 }
