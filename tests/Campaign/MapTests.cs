@@ -135,4 +135,28 @@ public class MapTests
         Frames.RunUntil(() => first.color.a == 1f, 60);
         CampaignScene.NoErrors();
     }
+
+    [Fact]
+    public void AFirstVisitPlaysTheIntroThenOffersTheControlsAndStartsTheTutorial()
+    {
+        CampaignScene.Start("MapScreen");
+        CampaignScene.Prefab("Movies/intro/intro_baked", typeof(GAF.Core.GAFBakedMovieClip));
+        GameObject intro = CampaignScene.Prefab("UI/Popup/PopupMovie/0_Intro");
+        CampaignScene.UI("Skip", CampaignScene.UI("Image", intro, typeof(Image)), typeof(Image), typeof(Button));
+        CampaignScene.UI("Dim", intro, typeof(Image), typeof(Button));
+        PopupMovieHandler movie = intro.AddComponent<PopupMovieHandler>();
+        movie.MoviePaths = new[] { "Movies/intro/intro_baked" };
+        movie.MovieDialog = new string[0];
+        CampaignScene.PopupPrefab("UI/Popup/PopupControls");
+        BuildMap(out SagaMapHandler map);
+
+        Frames.RunUntil(() => GameObject.Find("PopupControls") != null, 200);
+        Assert.Null(GameObject.Find("Canvas").GetComponentInChildren<PopupMovieHandler>());
+        Engine.Step(1f / 60f);
+        GameObject.Find("PopupControls").GetComponent<PopupConfirmHandler>().OnConfirm();
+        Frames.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Tutorial", 120);
+        Assert.True(GameManager.Instance.FirstTutorial);
+        Assert.Equal(GameMode.ENDLESS, GameManager.Instance.Mode);
+        CampaignScene.NoErrors();
+    }
 }
