@@ -100,4 +100,26 @@ public class CampaignRulesTests
         Frames.RunUntil(() => GameObject.Find("Canvas").transform.Find("6_End(Clone)") != null, 10);
         CampaignScene.NoErrors();
     }
+
+    [Fact]
+    public void TheMapsUnlockOpensEveryLevelButNoPaidSectorAndItsResetClosesThemAgain()
+    {
+        LevelSelectHandler select = StoryPurchaseTests.ReachSectorTwo(0);
+        SagaMapHandler map = GameObject.Find("Map").GetComponent<SagaMapHandler>();
+        Engine.Step(1f / 60f);
+
+        map.UnlockMap();
+        Assert.Equal(6, SagaMapManager.Instance.LastSector);
+        Assert.True(SagaMapManager.Instance.Sectors[3].levels[10].unlocked);
+        select.PopUpLevels(4);
+        Assert.False(select.gameObject.activeSelf);
+        Assert.NotNull(StoryPurchaseTests.Popup());
+
+        map.ResetMap();
+        FreshGame.ForgetSingletons();
+        Assert.Equal(1, SagaMapManager.Instance.LastSector);
+        Assert.False(SagaMapManager.Instance.Sectors[0].levels[1].unlocked);
+        Assert.False(SagaMapManager.Instance.Sectors[1].unlocked);
+        CampaignScene.NoErrors();
+    }
 }
