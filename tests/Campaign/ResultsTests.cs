@@ -76,6 +76,7 @@ public class ResultsTests
         Frames.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "S1L5", 120);
         Assert.Equal(5, GameManager.Instance.CurrentLevel);
 
+        Engine.Reset("MapScreen");
         FreshGame.ForgetSingletons();
         SagaMapManager.LevelData saved = SagaMapManager.Instance.Sectors[0].levels[3];
         Assert.Equal(3, saved.stars);
