@@ -1,5 +1,5 @@
-// The campaign map job: sectors shown locked, open or done with their stars; a sector's levels listed and the chosen one started.
-using System;
+// The campaign map job: sectors shown locked, open or done with their stars and dots; a sector's levels
+// listed and the chosen one started; the progress dots; the first visit's intro and tutorial.
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
