@@ -1,8 +1,8 @@
 /*
  * Stand-ins for Unity's audio. Nothing is heard: an AudioSource holds its clip and settings and
  * keeps play time on the frame clock (Time.time, scaled by pitch), so it reports playing until a
- * clip that does not loop has run its length. An AudioClip has a name and a length (a blank clip
- * from Resources lasts no time).
+ * clip that does not loop has run its length; its one-shots are listed. An AudioClip has a name and
+ * a length (a blank clip from Resources lasts no time).
  */
 namespace UnityEngine
 {
@@ -71,7 +71,10 @@ namespace UnityEngine
 
         public void PlayOneShot(AudioClip clip) { PlayOneShot(clip, 1f); }
 
-        /// <summary>A one-shot plays over the source's own clip and changes none of its state: nothing to hold.</summary>
-        public void PlayOneShot(AudioClip clip, float volumeScale) { }
+        /// <summary>Not in the engine: the clips played as one-shots, in order.</summary>
+        public System.Collections.Generic.List<AudioClip> oneShots { get; } = new System.Collections.Generic.List<AudioClip>();
+
+        /// <summary>A one-shot plays over the source's own clip and changes none of its state; it is only listed.</summary>
+        public void PlayOneShot(AudioClip clip, float volumeScale) { oneShots.Add(clip); }
     }
 }
