@@ -1,6 +1,7 @@
 /*
  * Stand-ins for the UnityEngine attributes that the game's components carry. RequireComponent
- * keeps the types it names; ExecuteInEditMode marks nothing, as there is no editor.
+ * keeps the types it names, which AddComponent adds first; ExecuteInEditMode marks nothing, as
+ * there is no editor.
  */
 using System;
 

@@ -70,6 +70,10 @@ namespace UnityEngine
 
         public Component AddComponent(Type componentType)
         {
+            // As in the engine, the components that the type requires come first (a UI graphic's RectTransform too).
+            foreach (RequireComponent r in componentType.GetCustomAttributes(typeof(RequireComponent), true))
+                foreach (var required in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
+                    if (required != null && GetComponent(required) == null) AddComponent(required);
             var c = AddComponentInternal(componentType);
             if (activeInHierarchy) Engine.Wake(c);
             return c;

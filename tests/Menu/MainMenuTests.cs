@@ -1,0 +1,109 @@
+// The main menu: its intro, its start-up chain, the best endless score, the coin counter and its buttons.
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+public class MainMenuTests
+{
+    /// <summary>The MainMenu scene: Canvas/Menu with MainMenuAnimator and WhatsNew, its panes,
+    /// characters and Activities badge; Canvas/Scores with MainMenuScores; the house ad, hidden.</summary>
+    static GameObject BuildMainMenu()
+    {
+        Prefab("UI/Popup/PopupMovie/7_EndCreds");
+        MenuScene.Prefab("UI/Popup/PopupDailyLogin", MenuScene.Popup);
+        var canvas = MenuScene.Common();
+        var menu = MenuScene.UI("Menu", canvas);
+        var left = MenuScene.UI("Left", menu);
+        var right = MenuScene.UI("Right", menu);
+        left.GetComponent<RectTransform>().anchoredPosition = new Vector2(-300f, 0f);
+        right.GetComponent<RectTransform>().anchoredPosition = new Vector2(300f, 0f);
+        foreach (var name in new[] { "Story", "Modes", "Achievements" })
+            MenuScene.UI(name, left, typeof(Image), typeof(Button));
+        foreach (var name in new[] { "Tutorial", "Activities", "About" })
+            MenuScene.UI(name, right, typeof(Image), typeof(Button));
+        var center = MenuScene.UI("Center", menu);
+        foreach (var name in new[] { "Ehdi", "Raffa", "Queen", "Lucy", "Matta", "Ballsy" })
+            MenuScene.UI(name, center, typeof(Image)).GetComponent<RectTransform>().anchoredPosition = new Vector2(100f, 50f);
+        MenuScene.UI("Title", center, typeof(Image));
+        MenuScene.UI("Boost", center, typeof(Image));
+        MenuScene.UI("ActivitiesNotif", menu, typeof(Image), typeof(NotifIconHandler));
+        menu.AddComponent<WhatsNew>();
+        menu.AddComponent<MainMenuAnimator>();
+
+        var scores = MenuScene.UI("Scores", canvas);
+        MenuScene.UI("High", scores, typeof(Text));
+        scores.AddComponent<MainMenuScores>();
+
+        var ad = MenuScene.UI("IndigoAds", GameObject.Find("CanvasTransition"));
+        ad.SetActive(false);
+        ad.AddComponent<CustomAd>();
+        // No house ad to show: an empty saved manifest.
+        System.IO.File.WriteAllText(System.IO.Path.Combine(Application.persistentDataPath, CustomAd.JSON_FILENAME), "[]");
+        return menu;
+    }
+
+    static void Prefab(string path)
+    {
+        MenuScene.Prefab(path, go => { });
+    }
+
+    [Fact]
+    public void IntroThenWhatsNewOnAnUpdateThenDailyLoginOnTheNextStartWithBadgeScoresAndCoins()
+    {
+        FreshGame.Start("MainMenu");
+        SaveManager.Instance.SetGamepad(1);
+        SaveManager.Instance.AddCoins(1234);
+        SaveManager.Instance.SetHighScoreEndless(4321, 7);
+        SagaMapManager.Instance.TriggerPostCredits = true;
+        var menu = BuildMainMenu();
+        var left = menu.transform.Find("Left").GetComponent<RectTransform>();
+        Assert.Equal(-800f, left.anchoredPosition.x);
+
+        Frames.RunUntil(() => MenuScene.OpenPopup("PopupNotif") != null, 300);
+
+        Assert.Equal(GameMode.ENDLESS, GameManager.Instance.Mode);
+        Assert.NotNull(GameObject.Find("Canvas/7_EndCreds(Clone)"));
+        Assert.Equal("001234", MenuScene.Text("Canvas/UICoins/Coins"));
+        Assert.Equal("BEST SCORE:\nLVL 7 - 004321", MenuScene.Text("Canvas/Scores/High"));
+        Assert.Equal(-300f, left.anchoredPosition.x);
+        Frames.RunUntil(() => menu.transform.Find("Center/Ehdi").GetComponent<UIHover>() != null, 120);
+        Assert.Equal(Vector3.one, menu.transform.Find("Center/Title").localScale);
+        Assert.NotNull(menu.transform.Find("Left/Story/Glow"));
+        Assert.NotNull(menu.transform.Find("ActivitiesNotif/NotifIcon(Clone)"));
+        Assert.Contains(Application.version, MenuScene.Text("CanvasTransition/PopupNotif(Clone)/Image/Title"));
+        Assert.Equal(Application.version, SaveManager.Instance.LastVersion);
+        Assert.Null(MenuScene.OpenPopup("PopupDailyLogin"));
+
+        PlayerPrefs.Save();
+        Engine.Reset("MainMenu");
+        FreshGame.ForgetSingletons();
+        BuildMainMenu();
+        Frames.RunUntil(() => MenuScene.OpenPopup("PopupDailyLogin") != null, 300);
+        Assert.Null(MenuScene.OpenPopup("PopupNotif"));
+        Assert.Equal(1, DailyManager.Instance.DidDailyLogin);
+    }
+
+    [Fact]
+    public void ButtonsOpenTheShopWipeTheSaveAndGoToCharacterSelectInTheirMode()
+    {
+        FreshGame.Start("MainMenu");
+        SaveManager.Instance.AddCoins(800);
+        MenuScene.Common();
+        var scene = GameObject.Find("Main Camera").GetComponent<UISceneHandler>();
+        Engine.Step();
+
+        scene.BuyCoins();
+        Assert.NotNull(GameObject.Find("CanvasTransition/PopupShop(Clone)"));
+
+        scene.DeleteSaveData();
+        Engine.Step();
+        MenuScene.OpenPopup("PopupConfirm").OnConfirm();
+        Frames.RunUntil(() => MenuScene.OpenPopup("PopupConfirm") == null, 60);
+        Assert.Equal(0, SaveManager.Instance.GetCoins());
+
+        scene.StartBossCharSelect();
+        Assert.Equal(GameMode.BOSSRUSH, GameManager.Instance.Mode);
+        Frames.RunUntil(() => SceneManager.GetActiveScene().name == "CharacterSelect", 120);
+    }
+}
