@@ -252,13 +252,15 @@ namespace UnityEngine
             return any;
         }
 
+        /// <summary>The active object of that name; with a path, as in the engine, only the path's
+        /// first object has to be active, and the one it leads to is found even if inactive.</summary>
         public static GameObject Find(string name)
         {
             if (name.StartsWith("/")) name = name.Substring(1);
             var parts = name.Split('/');
             foreach (var go in Engine.AllGameObjects())
             {
-                if (!go.activeInHierarchy || go.name != parts[parts.Length - 1]) continue;
+                if (go.m_Destroyed || go.name != parts[parts.Length - 1]) continue;
                 var t = go.transform;
                 bool match = true;
                 for (int i = parts.Length - 2; i >= 0 && match; i--)
@@ -266,7 +268,7 @@ namespace UnityEngine
                     t = t.parent;
                     match = (object)t != null && t.name == parts[i];
                 }
-                if (match) return go;
+                if (match && t.gameObject.activeInHierarchy) return go;
             }
             return null;
         }

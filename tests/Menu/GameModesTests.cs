@@ -22,7 +22,7 @@ public class GameModesTests
 
     static bool Locked(int slot)
     {
-        return GameObject.Find("Canvas/Modes/Scroll View/Viewport/Content/ModeSlot" + slot + "/Button/Lock") != null;
+        return GameObject.Find("Canvas/Modes/Scroll View/Viewport/Content/ModeSlot" + slot + "/Button/Lock").activeSelf;
     }
 
     [Fact]

@@ -1,0 +1,127 @@
+// Character select: the aliens listed, one chosen and shown, unlocked and upgraded for coins, kept for the game; demo mode.
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+public class CharacterSelectTests
+{
+    const int Aliens = 13;
+
+    /// <summary>The CharacterSelect scene: the scroller with a portrait button per alien on a
+    /// circular list, the play button and the display; Character Info and Upgrade Info, each with
+    /// CharInfoHandler; the skip popup and the back and tutorial buttons.</summary>
+    static CharacterScrollerHandler BuildCharacterSelect()
+    {
+        MenuScene.Prefab("UI/Popup/PopupRate", go => { });
+        MenuScene.Prefab("UI/CoinSparks", go => go.AddComponent<Image>());
+        MenuScene.Prefab("UI/CoinAnim", go => go.AddComponent<Image>());
+        var canvas = MenuScene.Common();
+        var popup = MenuScene.UI("Popup", canvas, typeof(SkipStageHandler));
+        popup.SetActive(false);
+        MenuScene.UI("Button", MenuScene.UI("UIBackButton", canvas), typeof(Image), typeof(Button));
+        MenuScene.UI("UITutorial", canvas, typeof(Image), typeof(Button)).SetActive(false);
+
+        var scrollerRoot = MenuScene.UI("Character Scroller", canvas);
+        MenuScene.UI("PlayButton", scrollerRoot, typeof(Image), typeof(Button));
+        foreach (var name in new[] { "Pod", "Glow", "Character Display" })
+            MenuScene.UI(name, scrollerRoot, typeof(Image));
+        var scrollView = MenuScene.UI("Scroll View", scrollerRoot);
+        scrollView.SetActive(false);
+        var content = MenuScene.UI("Content", MenuScene.UI("Viewport", scrollView), typeof(ListPositionCtrl));
+        var buttons = new GameObject[Aliens];
+        for (int i = 0; i < Aliens; i++)
+        {
+            buttons[i] = MenuScene.UI("Char" + i, content, typeof(Image), typeof(Button));
+            MenuScene.UI("Image", buttons[i], typeof(Image));
+        }
+        var scroller = scrollView.AddComponent<CharacterScrollerHandler>();
+        scroller.CharButtons = buttons;
+        scrollView.SetActive(true);
+
+        var info = MenuScene.UI("Character Info", canvas);
+        MenuScene.UI("Name", MenuScene.UI("NameBg", info), typeof(Text));
+        MenuScene.UI("Description", info, typeof(Text));
+        var image = MenuScene.UI("Image", info, typeof(Image));
+        MenuScene.UI("UpgradesButton", image, typeof(Image), typeof(Button), typeof(NotifIconHandler));
+        var unlock = MenuScene.UI("UnlockButton", image, typeof(Image), typeof(Button), typeof(NotifIconHandler));
+        MenuScene.UI("Sector", unlock, typeof(Text));
+        MenuScene.UI("Price", unlock, typeof(Text));
+        MenuScene.UI("Soon", image, typeof(Image));
+        info.AddComponent<CharInfoHandler>();
+
+        var upgradeInfo = MenuScene.UI("Upgrade Info", canvas);
+        MenuScene.UI("InfoButton", upgradeInfo, typeof(Image), typeof(Button));
+        var upgradeView = MenuScene.UI("Scroll View", upgradeInfo, typeof(ScrollRect), typeof(EventTrigger));
+        var upgrades = MenuScene.UI("Content", MenuScene.UI("Viewport", upgradeView));
+        for (int u = 0; u < 7; u++)
+        {
+            var slot = MenuScene.UI("Upgrade" + u, upgrades);
+            MenuScene.UI("Name", slot, typeof(Text));
+            MenuScene.UI("Description", slot, typeof(Text));
+            MenuScene.UI("Image", slot, typeof(Image));
+            var levels = MenuScene.UI("Levels", slot);
+            MenuScene.UI("Unique", levels, typeof(Image));
+            var bar = MenuScene.UI("Image", levels, typeof(Image));
+            for (int l = 1; l <= 5; l++)
+                MenuScene.UI("" + l, bar, typeof(Image));
+            var buy = MenuScene.UI("BuyUpgrade", slot, typeof(Image), typeof(Button));
+            MenuScene.UI("Text", buy, typeof(Text));
+            MenuScene.UI("Max", buy, typeof(Text));
+            MenuScene.UI("Image", buy, typeof(Image));
+        }
+        upgradeView.AddComponent<CarouselFilmLayer>();
+        upgradeInfo.AddComponent<CharInfoHandler>();
+        return scroller;
+    }
+
+    static CharInfoHandler Info(string name)
+    {
+        return GameObject.Find("Canvas/" + name).GetComponent<CharInfoHandler>();
+    }
+
+    static void Confirm()
+    {
+        Engine.Step();
+        MenuScene.OpenPopup("PopupConfirm").OnConfirm();
+        Frames.RunUntil(() => MenuScene.OpenPopup("PopupConfirm") == null, 60);
+    }
+
+    [Fact]
+    public void ALockedAlienIsChosenUnlockedAndUpgradedForCoinsAndKeptForTheGame()
+    {
+        FreshGame.Start("CharacterSelect");
+        CharacterScrollerHandler.LastSelectedChar = 0;
+        SaveManager.Instance.AddCoins(2000);
+        var scroller = BuildCharacterSelect();
+        Engine.Step();
+        Assert.NotNull(GameObject.Find("Canvas/Character Scroller/Scroll View/Viewport/Content/Char1/?"));
+        Assert.Null(GameObject.Find("Canvas/Character Scroller/Scroll View/Viewport/Content/Char0/?"));
+        Assert.Equal(SaveManager.Instance.CharData[0].name, MenuScene.Text("Canvas/Character Info/NameBg/Name"));
+
+        scroller.ButtonSelect(1);
+        Assert.Equal(1, GameManager.Instance.GetStarter());
+        Assert.Equal(SaveManager.Instance.CharData[1].name, MenuScene.Text("Canvas/Character Info/NameBg/Name"));
+        Assert.Equal("500", MenuScene.Text("Canvas/Character Info/Image/UnlockButton/Price"));
+        Assert.False(GameObject.Find("Canvas/Character Scroller/PlayButton").GetComponent<Button>().interactable);
+
+        Info("Character Info").DoUnlockWithConfirm();
+        Confirm();
+        Assert.True(SaveManager.Instance.GetUnitUnlocked(1));
+        Assert.Equal(1500, SaveManager.Instance.GetCoins());
+        Assert.True(SaveManager.Instance.GetAlienPrice() > 500);
+        Assert.True(GameObject.Find("Canvas/Character Scroller/PlayButton").GetComponent<Button>().interactable);
+        Assert.True(GameObject.Find("Canvas/Character Info/Image/UpgradesButton").activeSelf);
+        Engine.Step();
+        Assert.Null(GameObject.Find("Canvas/Character Scroller/Scroll View/Viewport/Content/Char1/?"));
+
+        scroller.DoUpgrade();
+        var upgrade = SaveManager.Instance.CharData[1].upgrades[0];
+        int price = upgrade.unique ? upgrade.price : 100;
+        Assert.Equal(upgrade.name, MenuScene.Text("Canvas/Upgrade Info/Scroll View/Viewport/Content/Upgrade0/Name"));
+        Info("Upgrade Info").DoUpgradeUnitSlot(0);
+        Assert.Equal(1, SaveManager.Instance.GetUpgradeForUnit(1, 0));
+        Assert.Equal(1500 - price, SaveManager.Instance.GetCoins());
+    }
+}
