@@ -12,7 +12,7 @@ public class CharacterSelectTests
     /// <summary>The CharacterSelect scene: the scroller with a portrait button per alien on a
     /// circular list, the play button and the display; Character Info and Upgrade Info, each with
     /// CharInfoHandler; the skip popup and the back and tutorial buttons.</summary>
-    static CharacterScrollerHandler BuildCharacterSelect()
+    internal static CharacterScrollerHandler BuildCharacterSelect()
     {
         MenuScene.Prefab("UI/Popup/PopupRate", go => { });
         MenuScene.Prefab("UI/CoinSparks", go => go.AddComponent<Image>());
@@ -76,12 +76,12 @@ public class CharacterSelectTests
         return scroller;
     }
 
-    static CharInfoHandler Info(string name)
+    internal static CharInfoHandler Info(string name)
     {
         return GameObject.Find("Canvas/" + name).GetComponent<CharInfoHandler>();
     }
 
-    static void Confirm()
+    internal static void Confirm()
     {
         Engine.Step();
         MenuScene.OpenPopup("PopupConfirm").OnConfirm();
@@ -123,5 +123,33 @@ public class CharacterSelectTests
         Info("Upgrade Info").DoUpgradeUnitSlot(0);
         Assert.Equal(1, SaveManager.Instance.GetUpgradeForUnit(1, 0));
         Assert.Equal(1500 - price, SaveManager.Instance.GetCoins());
+    }
+
+    [Fact]
+    public void DemoModeHidesBackAndShopAndSendsTheMenuToCharacterSelect()
+    {
+        FreshGame.Start("CharacterSelect");
+        CharacterScrollerHandler.LastSelectedChar = 0;
+        SaveManager.WebDemoMode = true;
+        try
+        {
+            BuildCharacterSelect();
+            Engine.Step();
+            Assert.False(GameObject.Find("Canvas/UIBackButton").activeSelf);
+            Assert.True(GameObject.Find("Canvas/UITutorial").activeSelf);
+            Assert.False(GameObject.Find("Canvas/UICoins/BuyCoins").activeSelf);
+            Assert.Equal(-152f, GameObject.Find("Canvas/UICoins").GetComponent<RectTransform>().anchoredPosition.x);
+
+            var scene = Camera.main.GetComponent<UISceneHandler>();
+            scene.BuyCoins();
+            Assert.Null(GameObject.Find("CanvasTransition/PopupShop(Clone)"));
+            scene.LoadNewSceneWithTransition("MainMenu");
+            Frames.RunUntil(() => GameObject.Find("Canvas") == null, 120);
+            Assert.Equal("CharacterSelect", SceneManager.GetActiveScene().name);
+        }
+        finally
+        {
+            SaveManager.WebDemoMode = false;
+        }
     }
 }
