@@ -2,6 +2,7 @@
  * Stand-in for Rewired, the input manager. There are no joysticks: ReInput.players hands out one
  * Player per number, whose buttons and axes a host or a test sets through SetButton and SetAxis.
  * Set between frames, a button reads as just pressed or just released during the next frame.
+ * Its UI input module moves the UI's selection with them.
  */
 using System.Collections.Generic;
 using UnityEngine;
@@ -117,9 +118,45 @@ namespace Rewired
 
 namespace Rewired.Integration.UnityUI
 {
-    /// <summary>The UI input module that reads Rewired's players; it only holds its settings here.</summary>
+    using UnityEngine.EventSystems;
+    using UnityEngine.UI;
+
+    /// <summary>The UI input module: each frame it reads player 0's UIHorizontal and UIVertical axes and
+    /// moves the event system's selection along the selected element's navigation, once when an axis
+    /// is pushed and then inputActionsPerSecond times a second while it is held; UISubmit presses
+    /// the selected button.</summary>
     public class RewiredStandaloneInputModule : MonoBehaviour
     {
         public float inputActionsPerSecond = 10f;
+
+        float m_NextMove;
+
+        void Update()
+        {
+            EventSystem system = EventSystem.current;
+            if (system == null || system.currentSelectedGameObject == null) return;
+            GameObject selected = system.currentSelectedGameObject;
+            Player player = ReInput.players.GetPlayer(0);
+            if (player.GetButtonDown("UISubmit"))
+            {
+                Button button = selected.GetComponent<Button>();
+                if (button != null && button.interactable && button.isActiveAndEnabled) button.onClick.Invoke();
+                return;
+            }
+            float h = player.GetAxisRaw("UIHorizontal");
+            float v = player.GetAxisRaw("UIVertical");
+            if (Mathf.Abs(h) < 0.5f && Mathf.Abs(v) < 0.5f)
+            {
+                m_NextMove = 0f;
+                return;
+            }
+            Selectable current = selected.GetComponent<Selectable>();
+            if (Time.unscaledTime < m_NextMove || current == null) return;
+            m_NextMove = Time.unscaledTime + 1f / inputActionsPerSecond;
+            Selectable next = Mathf.Abs(h) > Mathf.Abs(v)
+                ? (h > 0f ? current.FindSelectableOnRight() : current.FindSelectableOnLeft())
+                : (v > 0f ? current.FindSelectableOnUp() : current.FindSelectableOnDown());
+            if (next != null) system.SetSelectedGameObject(next.gameObject);
+        }
     }
 }

@@ -43,6 +43,7 @@ public static class MenuScene
 
         var canvas = UI("Canvas", null, typeof(Canvas));
         var coins = UI("UICoins", canvas);
+        coins.GetComponent<RectTransform>().anchoredPosition = new Vector2(800f, 500f);
         UI("Coins", coins, typeof(Text));
         UI("BuyCoins", coins, typeof(Image), typeof(Button));
 
