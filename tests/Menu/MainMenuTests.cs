@@ -12,6 +12,7 @@ public class MainMenuTests
     {
         Prefab("UI/Popup/PopupMovie/7_EndCreds");
         MenuScene.Prefab("UI/Popup/PopupDailyLogin", MenuScene.Popup);
+        MenuScene.Prefab("NewsFeed/PopupNewsFeed", MenuScene.Popup);
         var canvas = MenuScene.Common();
         var menu = MenuScene.UI("Menu", canvas);
         var left = MenuScene.UI("Left", menu);
@@ -49,7 +50,7 @@ public class MainMenuTests
     }
 
     [Fact]
-    public void IntroThenWhatsNewOnAnUpdateThenDailyLoginOnTheNextStartWithBadgeScoresAndCoins()
+    public void IntroThenWhatsNewOnAnUpdateThenDailyLoginThenNewsOnTheNextStartsWithBadgeScoresAndCoins()
     {
         FreshGame.Start("MainMenu");
         SaveManager.Instance.SetGamepad(1);
@@ -82,6 +83,16 @@ public class MainMenuTests
         Frames.RunUntil(() => MenuScene.OpenPopup("PopupDailyLogin") != null, 300);
         Assert.Null(MenuScene.OpenPopup("PopupNotif"));
         Assert.Equal(1, DailyManager.Instance.DidDailyLogin);
+
+        DailyManager.Instance.DidDailyLogin = 2;
+        NewsFeedDownloader.DidUpdateNews = true;
+        PlayerPrefs.Save();
+        Engine.Reset("MainMenu");
+        FreshGame.ForgetSingletons();
+        BuildMainMenu();
+        Frames.RunUntil(() => MenuScene.OpenPopup("PopupNewsFeed") != null, 300);
+        Assert.Null(MenuScene.OpenPopup("PopupDailyLogin"));
+        Assert.False(NewsFeedDownloader.DidUpdateNews);
     }
 
     [Fact]

@@ -1,5 +1,7 @@
-// The rules the menus rest on: an unlock without enough coins, an upgrade at its top, the title screen's loop.
+// The rules the menus rest on: an unlock without enough coins, an upgrade at its top, the title screen's loop, a generic button.
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using Xunit;
 
@@ -68,5 +70,22 @@ public class MenuRulesTests
         Assert.Equal(12f, parts[2].localPosition.x, 3);
         Assert.Equal(-20f, parts[3].localPosition.x, 3);
         Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void AGenericButtonAddedAtRunTimeGrowsWhilePressedAndLogsItsClick()
+    {
+        FreshGame.Start("MainMenu");
+        var button = MenuScene.UI("Spin", MenuScene.Common(), typeof(Image), typeof(Button));
+        button.AddComponent<GenericButton>();
+        Engine.Step();
+
+        button.GetComponent<EventTrigger>().OnPointerDown(null);
+        Frames.RunUntil(() => button.transform.localScale.x > 1.049f, 30);
+        button.GetComponent<EventTrigger>().OnPointerUp(null);
+        Frames.RunUntil(() => button.transform.localScale.x < 1.001f, 30);
+        button.GetComponent<Button>().onClick.Invoke();
+
+        Assert.Contains(Object.FindObjectOfType<GoogleAnalyticsV4>().Hits, hit => hit.Contains("Spin"));
     }
 }
