@@ -44,6 +44,15 @@ public class MainMenuTests
         return menu;
     }
 
+    /// <summary>The game started again on the same saved data, in the main menu.</summary>
+    static void Relaunch()
+    {
+        PlayerPrefs.Save();
+        Engine.Reset("MainMenu");
+        FreshGame.ForgetSingletons();
+        BuildMainMenu();
+    }
+
     static void Prefab(string path)
     {
         MenuScene.Prefab(path, go => { });
@@ -70,26 +79,20 @@ public class MainMenuTests
         Assert.Equal(-300f, left.anchoredPosition.x);
         Frames.RunUntil(() => menu.transform.Find("Center/Ehdi").GetComponent<UIHover>() != null, 120);
         Assert.Equal(Vector3.one, menu.transform.Find("Center/Title").localScale);
-        Assert.NotNull(menu.transform.Find("Left/Story/Glow"));
+        Assert.NotNull(menu.transform.Find("Left/Story/Glow").GetComponent<RectTransform>());
         Assert.NotNull(menu.transform.Find("ActivitiesNotif/NotifIcon(Clone)"));
         Assert.Contains(Application.version, MenuScene.Text("CanvasTransition/PopupNotif(Clone)/Image/Title"));
         Assert.Equal(Application.version, SaveManager.Instance.LastVersion);
         Assert.Null(MenuScene.OpenPopup("PopupDailyLogin"));
 
-        PlayerPrefs.Save();
-        Engine.Reset("MainMenu");
-        FreshGame.ForgetSingletons();
-        BuildMainMenu();
+        Relaunch();
         Frames.RunUntil(() => MenuScene.OpenPopup("PopupDailyLogin") != null, 300);
         Assert.Null(MenuScene.OpenPopup("PopupNotif"));
         Assert.Equal(1, DailyManager.Instance.DidDailyLogin);
 
         DailyManager.Instance.DidDailyLogin = 2;
         NewsFeedDownloader.DidUpdateNews = true;
-        PlayerPrefs.Save();
-        Engine.Reset("MainMenu");
-        FreshGame.ForgetSingletons();
-        BuildMainMenu();
+        Relaunch();
         Frames.RunUntil(() => MenuScene.OpenPopup("PopupNewsFeed") != null, 300);
         Assert.Null(MenuScene.OpenPopup("PopupDailyLogin"));
         Assert.False(NewsFeedDownloader.DidUpdateNews);
