@@ -7,13 +7,17 @@ using Xunit;
 public class MainMenuTests
 {
     /// <summary>The MainMenu scene: Canvas/Menu with MainMenuAnimator and WhatsNew, its panes,
-    /// characters and Activities badge; Canvas/Scores with MainMenuScores; the house ad, hidden.</summary>
+    /// characters and Activities badge; the roulette's video button; Canvas/Scores with
+    /// MainMenuScores; the house ad, hidden.</summary>
     static GameObject BuildMainMenu()
     {
         Prefab("UI/Popup/PopupMovie/7_EndCreds");
         MenuScene.Prefab("UI/Popup/PopupDailyLogin", MenuScene.Popup);
         MenuScene.Prefab("NewsFeed/PopupNewsFeed", MenuScene.Popup);
         var canvas = MenuScene.Common();
+        // The services that the splash starts in each new process (the ads that the roulette's video asks).
+        AdHandlerFuse.DidInitialize = false;
+        GameObject.Find("Main Camera").GetComponent<UISceneHandler>().InitializeServices();
         var menu = MenuScene.UI("Menu", canvas);
         var left = MenuScene.UI("Left", menu);
         var right = MenuScene.UI("Right", menu);
@@ -31,6 +35,10 @@ public class MainMenuTests
         MenuScene.UI("ActivitiesNotif", menu, typeof(Image), typeof(NotifIconHandler));
         menu.AddComponent<WhatsNew>();
         menu.AddComponent<MainMenuAnimator>();
+
+        var video = MenuScene.UI("Video", MenuScene.UI("UIBackButton", canvas), typeof(Image), typeof(Button), typeof(NotifIconHandler), typeof(AppAds));
+        MenuScene.UI("Text", video, typeof(Text));
+        video.AddComponent<AdRoulette>();
 
         var scores = MenuScene.UI("Scores", canvas);
         MenuScene.UI("High", scores, typeof(Text));
@@ -59,43 +67,56 @@ public class MainMenuTests
     }
 
     [Fact]
-    public void IntroThenWhatsNewOnAnUpdateThenDailyLoginThenNewsOnTheNextStartsWithBadgeScoresAndCoins()
+    public void IntroThenWhatsNewOnAnUpdateThenDailyLoginNewsAndRouletteOnTheNextStartsWithBadgeScoresAndCoins()
     {
-        FreshGame.Start("MainMenu");
-        SaveManager.Instance.SetGamepad(1);
-        SaveManager.Instance.AddCoins(1234);
-        SaveManager.Instance.SetHighScoreEndless(4321, 7);
-        SagaMapManager.Instance.TriggerPostCredits = true;
-        var menu = BuildMainMenu();
-        var left = menu.transform.Find("Left").GetComponent<RectTransform>();
-        Assert.Equal(-800f, left.anchoredPosition.x);
+        try
+        {
+            FreshGame.Start("MainMenu");
+            SaveManager.Instance.SetGamepad(1);
+            SaveManager.Instance.AddCoins(1234);
+            SaveManager.Instance.SetHighScoreEndless(4321, 7);
+            SagaMapManager.Instance.TriggerPostCredits = true;
+            var menu = BuildMainMenu();
+            var left = menu.transform.Find("Left").GetComponent<RectTransform>();
+            Assert.Equal(-800f, left.anchoredPosition.x);
 
-        Frames.RunUntil(() => MenuScene.OpenPopup("PopupNotif") != null, 300);
+            Frames.RunUntil(() => MenuScene.OpenPopup("PopupNotif") != null, 300);
 
-        Assert.Equal(GameMode.ENDLESS, GameManager.Instance.Mode);
-        Assert.NotNull(GameObject.Find("Canvas/7_EndCreds(Clone)"));
-        Assert.Equal("001234", MenuScene.Text("Canvas/UICoins/Coins"));
-        Assert.Equal("BEST SCORE:\nLVL 7 - 004321", MenuScene.Text("Canvas/Scores/High"));
-        Assert.Equal(-300f, left.anchoredPosition.x);
-        Frames.RunUntil(() => menu.transform.Find("Center/Ehdi").GetComponent<UIHover>() != null, 120);
-        Assert.Equal(Vector3.one, menu.transform.Find("Center/Title").localScale);
-        Assert.NotNull(menu.transform.Find("Left/Story/Glow").GetComponent<RectTransform>());
-        Assert.NotNull(menu.transform.Find("ActivitiesNotif/NotifIcon(Clone)"));
-        Assert.Contains(Application.version, MenuScene.Text("CanvasTransition/PopupNotif(Clone)/Image/Title"));
-        Assert.Equal(Application.version, SaveManager.Instance.LastVersion);
-        Assert.Null(MenuScene.OpenPopup("PopupDailyLogin"));
+            Assert.Equal(GameMode.ENDLESS, GameManager.Instance.Mode);
+            Assert.NotNull(GameObject.Find("Canvas/7_EndCreds(Clone)"));
+            Assert.Equal("001234", MenuScene.Text("Canvas/UICoins/Coins"));
+            Assert.Equal("BEST SCORE:\nLVL 7 - 004321", MenuScene.Text("Canvas/Scores/High"));
+            Assert.Equal(-300f, left.anchoredPosition.x);
+            Frames.RunUntil(() => menu.transform.Find("Center/Ehdi").GetComponent<UIHover>() != null, 120);
+            Assert.Equal(Vector3.one, menu.transform.Find("Center/Title").localScale);
+            Assert.NotNull(menu.transform.Find("Left/Story/Glow").GetComponent<RectTransform>());
+            Assert.NotNull(menu.transform.Find("ActivitiesNotif/NotifIcon(Clone)"));
+            Assert.Contains(Application.version, MenuScene.Text("CanvasTransition/PopupNotif(Clone)/Image/Title"));
+            Assert.Equal(Application.version, SaveManager.Instance.LastVersion);
+            Assert.Null(MenuScene.OpenPopup("PopupDailyLogin"));
 
-        Relaunch();
-        Frames.RunUntil(() => MenuScene.OpenPopup("PopupDailyLogin") != null, 300);
-        Assert.Null(MenuScene.OpenPopup("PopupNotif"));
-        Assert.Equal(1, DailyManager.Instance.DidDailyLogin);
+            Relaunch();
+            Frames.RunUntil(() => MenuScene.OpenPopup("PopupDailyLogin") != null, 300);
+            Assert.Null(MenuScene.OpenPopup("PopupNotif"));
+            Assert.Equal(1, DailyManager.Instance.DidDailyLogin);
 
-        DailyManager.Instance.DidDailyLogin = 2;
-        NewsFeedDownloader.DidUpdateNews = true;
-        Relaunch();
-        Frames.RunUntil(() => MenuScene.OpenPopup("PopupNewsFeed") != null, 300);
-        Assert.Null(MenuScene.OpenPopup("PopupDailyLogin"));
-        Assert.False(NewsFeedDownloader.DidUpdateNews);
+            DailyManager.Instance.DidDailyLogin = 2;
+            NewsFeedDownloader.DidUpdateNews = true;
+            Relaunch();
+            Frames.RunUntil(() => MenuScene.OpenPopup("PopupNewsFeed") != null, 300);
+            Assert.Null(MenuScene.OpenPopup("PopupDailyLogin"));
+            Assert.False(NewsFeedDownloader.DidUpdateNews);
+
+            Relaunch();
+            Frames.RunUntil(() => MenuScene.OpenPopup("PopupNotif") != null, 600);
+            Assert.Null(MenuScene.OpenPopup("PopupNewsFeed"));
+            Assert.Equal(LocalizableText.getLocalTextAt("roulette_spin"), MenuScene.Text("CanvasTransition/PopupNotif(Clone)/Image/Title"));
+        }
+        finally
+        {
+            // The next test's start is a new process, whose Fuse session is not started yet.
+            AdHandlerFuse.DidInitialize = false;
+        }
     }
 
     [Fact]
