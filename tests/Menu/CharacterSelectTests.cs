@@ -99,6 +99,8 @@ public class CharacterSelectTests
         Assert.NotNull(GameObject.Find("Canvas/Character Scroller/Scroll View/Viewport/Content/Char1/?"));
         Assert.Null(GameObject.Find("Canvas/Character Scroller/Scroll View/Viewport/Content/Char0/?"));
         Assert.Equal(SaveManager.Instance.CharData[0].name, MenuScene.Text("Canvas/Character Info/NameBg/Name"));
+        var ring = GameObject.Find("Canvas/Character Scroller/Scroll View/Viewport/Content").GetComponent<ListPositionCtrl>();
+        Frames.RunUntil(() => ring.centeredContentID == 3, 60);
 
         scroller.ButtonSelect(1);
         Assert.Equal(1, GameManager.Instance.GetStarter());
@@ -123,6 +125,11 @@ public class CharacterSelectTests
         Info("Upgrade Info").DoUpgradeUnitSlot(0);
         Assert.Equal(1, SaveManager.Instance.GetUpgradeForUnit(1, 0));
         Assert.Equal(1500 - price, SaveManager.Instance.GetCoins());
+
+        Rewired.ReInput.players.GetPlayer(0).SetButton("UIStart", true);
+        Engine.Step();
+        Rewired.ReInput.players.GetPlayer(0).SetButton("UIStart", false);
+        Assert.True(GameObject.Find("Canvas/Popup").activeSelf);
     }
 
     [Fact]
