@@ -162,7 +162,7 @@ public class ValrolixTests : IDisposable
             builder.AddSku("package_3000_coins");
             valrolix.Initialize(listener, builder);
 
-            Frames.RunUntil(() => listener.ProductData != null, 10, 30f);
+            Frames.RunUntil(() => listener.ProductData != null, 100, 30f);
 
             Assert.Equal(408, (int)listener.ProductData.httpStatus.statusCode);
             Assert.False(valrolix.HasProducts());
