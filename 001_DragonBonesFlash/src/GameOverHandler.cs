@@ -108,7 +108,7 @@ public class GameOverHandler : MonoBehaviour
         else if (GameManager.Instance.Mode == GameMode.SURVIVAL)
         {
             _popup.transform.Find ("GameOverPopup/Best/Level").gameObject.GetComponent<Text> ().text = "WAVE" + " " + SaveManager.Instance.GetHighLvlSurvival (); 
-            _popup.transform.Find ("GameOverPopup/Best/Coins").gameObject.GetComponent<Text> ().text = SaveManager.Instance.GetHighScoreBoss ().ToString ("D6");
+            _popup.transform.Find ("GameOverPopup/Best/Coins").gameObject.GetComponent<Text> ().text = SaveManager.Instance.GetHighScoreSurvival ().ToString ("D6");
         }
 
         if (SaveManager.WebDemoMode)

@@ -1,0 +1,99 @@
+// Test helper: what a level's scene adds to GameScene for the generator, the exit and the popups:
+// the prefabs that the rooms place (an enemy, a civilian, the exit, a crate, an obstacle, a
+// sensor, a reactor), and the canvases' popups that pause, continue, game over and stage clear
+// look up (scenes and prefabs are not written).
+using System;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static class LevelScene
+{
+    public const string ENEMY = "Enemies/Soldier";
+
+    static GameObject Prefab(string path, string layer, params Type[] components)
+    {
+        var go = new GameObject(path.Substring(path.LastIndexOf('/') + 1), typeof(BoxCollider2D));
+        go.layer = LayerMask.NameToLayer(layer);
+        Resources.Register(path, go);
+        foreach (Type t in components) go.AddComponent(t);
+        return go;
+    }
+
+    public static GameObject UI(GameObject parent, string path, params Type[] components)
+    {
+        Transform at = parent.transform;
+        foreach (string name in path.Split('/'))
+        {
+            Transform next = at.Find(name);
+            if (next == null)
+            {
+                next = new GameObject(name, typeof(RectTransform)).transform;
+                next.SetParent(at, false);
+            }
+            at = next;
+        }
+        foreach (Type t in components) at.gameObject.AddComponent(t);
+        return at.gameObject;
+    }
+
+    /// <summary>GameScene's prefabs and the level's own.</summary>
+    public static void RegisterPrefabs()
+    {
+        GameScene.RegisterPrefabs();
+        var enemy = Prefab(ENEMY, "Enemies", typeof(Entity));
+        enemy.tag = "Enemy";
+        enemy.GetComponent<Entity>().health = 5;
+        enemy.GetComponent<Entity>().timeOut = -1;
+        Prefab(RoomManager.EXIT, "Doodads", typeof(PickUpExit));
+        Prefab(RoomManager.CIVILIAN, "Doodads", typeof(PickUpCivilian));
+        Prefab(RoomBehaviour.DOODAD, "Doodads", typeof(Crate), typeof(DoodadLife));
+        Prefab(RoomManager.OBSTACLE, "Obstacles", typeof(ObstacleMove));
+        Prefab(RoomManager.SENSOR, "Enemies");
+        Prefab(RoomManager.REACTOR, "Enemies");
+        Prefab("DoodadFire", "Default");
+        foreach (string popup in new[] { "UI/Popup/PopupConfirm", "UI/Popup/PopupNotif" })
+        {
+            var confirm = Prefab(popup, "UI");
+            foreach (string part in new[] { "Image/Title", "Image/Text" }) UI(confirm, part, typeof(Text));
+            foreach (string part in new[] { "Image/Ok", "Image/Cancel" }) UI(confirm, part, typeof(Button));
+            UI(confirm, "Dim", typeof(Image), typeof(Button));
+            confirm.AddComponent<PopupConfirmHandler>();
+        }
+        var cont = Prefab("UI/Popup/PopupContinue", "UI");
+        foreach (string part in new[] { "Image/Ticket/Text", "UICoins/Coins" }) UI(cont, part, typeof(Text));
+        foreach (string part in new[] { "Image/Ads", "Image/No", "Image/CoinButton", "UICoins/BuyCoins" }) UI(cont, part, typeof(Button));
+        cont.AddComponent<AppAds>();
+        cont.AddComponent<PopupContinueHandler>();
+    }
+
+    /// <summary>GameScene's level with the pause, game over and power-up handlers on CanvasUI and
+    /// the loading fade, the stage-clear banner and the popups on CanvasTransition.</summary>
+    public static void Build()
+    {
+        GameScene.Build();
+        GameObject.Find("Main Camera").AddComponent<PreloaderFinished>();
+        var transition = GameObject.Find("CanvasTransition");
+        foreach (string part in new[] { "LoadingFade/Text" }) UI(transition, part, typeof(Text));
+        foreach (string part in new[] { "LoadingFade/Dim", "LoadingFade/Bar", "LoadingFade/BarBG", "DoorLeft", "DoorRight" }) UI(transition, part, typeof(Image));
+        var loading = transition.AddComponent<LoadingTransition>();
+        loading.FadeLoad = UI(transition, "LoadingFade");
+        loading.DoorLeft = UI(transition, "DoorLeft");
+        loading.DoorRight = UI(transition, "DoorRight");
+        UI(transition, "Clear", typeof(Image)).SetActive(false);
+        var popup = UI(transition, "Popup");
+        foreach (string part in new[] { "PausePopup/Image/Sound/Image", "PausePopup/Image/Controls/Image", "PowerUpPopup/Selection1/Icon",
+            "PowerUpPopup/Selection2/Icon", "PowerUpPopup/Selection3/Icon" }) UI(popup, part, typeof(Image));
+        foreach (string part in new[] { "PausePopup/Image/Resume", "GameOverPopup/Quit", "GameOverPopup/Restart" }) UI(popup, part, typeof(Button));
+        foreach (string part in new[] { "GameOverPopup/Score/Level", "GameOverPopup/Score/Coins", "GameOverPopup/Best/Level", "GameOverPopup/Best/Coins",
+            "PowerUpPopup/Selection1/Text", "PowerUpPopup/Selection2/Text", "PowerUpPopup/Selection3/Text" }) UI(popup, part, typeof(Text));
+        foreach (string part in new[] { "GameOverPopup/TitleImg", "GameOverPopup/Demo", "PostStoryPopup", "PreAchievements" }) UI(popup, part);
+        popup.SetActive(false);
+        var pad = new GameObject("CanvasGamepad", typeof(RectTransform), typeof(Canvas));
+        UI(pad, "Joy");
+        UI(pad, "Controls", typeof(VirtualPadHandler));
+        var ui = GameObject.Find("CanvasUI");
+        ui.AddComponent<GamePauseHandler>();
+        ui.AddComponent<GameOverHandler>();
+        ui.AddComponent<PowerUpScreenHandler>();
+    }
+}
