@@ -4,11 +4,26 @@
 // look up (scenes and prefabs are not written).
 using System;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 public static class LevelScene
 {
     public const string ENEMY = "Enemies/Soldier";
+
+    /// <summary>The errors and exceptions logged since the last RegisterPrefabs.</summary>
+    public static readonly System.Collections.Generic.List<string> Errors = new System.Collections.Generic.List<string>();
+
+    static LevelScene()
+    {
+        Application.logMessageReceived += (condition, stackTrace, type) =>
+        {
+            if (type == LogType.Exception || type == LogType.Error) Errors.Add(condition + "\n" + stackTrace);
+        };
+    }
+    // The enemies that GameManager's lists name; each stands in as the same plain enemy
+    static readonly string[] Enemies = { "Enemies/SoldierCareful", "Enemies/SwarmLeader", "Enemies/SoldierHunter", "Enemies/Tank",
+        "Enemies/ScoutHelicopter", "Enemies/ShieldSpec", "Enemies/Helicopter", "Enemies/SwordSpec" };
 
     static GameObject Prefab(string path, string layer, params Type[] components)
     {
@@ -39,18 +54,20 @@ public static class LevelScene
     /// <summary>GameScene's prefabs and the level's own.</summary>
     public static void RegisterPrefabs()
     {
+        Errors.Clear();
         GameScene.RegisterPrefabs();
         var enemy = Prefab(ENEMY, "Enemies", typeof(Entity));
         enemy.tag = "Enemy";
         enemy.GetComponent<Entity>().health = 5;
         enemy.GetComponent<Entity>().timeOut = -1;
+        foreach (string path in Enemies) Resources.Register(path, enemy);
         Prefab(RoomManager.EXIT, "Doodads", typeof(PickUpExit));
-        Prefab(RoomManager.CIVILIAN, "Doodads", typeof(PickUpCivilian));
         Prefab(RoomBehaviour.DOODAD, "Doodads", typeof(Crate), typeof(DoodadLife));
         Prefab(RoomManager.OBSTACLE, "Obstacles", typeof(ObstacleMove));
         Prefab(RoomManager.SENSOR, "Enemies");
         Prefab(RoomManager.REACTOR, "Enemies");
         Prefab("DoodadFire", "Default");
+        Prefab("Civilian", "Doodads", typeof(PickUpCivilian));
         foreach (string popup in new[] { "UI/Popup/PopupConfirm", "UI/Popup/PopupNotif" })
         {
             var confirm = Prefab(popup, "UI");
@@ -59,11 +76,50 @@ public static class LevelScene
             UI(confirm, "Dim", typeof(Image), typeof(Button));
             confirm.AddComponent<PopupConfirmHandler>();
         }
+        var outer = Prefab("LevelDesign/Backgrounds/OuterArea", "UI", typeof(Canvas));
+        UI(outer, "Image", typeof(Image));
+        var inner = Prefab("LevelDesign/Backgrounds/InnerArea", "UI");
+        UI(inner, "Image", typeof(MeshRenderer));
+        var dialog = Prefab("UI/Dialog/Dialog", "UI", typeof(Image), typeof(Button), typeof(GenericButton));
+        UI(dialog, "Box/Avatar", typeof(Image));
+        UI(dialog, "Box/Text", typeof(Text));
+        UI(dialog, "Box/Arrow", typeof(Image));
+        UI(dialog, "Box", typeof(Button));
+        UI(dialog, "Dim", typeof(Image));
+        dialog.AddComponent<DialogBoxHandler>();
         var cont = Prefab("UI/Popup/PopupContinue", "UI");
         foreach (string part in new[] { "Image/Ticket/Text", "UICoins/Coins" }) UI(cont, part, typeof(Text));
         foreach (string part in new[] { "Image/Ads", "Image/No", "Image/CoinButton", "UICoins/BuyCoins" }) UI(cont, part, typeof(Button));
         cont.AddComponent<AppAds>();
         cont.AddComponent<PopupContinueHandler>();
+    }
+
+    /// <summary>A level as the game starts it: the scene's objects built once the game has loaded
+    /// the level's scene, then PreloadManager, which hands on to PreloaderFinished.StartGame, run
+    /// until the game has started.</summary>
+    public static void Enter(string scene)
+    {
+        Frames.RunUntil(() => SceneManager.GetActiveScene().name == scene, 600);
+        Build();
+        if (scene != "RandomMission") BuildAuthored();
+        Camera.main.gameObject.AddComponent<PreloadManager>();
+        Frames.RunUntil(() => GameManager.Instance.GameStarted, 1200);
+    }
+
+    /// <summary>What an authored level (a campaign level, a survival arena) adds: its entrance,
+    /// backgrounds, tiles and dialog canvas.</summary>
+    public static void BuildAuthored()
+    {
+        var stage = GameObject.Find("GameStage");
+        var entrance = new GameObject("Entrance");
+        entrance.transform.SetParent(stage.transform);
+        entrance.transform.position = new Vector3(3, 1, 0);
+        foreach (string part in new[] { "Walls", "Traps", "Doodads" }) UI(stage, part);
+        UI(GameObject.Find("GameStage/Walls"), "Tile", typeof(SpriteRenderer));
+        var backgrounds = new GameObject("Backgrounds");
+        UI(backgrounds, "OuterArea/Image", typeof(Image));
+        UI(backgrounds, "InnerArea/Image", typeof(MeshRenderer));
+        new GameObject("CanvasDialog", typeof(RectTransform), typeof(Canvas));
     }
 
     /// <summary>GameScene's level with the pause, game over and power-up handlers on CanvasUI and
@@ -92,6 +148,11 @@ public static class LevelScene
         UI(pad, "Joy");
         UI(pad, "Controls", typeof(VirtualPadHandler));
         var ui = GameObject.Find("CanvasUI");
+        var icon = new GameObject("PowerIcon", typeof(RectTransform));
+        UI(icon, "Icon", typeof(Image));
+        UI(icon, "Ammo/Text", typeof(Text));
+        icon.SetActive(false);
+        ui.transform.Find("Power List").GetComponent<PowerListHandler>().Prefab = icon;
         ui.AddComponent<GamePauseHandler>();
         ui.AddComponent<GameOverHandler>();
         ui.AddComponent<PowerUpScreenHandler>();

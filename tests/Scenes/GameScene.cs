@@ -75,6 +75,9 @@ public static class GameScene
         var control = alien.AddComponent<CharControl>();
         control.CloneNumber = -1;
         control.ReceivePlayerInput = true;
+        // What the alien's prefab holds before it starts: the rig's renderer, and the buff list that the power list shows.
+        alien.GetComponent<AnimatorAliens>().SprRenderer = head.transform.Find("PlayerSprite").GetComponent<SpriteRenderer>();
+        alien.AddComponent<BuffList>();
     }
 
     /// <summary>An alien as GameManager makes it, placed on the stage and started as OnSceneStart starts the one that the player controls.</summary>
