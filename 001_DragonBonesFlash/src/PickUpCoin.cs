@@ -1,6 +1,7 @@
 using UnityEngine;
 
-// DESC: A coin; a temporary one fades out when it is not picked up in time
+// DESC: A coin; it adds to the level's score, more with the mode's coin multiplier. A temporary one
+// fades out when it is not picked up in time
 public class PickUpCoin : PickUpBase
 {
 	public bool Temporary = false;
@@ -17,6 +18,7 @@ public class PickUpCoin : PickUpBase
 	protected override void doPickup(GameObject go)
 	{
 		base.doPickup(go);
-		SaveManager.Instance.AddCoins(1);
+		Instantiate(AssetManager.Instance.Load("Particles/CoinGet"), transform.position, new Quaternion());
+		GameManager.Instance.AddScore(Mathf.RoundToInt(1f + GameManager.Instance.CoinMultiplier));
 	}
 }

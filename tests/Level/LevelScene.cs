@@ -56,6 +56,12 @@ public static class LevelScene
     {
         Errors.Clear();
         GameScene.RegisterPrefabs();
+        // The alien stands on walls and jumps twice
+        var alien = Resources.Load<GameObject>("PlayerSprite");
+        alien.GetComponent<CollisionControl2D>().CollisionMask = 1 << LayerMask.NameToLayer("Walls");
+        alien.GetComponent<CharControl>().MaxJumps = 2;
+        var dust = Resources.Load<GameObject>("Particles/JumpDust/JumpDust");
+        foreach (string part in new[] { "Direction", "SpriteBot", "SpriteDirection" }) UI(dust, part);
         var enemy = Prefab(ENEMY, "Enemies", typeof(Entity));
         enemy.tag = "Enemy";
         enemy.GetComponent<Entity>().health = 5;
@@ -68,7 +74,7 @@ public static class LevelScene
         Prefab(RoomManager.REACTOR, "Enemies");
         Prefab("DoodadFire", "Default");
         Prefab("Civilian", "Doodads", typeof(PickUpCivilian));
-        foreach (string popup in new[] { "UI/Popup/PopupConfirm", "UI/Popup/PopupNotif" })
+        foreach (string popup in new[] { "UI/Popup/PopupConfirm", "UI/Popup/PopupNotif", "UI/Popup/PopupDailyQuests" })
         {
             var confirm = Prefab(popup, "UI");
             foreach (string part in new[] { "Image/Title", "Image/Text" }) UI(confirm, part, typeof(Text));
@@ -107,7 +113,7 @@ public static class LevelScene
     }
 
     /// <summary>What an authored level (a campaign level, a survival arena) adds: its entrance,
-    /// backgrounds, tiles and dialog canvas.</summary>
+    /// tiles and dialog canvas.</summary>
     public static void BuildAuthored()
     {
         var stage = GameObject.Find("GameStage");
@@ -116,13 +122,10 @@ public static class LevelScene
         entrance.transform.position = new Vector3(3, 1, 0);
         foreach (string part in new[] { "Walls", "Traps", "Doodads" }) UI(stage, part);
         UI(GameObject.Find("GameStage/Walls"), "Tile", typeof(SpriteRenderer));
-        var backgrounds = new GameObject("Backgrounds");
-        UI(backgrounds, "OuterArea/Image", typeof(Image));
-        UI(backgrounds, "InnerArea/Image", typeof(MeshRenderer));
         new GameObject("CanvasDialog", typeof(RectTransform), typeof(Canvas));
     }
 
-    /// <summary>GameScene's level with the pause, game over and power-up handlers on CanvasUI and
+    /// <summary>GameScene's level with the backgrounds, the EventSystem, the pause, game over and power-up handlers on CanvasUI and
     /// the loading fade, the stage-clear banner and the popups on CanvasTransition.</summary>
     public static void Build()
     {
@@ -147,6 +150,10 @@ public static class LevelScene
         var pad = new GameObject("CanvasGamepad", typeof(RectTransform), typeof(Canvas));
         UI(pad, "Joy");
         UI(pad, "Controls", typeof(VirtualPadHandler));
+        var backgrounds = new GameObject("Backgrounds");
+        UI(backgrounds, "OuterArea/Image", typeof(Image));
+        UI(backgrounds, "InnerArea/Image", typeof(MeshRenderer));
+        new GameObject("EventSystem", typeof(UnityEngine.EventSystems.EventSystem), typeof(Rewired.Integration.UnityUI.RewiredStandaloneInputModule), typeof(UISelector));
         var ui = GameObject.Find("CanvasUI");
         var icon = new GameObject("PowerIcon", typeof(RectTransform));
         UI(icon, "Icon", typeof(Image));

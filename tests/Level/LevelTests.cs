@@ -49,4 +49,40 @@ public class LevelTests
         Assert.True(player.activeInHierarchy);
         Assert.Empty(LevelScene.Errors);
     }
+
+    static GameObject PlayEndless()
+    {
+        Menu();
+        Camera.main.GetComponent<UISceneHandler>().StartEndlessGameManager();
+        LevelScene.Enter("RandomMission");
+        Frames.RunUntil(() => GamePauseHandler.Instance.DidGameStart, 600);
+        return Player();
+    }
+
+    [Fact]
+    public void JumpingAtTheExitClearsTheStageAndTheNextLevelFollowsWithTheScoreKept()
+    {
+        var player = PlayEndless();
+        var coin = Object.Instantiate(Resources.Load<GameObject>("LevelDesign/GameStage/Objects/Coins"));
+        coin.transform.position = player.transform.position;
+        Frames.RunUntil(() => coin == null, 60);
+        Assert.Equal(1, GameManager.Instance.GetCurrentScore());
+        Assert.Equal("000001", GameObject.Find("CanvasUI/Coins").GetComponent<UnityEngine.UI.Text>().text);
+
+        player.transform.position = Object.FindObjectOfType<PickUpExit>().transform.position;
+        Frames.RunUntil(() => player.GetComponent<CollisionControl2D>().FrameCollisions.below && player.GetComponent<CharControl>().CurrentJumps == 0, 120);
+        Rewired.ReInput.players.GetPlayer(0).SetButton("Jump", true);
+        Frames.RunUntil(() => GameObject.Find("CanvasTransition/Clear") != null, 10);
+        Rewired.ReInput.players.GetPlayer(0).SetButton("Jump", false);
+        Assert.Equal(0.5f, Time.timeScale);
+        Frames.RunUntil(() => GameObject.Find("GameStage") == null, 600);
+
+        Assert.Equal(2, GameManager.Instance.CurrentLevel);
+        Assert.Equal(1f, Time.timeScale);
+        Assert.Equal(1, DailyService.Manager.DidDailyEndless);
+        LevelScene.Enter("RandomMission");
+        Assert.Equal(1, GameManager.Instance.GetCurrentScore());
+        Assert.Same(player, Player());
+        Assert.Equal(GameObject.Find("Entrance").transform.position, player.transform.position);
+    }
 }
