@@ -93,6 +93,11 @@ public static class LevelScene
         UI(dialog, "Box", typeof(Button));
         UI(dialog, "Dim", typeof(Image));
         dialog.AddComponent<DialogBoxHandler>();
+        Prefab("UI/Popup/PopupShop", "UI");
+        var coins = Prefab("UI/UICoins", "UI");
+        UI(coins, "Coins", typeof(Text));
+        UI(coins, "BuyCoins", typeof(Image), typeof(Button), typeof(GenericButton));
+        UI(coins, "BuyCoins/sparks");
         var cont = Prefab("UI/Popup/PopupContinue", "UI");
         foreach (string part in new[] { "Image/Ticket/Text", "UICoins/Coins" }) UI(cont, part, typeof(Text));
         foreach (string part in new[] { "Image/Ads", "Image/No", "Image/CoinButton", "UICoins/BuyCoins" }) UI(cont, part, typeof(Button));
@@ -145,7 +150,8 @@ public static class LevelScene
         foreach (string part in new[] { "PausePopup/Image/Resume", "GameOverPopup/Quit", "GameOverPopup/Restart" }) UI(popup, part, typeof(Button));
         foreach (string part in new[] { "GameOverPopup/Score/Level", "GameOverPopup/Score/Coins", "GameOverPopup/Best/Level", "GameOverPopup/Best/Coins",
             "PowerUpPopup/Selection1/Text", "PowerUpPopup/Selection2/Text", "PowerUpPopup/Selection3/Text" }) UI(popup, part, typeof(Text));
-        foreach (string part in new[] { "GameOverPopup/TitleImg", "GameOverPopup/Demo", "PostStoryPopup", "PreAchievements" }) UI(popup, part);
+        foreach (string part in new[] { "GameOverPopup/TitleImg", "GameOverPopup/Demo", "PostStoryPopup", "PreAchievements", "Ehdi", "Links" }) UI(popup, part);
+        UI(popup, "GameOverPopup", typeof(ShareScreenHandler));
         popup.SetActive(false);
         var pad = new GameObject("CanvasGamepad", typeof(RectTransform), typeof(Canvas));
         UI(pad, "Joy");

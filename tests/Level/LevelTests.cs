@@ -12,12 +12,13 @@ public class LevelTests
         return Camera.main.GetComponent<CameraTarget>().TargetObject;
     }
 
-    /// <summary>A fresh game in the menu, with the level's prefabs; the starting alien is the first.</summary>
+    /// <summary>A fresh game in the menu with its services started as the splash starts them, and the level's prefabs.</summary>
     static void Menu()
     {
         FreshGame.Start("MainMenu");
         LevelScene.RegisterPrefabs();
         MenuScene.Build();
+        Camera.main.GetComponent<UISceneHandler>().InitializeServices();
     }
 
     [Theory]
@@ -84,5 +85,107 @@ public class LevelTests
         Assert.Equal(1, GameManager.Instance.GetCurrentScore());
         Assert.Same(player, Player());
         Assert.Equal(GameObject.Find("Entrance").transform.position, player.transform.position);
+    }
+
+    /// <summary>Presses and releases a button of the first player, a frame each.</summary>
+    static void Press(string action)
+    {
+        Rewired.ReInput.players.GetPlayer(0).SetButton(action, true);
+        Engine.Step(1f / 60f);
+        Rewired.ReInput.players.GetPlayer(0).SetButton(action, false);
+        Engine.Step(1f / 60f);
+    }
+
+    static GameObject Popup(string name)
+    {
+        return GameObject.Find("CanvasTransition/Popup/" + name);
+    }
+
+    static void Confirm()
+    {
+        var confirm = GameObject.Find("CanvasTransition/PopupConfirm(Clone)");
+        Engine.Step(1f / 60f);
+        confirm.GetComponent<PopupConfirmHandler>().OnConfirm();
+    }
+
+    [Fact]
+    public void PauseStopsTheStageAndResumesItTogglesSoundAndQuitsToTheMenuWithTheScoreBanked()
+    {
+        var player = PlayEndless();
+        GameManager.Instance.AddScore(7);
+        Press("UIStart");
+        Assert.True(Popup("PausePopup").activeInHierarchy);
+        Assert.False(player.GetComponent<CharControl>().enabled);
+        Vector3 at = player.transform.position;
+        for (int i = 0; i < 30; i++) Engine.Step(1f / 60f);
+        Assert.Equal(at, player.transform.position);
+
+        Press("UIStart");
+        Frames.RunUntil(() => Popup("PausePopup") == null, 60);
+        Assert.True(player.GetComponent<CharControl>().enabled);
+
+        bool sound = SaveManager.Instance.GetAudioOn();
+        GamePauseHandler.Instance.ToggleSound();
+        Assert.Equal(!sound, SaveManager.Instance.GetAudioOn());
+
+        int coins = SaveManager.Instance.GetCoins();
+        Press("UIStart");
+        GamePauseHandler.Instance.QuitConfirm();
+        Confirm();
+        Frames.RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu", 600);
+        Assert.Equal(coins + 7, SaveManager.Instance.GetCoins());
+        Assert.Equal(7, SaveManager.Instance.GetHighScoreEndless());
+        Assert.Equal(0, GameManager.Instance.GetCurrentScore());
+    }
+
+    static void Kill(GameObject alien)
+    {
+        alien.GetComponent<Entity>().TakeDamage(10000, null, new GameObject("Soldier"));
+        Frames.RunUntil(() => GameObject.Find("CanvasTransition/PopupContinue(Clone)") != null, 600);
+        Engine.Step(1f / 60f);
+    }
+
+    [Fact]
+    public void TheLastAlienDyingOffersAContinueForCoinsThenGameOverShowsTheScoreAndRestarts()
+    {
+        var player = PlayEndless();
+        GameManager.Instance.AddScore(12);
+        SaveManager.Instance.AddCoins(150 - SaveManager.Instance.GetCoins());
+        player.transform.position += new Vector3(3, 0, 0);
+        Kill(player);
+        var offer = GameObject.Find("CanvasTransition/PopupContinue(Clone)").GetComponent<PopupContinueHandler>();
+        Assert.False(offer.transform.Find("Image/Ticket").gameObject.activeSelf);
+        offer.OnPay();
+        Frames.RunUntil(() => offer == null, 60);
+        Assert.Equal(50, SaveManager.Instance.GetCoins());
+        var again = Player();
+        Assert.NotSame(player, again);
+        Assert.Equal(GameManager.Instance.LastCheckpoint, again.transform.position);
+        Assert.False(again.GetComponent<Entity>().IsDead());
+
+        // Without coins or tickets the coin button opens the shop; saying no leads to game over.
+        for (int i = 0; i < 10; i++) Engine.Step(1f / 60f);
+        Kill(again);
+        offer = GameObject.Find("CanvasTransition/PopupContinue(Clone)").GetComponent<PopupContinueHandler>();
+        offer.OnPay();
+        Assert.NotNull(GameObject.Find("CanvasTransition/PopupShop(Clone)"));
+        Assert.Equal(50, SaveManager.Instance.GetCoins());
+        offer.OnCancel();
+        Frames.RunUntil(() => Popup("GameOverPopup") != null, 60);
+        Assert.Equal("000012", Popup("GameOverPopup/Score/Coins").GetComponent<UnityEngine.UI.Text>().text);
+        Assert.Equal("000012", Popup("GameOverPopup/Best/Coins").GetComponent<UnityEngine.UI.Text>().text);
+        Assert.Equal(12, SaveManager.Instance.GetHighScoreEndless());
+
+        var log = new System.Collections.Generic.List<string>();
+        Application.logMessageReceived += (text, trace, type) => log.Add(text);
+        GameObject.Find("CanvasUI").GetComponent<GameOverHandler>().OnShare();
+        Assert.Contains(log, line => line.Contains("[Share]"));
+
+        GameObject.Find("CanvasUI").GetComponent<GameOverHandler>().OnRestart();
+        Frames.RunUntil(() => GameObject.Find("GameStage") == null, 600);
+        Assert.Equal(62, SaveManager.Instance.GetCoins());
+        Assert.Equal(1, GameManager.Instance.CurrentLevel);
+        Assert.Equal(0, GameManager.Instance.GetCurrentScore());
+        Assert.Empty(LevelScene.Errors);
     }
 }
