@@ -68,7 +68,8 @@ public static class LevelScene
         enemy.GetComponent<Entity>().timeOut = -1;
         foreach (string path in Enemies) Resources.Register(path, enemy);
         Prefab(RoomManager.EXIT, "Doodads", typeof(PickUpExit));
-        Prefab(RoomBehaviour.DOODAD, "Doodads", typeof(Crate), typeof(DoodadLife));
+        Prefab(RoomBehaviour.DOODAD, "Doodads", typeof(SpriteRenderer), typeof(Crate), typeof(DoodadLife));
+        Prefab("RescueParticle", "Default", typeof(ParticleSystem), typeof(ParticleSystemRenderer));
         Prefab(RoomManager.OBSTACLE, "Obstacles", typeof(ObstacleMove));
         Prefab(RoomManager.SENSOR, "Enemies");
         Prefab(RoomManager.REACTOR, "Enemies");
@@ -113,6 +114,7 @@ public static class LevelScene
         Frames.RunUntil(() => SceneManager.GetActiveScene().name == scene, 600);
         Build();
         if (scene != "RandomMission") BuildAuthored();
+        else UnityEngine.Object.DestroyImmediate(GameObject.Find("GameStage/Room")); // the generated rooms are the level's bounds
         Camera.main.gameObject.AddComponent<PreloadManager>();
         Frames.RunUntil(() => GameManager.Instance.GameStarted, 1200);
     }
@@ -145,9 +147,10 @@ public static class LevelScene
         loading.DoorRight = UI(transition, "DoorRight");
         UI(transition, "Clear", typeof(Image)).SetActive(false);
         var popup = UI(transition, "Popup");
-        foreach (string part in new[] { "PausePopup/Image/Sound/Image", "PausePopup/Image/Controls/Image", "PowerUpPopup/Selection1/Icon",
-            "PowerUpPopup/Selection2/Icon", "PowerUpPopup/Selection3/Icon" }) UI(popup, part, typeof(Image));
-        foreach (string part in new[] { "PausePopup/Image/Resume", "GameOverPopup/Quit", "GameOverPopup/Restart" }) UI(popup, part, typeof(Button));
+        foreach (string part in new[] { "PausePopup/Image/Sound/Image", "PausePopup/Image/Controls/Image", "PowerUpPopup/Selection1/Image",
+            "PowerUpPopup/Selection2/Image", "PowerUpPopup/Selection3/Image" }) UI(popup, part, typeof(Image));
+        foreach (string part in new[] { "PausePopup/Image/Resume", "GameOverPopup/Quit", "GameOverPopup/Restart", "PowerUpPopup/Selection1",
+            "PowerUpPopup/Selection2", "PowerUpPopup/Selection3" }) UI(popup, part, typeof(Button));
         foreach (string part in new[] { "GameOverPopup/Score/Level", "GameOverPopup/Score/Coins", "GameOverPopup/Best/Level", "GameOverPopup/Best/Coins",
             "PowerUpPopup/Selection1/Text", "PowerUpPopup/Selection2/Text", "PowerUpPopup/Selection3/Text" }) UI(popup, part, typeof(Text));
         foreach (string part in new[] { "GameOverPopup/TitleImg", "GameOverPopup/Demo", "PostStoryPopup", "PreAchievements", "Ehdi", "Links" }) UI(popup, part);

@@ -188,4 +188,78 @@ public class LevelTests
         Assert.Equal(0, GameManager.Instance.GetCurrentScore());
         Assert.Empty(LevelScene.Errors);
     }
+
+    static int ShownPowers()
+    {
+        return GameObject.Find("CanvasUI/Power List").GetComponentsInChildren<RectTransform>().Count(t => t.name == "PowerIcon(Clone)");
+    }
+
+    [Fact]
+    public void APowerUpIsCollectedAndListedUntilItEndsAndTheRescueScreenAppliesAChoice()
+    {
+        var player = PlayEndless();
+        var buffs = player.GetComponent<BuffList>();
+        var powerup = Object.Instantiate(Resources.Load<GameObject>("PowerUp"));
+        powerup.transform.position = player.transform.position;
+        Frames.RunUntil(() => powerup == null, 120);
+        Engine.Step(1f / 60f);
+        Assert.Single(buffs._list);
+        Assert.Equal(1, ShownPowers());
+        Frames.RunUntil(() => buffs._list.Count == 0, 700);
+        Assert.Null(player.GetComponent<RapidFireBuff>());
+        Engine.Step(1f / 60f);
+        Assert.Equal(0, ShownPowers());
+
+        GameObject.Find("CanvasUI").GetComponent<PowerUpScreenHandler>().ShowPopUp(player);
+        Engine.Step(1f / 60f);
+        var texts = new[] { 1, 2, 3 }.Select(i => Popup("PowerUpPopup/Selection" + i + "/Text").GetComponent<UnityEngine.UI.Text>().text).ToArray();
+        Assert.Equal(3, texts.Distinct().Count());
+        Popup("PowerUpPopup/Selection1").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+        Frames.RunUntil(() => Popup("PowerUpPopup") == null, 60);
+        var control = player.GetComponent<CharControl>();
+        if (control.CloneList.Count == 1)
+            Assert.EndsWith(control.CloneList[0].name, texts[0]);
+        else
+            Assert.Equal(1, buffs.GetBuffWithGenericName(texts[0]).GenericBonus);
+        Assert.True(control.enabled);
+    }
+
+    static int EnemiesIn(RoomBehaviour room)
+    {
+        return room.GetComponentsInChildren<Entity>().Count(e => e.tag == "Enemy");
+    }
+
+    [Fact]
+    public void EnemiesSpawnAsTheirSpawnersSayAndACrateBreaksIntoCoins()
+    {
+        var player = PlayEndless();
+        var rooms = GameObject.Find("GameStage").GetComponentsInChildren<RoomBehaviour>();
+        // A room whose enemies are gone teleports new ones in when the player enters.
+        foreach (var enemy in rooms[2].GetComponentsInChildren<Entity>()) Object.DestroyImmediate(enemy.gameObject);
+        player.transform.position = rooms[2].transform.position;
+        Frames.RunUntil(() => EnemiesIn(rooms[2]) == 1, 300);
+        Assert.Single(GameObject.Find("CanvasUI/Locators").GetComponentsInChildren<EnemyLocator>());
+
+        // A scout calls more of the room's enemies; a spawner keeps its total up.
+        var scout = Object.Instantiate(Resources.Load<GameObject>(LevelScene.ENEMY), rooms[3].transform);
+        scout.transform.localPosition = Vector3.zero;
+        scout.AddComponent<EnemyScoutSpawn>().Summoned = 2;
+        Engine.Step(1f / 60f);
+        int before = EnemiesIn(rooms[3]);
+        scout.GetComponent<EnemyScoutSpawn>().Summon(player);
+        Assert.Equal(before + 2, EnemiesIn(rooms[3]));
+        Assert.Same(player, rooms[3].Player);
+
+        var spawner = new GameObject("Spawner").AddComponent<EnemySpawner>();
+        spawner.Pool.Add(LevelScene.ENEMY);
+        spawner.Total = 2;
+        Frames.RunUntil(() => spawner.CurrentSpawns.Count == 2, 600);
+        Assert.All(spawner.CurrentSpawns, e => Assert.Equal("Enemies", e.transform.parent.name));
+
+        var crate = Object.FindObjectsOfType<DoodadLife>()[0];
+        int coins = Object.FindObjectsOfType<PickUpCoin>().Length;
+        for (int hit = 0; hit < 4; hit++) crate.OnHit();
+        Assert.Equal(coins + GameManager.Instance.CoinSpawnRate(crate.transform.position) / 2, Object.FindObjectsOfType<PickUpCoin>().Length);
+        Frames.RunUntil(() => crate == null, 60);
+    }
 }
