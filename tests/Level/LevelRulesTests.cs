@@ -1,4 +1,5 @@
-// The rules that a level rests on: the generator keeps to its bounds and joins the entrance to the exit.
+// The rules that a level rests on: the generator keeps to its bounds and joins the entrance to the
+// exit; skipped levels raise what a coin is worth; a continue ticket.
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -83,5 +84,34 @@ public class LevelRulesTests
         Assert.Equal(2, rooms[3].GetComponentsInChildren<WallProperties>().Count(w => w.IsDoor));
         room.SendMessage("SetDoorsEnabled", false, SendMessageOptions.DontRequireReceiver);
         Assert.DoesNotContain(rooms[3].GetComponentsInChildren<WallProperties>(), w => w.IsDoor);
+    }
+
+    [Fact]
+    public void SkippedLevelsStartEndlessFurtherOnWithCoinsWorthMore()
+    {
+        LevelTests.Menu();
+        GameManager.Instance.SkippedLevels = 8;
+        Camera.main.GetComponent<UISceneHandler>().StartEndlessGameManager();
+        LevelScene.Enter("RandomMission");
+        Assert.Equal(8, GameManager.Instance.CurrentLevel);
+        Assert.Equal(2f, GameManager.Instance.CoinMultiplier);
+        var coin = Object.Instantiate(Resources.Load<GameObject>("LevelDesign/GameStage/Objects/Coins"));
+        coin.transform.position = Camera.main.GetComponent<CameraTarget>().TargetObject.transform.position;
+        Frames.RunUntil(() => coin == null, 60);
+        Assert.Equal(3, GameManager.Instance.GetCurrentScore());
+    }
+
+    [Fact]
+    public void AContinueTicketIsOfferedFirstAndUsedUp()
+    {
+        var player = LevelTests.PlayEndless();
+        SaveManager.Instance.TicketsContinue = 1;
+        LevelTests.Kill(player);
+        var offer = GameObject.Find("CanvasTransition/PopupContinue(Clone)").GetComponent<PopupContinueHandler>();
+        Assert.True(offer.transform.Find("Image/Ticket").gameObject.activeSelf);
+        offer.OnTicket();
+        Frames.RunUntil(() => offer == null, 60);
+        Assert.Equal(0, SaveManager.Instance.TicketsContinue);
+        Assert.NotSame(player, Camera.main.GetComponent<CameraTarget>().TargetObject);
     }
 }

@@ -145,7 +145,8 @@ public static class LevelScene
         loading.FadeLoad = UI(transition, "LoadingFade");
         loading.DoorLeft = UI(transition, "DoorLeft");
         loading.DoorRight = UI(transition, "DoorRight");
-        UI(transition, "Clear", typeof(Image)).SetActive(false);
+        UI(transition, "Clear/Image/Text/Text", typeof(Text));
+        UI(transition, "Clear").SetActive(false);
         var popup = UI(transition, "Popup");
         foreach (string part in new[] { "PausePopup/Image/Sound/Image", "PausePopup/Image/Controls/Image", "PowerUpPopup/Selection1/Image",
             "PowerUpPopup/Selection2/Image", "PowerUpPopup/Selection3/Image" }) UI(popup, part, typeof(Image));

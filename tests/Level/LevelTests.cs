@@ -13,7 +13,7 @@ public class LevelTests
     }
 
     /// <summary>A fresh game in the menu with its services started as the splash starts them, and the level's prefabs.</summary>
-    static void Menu()
+    internal static void Menu()
     {
         FreshGame.Start("MainMenu");
         LevelScene.RegisterPrefabs();
@@ -51,7 +51,7 @@ public class LevelTests
         Assert.Empty(LevelScene.Errors);
     }
 
-    static GameObject PlayEndless()
+    internal static GameObject PlayEndless()
     {
         Menu();
         Camera.main.GetComponent<UISceneHandler>().StartEndlessGameManager();
@@ -138,7 +138,7 @@ public class LevelTests
         Assert.Equal(0, GameManager.Instance.GetCurrentScore());
     }
 
-    static void Kill(GameObject alien)
+    internal static void Kill(GameObject alien)
     {
         alien.GetComponent<Entity>().TakeDamage(10000, null, new GameObject("Soldier"));
         Frames.RunUntil(() => GameObject.Find("CanvasTransition/PopupContinue(Clone)") != null, 600);
@@ -261,5 +261,33 @@ public class LevelTests
         for (int hit = 0; hit < 4; hit++) crate.OnHit();
         Assert.Equal(coins + GameManager.Instance.CoinSpawnRate(crate.transform.position) / 2, Object.FindObjectsOfType<PickUpCoin>().Length);
         Frames.RunUntil(() => crate == null, 60);
+    }
+
+    [Fact]
+    public void ASurvivalWaveEndsWhenItsSpawnersAreEmptyAndGameOverShowsSurvivalsBest()
+    {
+        Menu();
+        SaveManager.Instance.SetHighScoreSurvival(50, 3);
+        SaveManager.Instance.SetHighScoreBoss(99, 1);
+        Camera.main.GetComponent<UISceneHandler>().StartSurvivalGameManager();
+        Frames.RunUntil(() => SceneManager.GetActiveScene().name.StartsWith("AL"), 600);
+        LevelScene.Enter(SceneManager.GetActiveScene().name);
+        var waves = new GameObject("Waves").AddComponent<EnemyWaveManager>();
+        var spawner = new GameObject("Spawner").AddComponent<EnemySpawner>();
+        spawner.Pool.Add(LevelScene.ENEMY);
+        spawner.SubWaves = 0;
+        spawner.Total = 1;
+        waves.Spawners = new[] { spawner };
+        Frames.RunUntil(() => GameManager.Instance.CurrentLevel == 2, 200);
+        Assert.Equal("WAVE 2", GameObject.Find("CanvasUI/LVL").GetComponent<UnityEngine.UI.Text>().text);
+        Assert.Equal("WAVE 2", GameObject.Find("CanvasTransition/Clear/Image/Text/Text").GetComponent<UnityEngine.UI.Text>().text);
+        Frames.RunUntil(() => spawner.CurrentSpawns.Count > 0, 600);
+
+        Frames.RunUntil(() => GamePauseHandler.Instance.DidGameStart, 600);
+        Kill(Player());
+        GameObject.Find("CanvasTransition/PopupContinue(Clone)").GetComponent<PopupContinueHandler>().OnCancel();
+        Frames.RunUntil(() => Popup("GameOverPopup") != null, 60);
+        Assert.Equal("000050", Popup("GameOverPopup/Best/Coins").GetComponent<UnityEngine.UI.Text>().text);
+        Assert.EndsWith(" 3", Popup("GameOverPopup/Best/Level").GetComponent<UnityEngine.UI.Text>().text);
     }
 }
