@@ -74,7 +74,7 @@ public static class LevelScene
         Prefab(RoomManager.SENSOR, "Enemies");
         Prefab(RoomManager.REACTOR, "Enemies");
         Prefab("DoodadFire", "Default");
-        Prefab("Civilian", "Doodads", typeof(PickUpCivilian));
+        Prefab("Civilian", "Doodads", typeof(PickUpCivilian)).tag = "Rescue";
         foreach (string popup in new[] { "UI/Popup/PopupConfirm", "UI/Popup/PopupNotif", "UI/Popup/PopupDailyQuests" })
         {
             var confirm = Prefab(popup, "UI");
@@ -152,9 +152,14 @@ public static class LevelScene
             "PowerUpPopup/Selection2/Image", "PowerUpPopup/Selection3/Image" }) UI(popup, part, typeof(Image));
         foreach (string part in new[] { "PausePopup/Image/Resume", "GameOverPopup/Quit", "GameOverPopup/Restart", "PowerUpPopup/Selection1",
             "PowerUpPopup/Selection2", "PowerUpPopup/Selection3" }) UI(popup, part, typeof(Button));
+        foreach (string part in new[] { "PostStoryPopup/1", "PostStoryPopup/2", "PostStoryPopup/3", "PostStoryPopup/Next", "PostStoryPopup/Quit",
+            "PostStoryPopup/Restart", "PostStoryPopup/Share", "PostStoryPopup/Replay", "PostStoryPopup/Bonus" }) UI(popup, part, typeof(Image), typeof(Button));
+        foreach (string part in new[] { "PostStoryPopup/1/Text", "PostStoryPopup/2/Text", "PostStoryPopup/3/Text", "PostStoryPopup/Bonus/Text",
+            "PostStoryPopup/Score/Level", "PostStoryPopup/Score/Coins", "PostStoryPopup/Best/Level", "PostStoryPopup/Best/Coins" }) UI(popup, part, typeof(Text));
+        UI(popup, "PostStoryPopup", typeof(ShareScreenHandler));
         foreach (string part in new[] { "GameOverPopup/Score/Level", "GameOverPopup/Score/Coins", "GameOverPopup/Best/Level", "GameOverPopup/Best/Coins",
             "PowerUpPopup/Selection1/Text", "PowerUpPopup/Selection2/Text", "PowerUpPopup/Selection3/Text" }) UI(popup, part, typeof(Text));
-        foreach (string part in new[] { "GameOverPopup/TitleImg", "GameOverPopup/Demo", "PostStoryPopup", "PreAchievements", "Ehdi", "Links" }) UI(popup, part);
+        foreach (string part in new[] { "GameOverPopup/TitleImg", "GameOverPopup/Demo", "PreAchievements", "Ehdi", "Links" }) UI(popup, part);
         UI(popup, "GameOverPopup", typeof(ShareScreenHandler));
         popup.SetActive(false);
         var pad = new GameObject("CanvasGamepad", typeof(RectTransform), typeof(Canvas));
@@ -173,5 +178,6 @@ public static class LevelScene
         ui.AddComponent<GamePauseHandler>();
         ui.AddComponent<GameOverHandler>();
         ui.AddComponent<PowerUpScreenHandler>();
+        ui.AddComponent<PostStoryHandler>();
     }
 }

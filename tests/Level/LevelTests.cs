@@ -51,6 +51,16 @@ public class LevelTests
         Assert.Empty(LevelScene.Errors);
     }
 
+    /// <summary>Stands the player on the exit and jumps, as the player leaves a stage.</summary>
+    static void Leave(GameObject player)
+    {
+        player.transform.position = Object.FindObjectOfType<PickUpExit>().transform.position;
+        Frames.RunUntil(() => player.GetComponent<CollisionControl2D>().FrameCollisions.below && player.GetComponent<CharControl>().CurrentJumps == 0, 120);
+        Rewired.ReInput.players.GetPlayer(0).SetButton("Jump", true);
+        Frames.RunUntil(() => GameObject.Find("CanvasTransition/Clear") != null, 10);
+        Rewired.ReInput.players.GetPlayer(0).SetButton("Jump", false);
+    }
+
     internal static GameObject PlayEndless()
     {
         Menu();
@@ -70,11 +80,7 @@ public class LevelTests
         Assert.Equal(1, GameManager.Instance.GetCurrentScore());
         Assert.Equal("000001", GameObject.Find("CanvasUI/Coins").GetComponent<UnityEngine.UI.Text>().text);
 
-        player.transform.position = Object.FindObjectOfType<PickUpExit>().transform.position;
-        Frames.RunUntil(() => player.GetComponent<CollisionControl2D>().FrameCollisions.below && player.GetComponent<CharControl>().CurrentJumps == 0, 120);
-        Rewired.ReInput.players.GetPlayer(0).SetButton("Jump", true);
-        Frames.RunUntil(() => GameObject.Find("CanvasTransition/Clear") != null, 10);
-        Rewired.ReInput.players.GetPlayer(0).SetButton("Jump", false);
+        Leave(player);
         Assert.Equal(0.5f, Time.timeScale);
         Frames.RunUntil(() => GameObject.Find("GameStage") == null, 600);
 
@@ -289,5 +295,33 @@ public class LevelTests
         Frames.RunUntil(() => Popup("GameOverPopup") != null, 60);
         Assert.Equal("000050", Popup("GameOverPopup/Best/Coins").GetComponent<UnityEngine.UI.Text>().text);
         Assert.EndsWith(" 3", Popup("GameOverPopup/Best/Level").GetComponent<UnityEngine.UI.Text>().text);
+    }
+
+    [Fact]
+    public void ACampaignStageClearGivesItsStarsAndNextGoesToTheFollowingLevel()
+    {
+        Menu();
+        GameManager.Instance.Mode = GameMode.CAMPAIGN;
+        GameManager.Instance.StartNewCampaignGame(1, 2);
+        LevelScene.Enter("S1L2");
+        var exit = Object.Instantiate(Resources.Load<GameObject>(RoomManager.EXIT));
+        exit.transform.position = new Vector3(8, 1, 0);
+        var floor = new GameObject("Floor", typeof(BoxCollider2D));
+        floor.layer = LayerMask.NameToLayer("Walls");
+        floor.GetComponent<BoxCollider2D>().size = new Vector2(40, 1);
+        Frames.RunUntil(() => GamePauseHandler.Instance.DidGameStart, 600);
+        GameManager.Instance.AddScore(20);
+
+        Leave(Player());
+        Frames.RunUntil(() => Popup("PostStoryPopup") != null, 600);
+        Frames.RunUntil(() => SagaMapManager.Instance.Sectors[0].levels[2].unlocked, 300);
+        var level = SagaMapManager.Instance.Sectors[0].levels[1];
+        Assert.Equal(3, level.stars);
+        Assert.Equal(20, level.score);
+        Assert.Equal("000020", Popup("PostStoryPopup/Best/Coins").GetComponent<UnityEngine.UI.Text>().text);
+
+        GameObject.Find("CanvasUI").GetComponent<PostStoryHandler>().OnNextLevel();
+        Frames.RunUntil(() => SceneManager.GetActiveScene().name == "S1L3", 600);
+        Assert.Equal(3, GameManager.Instance.CurrentLevel);
     }
 }
