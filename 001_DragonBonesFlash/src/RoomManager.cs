@@ -104,6 +104,8 @@ public class RoomManager : MonoBehaviour
 			room.MakeDoodads(false);
 			room.MakeLights();
 
+			if (i == rooms - 1)
+				room.Place(EXIT, new Vector3(room.Size.x / 2f - 2f, -room.Size.y / 2f + 1f, 0));
 			if (i == 0)
 			{
 				EntrancePos = room.transform.position + new Vector3(-room.Size.x / 2f + 2f, -room.Size.y / 2f + 1f, 0);
@@ -113,8 +115,6 @@ public class RoomManager : MonoBehaviour
 				continue;
 			}
 
-			if (i == rooms - 1)
-				room.Place(EXIT, new Vector3(room.Size.x / 2f - 2f, -room.Size.y / 2f + 1f, 0));
 			if (Random.value < RescueBias)
 				room.Place(CIVILIAN, room.MakeObjectiveLoc(0.8f));
 			if (Random.value < ObstacleBias)

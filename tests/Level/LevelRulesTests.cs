@@ -33,11 +33,11 @@ public class LevelRulesTests
     {
         for (int run = 0; run < 20; run++)
         {
-            var g = Generator(3, 9, 0.5f);
+            var g = Generator(1, 9, 0.5f);
             GameObject stage = GameObject.Find("GameStage");
             g.Generate(stage);
             var rooms = stage.GetComponentsInChildren<RoomBehaviour>();
-            Assert.InRange(rooms.Length, 3, 9);
+            Assert.InRange(rooms.Length, 1, 9);
             foreach (var room in rooms)
             {
                 Assert.InRange(room.Size.x, 6, 22);
