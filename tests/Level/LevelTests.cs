@@ -236,7 +236,7 @@ public class LevelTests
     }
 
     [Fact]
-    public void EnemiesSpawnAsTheirSpawnersSayAndACrateBreaksIntoCoins()
+    public void EnemiesSpawnAsTheirSpawnersSayAndACrateBreaksIntoCoinsAndABarricadeBreaks()
     {
         var player = PlayEndless();
         var rooms = GameObject.Find("GameStage").GetComponentsInChildren<RoomBehaviour>();
@@ -256,6 +256,16 @@ public class LevelTests
         Assert.Equal(before + 2, EnemiesIn(rooms[3]));
         Assert.Same(player, rooms[3].Player);
 
+        // A late enemy waits unseen until the player comes near.
+        var late = Object.Instantiate(Resources.Load<GameObject>(LevelScene.ENEMY), rooms[4].transform);
+        late.transform.localPosition = Vector3.zero;
+        late.AddComponent<AnimatorBase>();
+        late.AddComponent<EnemyLateSpawn>();
+        for (int i = 0; i < 5; i++) Engine.Step(1f / 60f);
+        Assert.False(late.GetComponent<Entity>().enabled);
+        player.transform.position = late.transform.position + new Vector3(2, 0, 0);
+        Frames.RunUntil(() => late.GetComponent<Entity>().enabled, 120);
+
         var spawner = new GameObject("Spawner").AddComponent<EnemySpawner>();
         spawner.Pool.Add(LevelScene.ENEMY);
         spawner.Total = 2;
@@ -266,7 +276,9 @@ public class LevelTests
         int coins = Object.FindObjectsOfType<PickUpCoin>().Length;
         for (int hit = 0; hit < 4; hit++) crate.OnHit();
         Assert.Equal(coins + GameManager.Instance.CoinSpawnRate(crate.transform.position) / 2, Object.FindObjectsOfType<PickUpCoin>().Length);
-        Frames.RunUntil(() => crate == null, 60);
+        var wall = new GameObject("Barricade", typeof(SpriteRenderer)).AddComponent<DestructibleLife>();
+        for (int hit = 0; hit < 5; hit++) wall.OnHit();
+        Frames.RunUntil(() => crate == null && wall == null, 60);
     }
 
     [Fact]
