@@ -336,4 +336,19 @@ public class LevelTests
         Frames.RunUntil(() => SceneManager.GetActiveScene().name == "S1L3", 600);
         Assert.Equal(3, GameManager.Instance.CurrentLevel);
     }
+
+    [Fact]
+    public void ABossRushStageClearLeadsToTheNextBossLevel()
+    {
+        Menu();
+        Camera.main.GetComponent<UISceneHandler>().StartBossGameManager();
+        LevelScene.Enter("RandomMission");
+        Frames.RunUntil(() => GamePauseHandler.Instance.DidGameStart, 600);
+        Leave(Player());
+        Frames.RunUntil(() => GameObject.Find("GameStage") == null, 600);
+        Assert.Equal(2, GameManager.Instance.CurrentLevel);
+        LevelScene.Enter("RandomMission");
+        Assert.Equal(8, GameObject.Find("GameStage").GetComponentsInChildren<RoomBehaviour>().Length);
+        Assert.EndsWith(" 2", GameObject.Find("CanvasUI/LVL").GetComponent<UnityEngine.UI.Text>().text);
+    }
 }
