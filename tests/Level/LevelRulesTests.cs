@@ -1,5 +1,5 @@
 // The rules that a level rests on: the generator keeps to its bounds and joins the entrance to the
-// exit; skipped levels raise what a coin is worth; a continue ticket.
+// exit; skipped levels raise what a coin is worth; a continue ticket; the coin magnet's reach.
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -113,5 +113,21 @@ public class LevelRulesTests
         Frames.RunUntil(() => offer == null, 60);
         Assert.Equal(0, SaveManager.Instance.TicketsContinue);
         Assert.NotSame(player, Camera.main.GetComponent<CameraTarget>().TargetObject);
+    }
+
+    [Fact]
+    public void AMagnetPullsTheCoinsWithinItsRadiusOnly()
+    {
+        FreshGame.Start("RandomMission");
+        LevelScene.RegisterPrefabs();
+        GameScene.Build();
+        var magnet = new GameObject("Owner").AddComponent<CoinMagnet>();
+        var coin = Resources.Load<GameObject>("LevelDesign/GameStage/Objects/Coins");
+        var near = Object.Instantiate(coin, new Vector3(2, 0, 0), Quaternion.identity);
+        var far = Object.Instantiate(coin, new Vector3(5, 0, 0), Quaternion.identity);
+        near.GetComponent<CollisionControl2D>().enabled = far.GetComponent<CollisionControl2D>().enabled = false;
+        for (int i = 0; i < 6; i++) Engine.Step(1f / 60f);
+        Assert.True(near.transform.position.x < 2f);
+        Assert.Equal(5f, far.transform.position.x);
     }
 }
