@@ -1,5 +1,5 @@
 // The rules that a level rests on: the generator keeps to its bounds and joins the entrance to the
-// exit; skipped levels raise what a coin is worth; a continue ticket; the coin magnet's reach.
+// exit; skipped levels raise what a coin is worth; a continue by ticket or by ad; the coin magnet's reach.
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -113,6 +113,19 @@ public class LevelRulesTests
         Frames.RunUntil(() => offer == null, 60);
         Assert.Equal(0, SaveManager.Instance.TicketsContinue);
         Assert.NotSame(player, Camera.main.GetComponent<CameraTarget>().TargetObject);
+    }
+
+    [Fact]
+    public void AWatchedAdContinues()
+    {
+        var player = LevelTests.PlayEndless();
+        LevelTests.Kill(player);
+        var offer = GameObject.Find("CanvasTransition/PopupContinue(Clone)").GetComponent<PopupContinueHandler>();
+        offer.OnWatch();
+        Frames.RunUntil(() => offer == null, 600);
+        var again = Camera.main.GetComponent<CameraTarget>().TargetObject;
+        Assert.NotSame(player, again);
+        Assert.Equal(GameManager.Instance.LastCheckpoint, again.transform.position);
     }
 
     [Fact]
