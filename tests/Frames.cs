@@ -35,15 +35,33 @@ public static class FreshGame
         return data;
     }
 
-    /// <summary>Forgets the game's singletons (static _instance or Instance of their own type).</summary>
+    const System.Reflection.BindingFlags Statics = System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly;
+
+    // The game's static flags and numbers as a new process has them, read before any test has run a game.
+    static readonly System.Collections.Generic.List<System.Tuple<System.Reflection.FieldInfo, object>> s_Fresh = ReadFresh();
+
+    static System.Collections.Generic.List<System.Tuple<System.Reflection.FieldInfo, object>> ReadFresh()
+    {
+        var fresh = new System.Collections.Generic.List<System.Tuple<System.Reflection.FieldInfo, object>>();
+        foreach (Type type in typeof(SaveManager).Assembly.GetTypes())
+        {
+            if (type.IsGenericTypeDefinition || type.Name.Contains("<")) continue;
+            foreach (var field in type.GetFields(Statics))
+                if (!field.IsInitOnly && !field.IsLiteral && (field.FieldType.IsPrimitive || field.FieldType.IsEnum || field.FieldType == typeof(string)))
+                    fresh.Add(Tuple.Create(field, field.GetValue(null)));
+        }
+        return fresh;
+    }
+
+    /// <summary>Forgets the game's singletons (static _instance or Instance of their own type) and
+    /// puts its static flags and numbers back as a new process has them.</summary>
     public static void ForgetSingletons()
     {
-        const System.Reflection.BindingFlags all = System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic;
         foreach (Type type in typeof(SaveManager).Assembly.GetTypes())
-            foreach (var field in type.GetFields(all))
+            foreach (var field in type.GetFields(Statics))
                 if ((field.Name == "_instance" || field.Name == "Instance") && field.FieldType == type && !field.IsInitOnly)
                     field.SetValue(null, null);
-        UISceneHandler.DidInitServices = false;
-        AdHandlerFuse.DidInitialize = false;
+        foreach (var fresh in s_Fresh)
+            fresh.Item1.SetValue(null, fresh.Item2);
     }
 }

@@ -42,9 +42,9 @@ public class LevelTests
         LevelScene.Enter(SceneManager.GetActiveScene().name);
 
         Assert.Equal(mode, GameManager.Instance.Mode);
-        Assert.Equal(rooms, GameObject.Find("GameStage").GetComponentsInChildren<RoomBehaviour>().Length);
+        Assert.Equal(rooms, Find("GameStage").GetComponentsInChildren<RoomBehaviour>().Length);
         var player = Player();
-        Assert.Equal(GameObject.Find("Entrance").transform.position, player.transform.position);
+        Assert.Equal(Find("Entrance").transform.position, player.transform.position);
         Assert.Equal(GameManager.Instance.LastCheckpoint, player.transform.position);
         Assert.Single(GameObject.FindGameObjectsWithTag("Player"));
         Assert.True(player.activeInHierarchy);
@@ -57,7 +57,7 @@ public class LevelTests
         player.transform.position = Object.FindObjectOfType<PickUpExit>().transform.position;
         Frames.RunUntil(() => player.GetComponent<CollisionControl2D>().FrameCollisions.below && player.GetComponent<CharControl>().CurrentJumps == 0, 120);
         Rewired.ReInput.players.GetPlayer(0).SetButton("Jump", true);
-        Frames.RunUntil(() => GameObject.Find("CanvasTransition/Clear") != null, 10);
+        Frames.RunUntil(() => Find("CanvasTransition/Clear") != null, 10);
         Rewired.ReInput.players.GetPlayer(0).SetButton("Jump", false);
     }
 
@@ -78,11 +78,11 @@ public class LevelTests
         coin.transform.position = player.transform.position;
         Frames.RunUntil(() => coin == null, 60);
         Assert.Equal(1, GameManager.Instance.GetCurrentScore());
-        Assert.Equal("000001", GameObject.Find("CanvasUI/Coins").GetComponent<UnityEngine.UI.Text>().text);
+        Assert.Equal("000001", Find("CanvasUI/Coins").GetComponent<UnityEngine.UI.Text>().text);
 
         Leave(player);
         Assert.Equal(0.5f, Time.timeScale);
-        Frames.RunUntil(() => GameObject.Find("GameStage") == null, 600);
+        Frames.RunUntil(() => Find("GameStage") == null, 600);
 
         Assert.Equal(2, GameManager.Instance.CurrentLevel);
         Assert.Equal(1f, Time.timeScale);
@@ -90,7 +90,7 @@ public class LevelTests
         LevelScene.Enter("RandomMission");
         Assert.Equal(1, GameManager.Instance.GetCurrentScore());
         Assert.Same(player, Player());
-        Assert.Equal(GameObject.Find("Entrance").transform.position, player.transform.position);
+        Assert.Equal(Find("Entrance").transform.position, player.transform.position);
     }
 
     /// <summary>Presses and releases a button of the first player, a frame each.</summary>
@@ -102,14 +102,21 @@ public class LevelTests
         Engine.Step(1f / 60f);
     }
 
+    // The active object at that path (the engine's Find also reaches an inactive one under an active root)
+    static GameObject Find(string path)
+    {
+        var go = GameObject.Find(path);
+        return go != null && go.activeInHierarchy ? go : null;
+    }
+
     static GameObject Popup(string name)
     {
-        return GameObject.Find("CanvasTransition/Popup/" + name);
+        return Find("CanvasTransition/Popup/" + name);
     }
 
     static void Confirm()
     {
-        var confirm = GameObject.Find("CanvasTransition/PopupConfirm(Clone)");
+        var confirm = Find("CanvasTransition/PopupConfirm(Clone)");
         Engine.Step(1f / 60f);
         confirm.GetComponent<PopupConfirmHandler>().OnConfirm();
     }
@@ -147,7 +154,7 @@ public class LevelTests
     internal static void Kill(GameObject alien)
     {
         alien.GetComponent<Entity>().TakeDamage(10000, null, new GameObject("Soldier"));
-        Frames.RunUntil(() => GameObject.Find("CanvasTransition/PopupContinue(Clone)") != null, 600);
+        Frames.RunUntil(() => Find("CanvasTransition/PopupContinue(Clone)") != null, 600);
         Engine.Step(1f / 60f);
     }
 
@@ -159,7 +166,7 @@ public class LevelTests
         SaveManager.Instance.AddCoins(150 - SaveManager.Instance.GetCoins());
         player.transform.position += new Vector3(3, 0, 0);
         Kill(player);
-        var offer = GameObject.Find("CanvasTransition/PopupContinue(Clone)").GetComponent<PopupContinueHandler>();
+        var offer = Find("CanvasTransition/PopupContinue(Clone)").GetComponent<PopupContinueHandler>();
         Assert.False(offer.transform.Find("Image/Ticket").gameObject.activeSelf);
         offer.OnPay();
         Frames.RunUntil(() => offer == null, 60);
@@ -172,9 +179,9 @@ public class LevelTests
         // Without coins or tickets the coin button opens the shop; saying no leads to game over.
         for (int i = 0; i < 10; i++) Engine.Step(1f / 60f);
         Kill(again);
-        offer = GameObject.Find("CanvasTransition/PopupContinue(Clone)").GetComponent<PopupContinueHandler>();
+        offer = Find("CanvasTransition/PopupContinue(Clone)").GetComponent<PopupContinueHandler>();
         offer.OnPay();
-        Assert.NotNull(GameObject.Find("CanvasTransition/PopupShop(Clone)"));
+        Assert.NotNull(Find("CanvasTransition/PopupShop(Clone)"));
         Assert.Equal(50, SaveManager.Instance.GetCoins());
         offer.OnCancel();
         Frames.RunUntil(() => Popup("GameOverPopup") != null, 60);
@@ -184,11 +191,11 @@ public class LevelTests
 
         var log = new System.Collections.Generic.List<string>();
         Application.logMessageReceived += (text, trace, type) => log.Add(text);
-        GameObject.Find("CanvasUI").GetComponent<GameOverHandler>().OnShare();
+        Find("CanvasUI").GetComponent<GameOverHandler>().OnShare();
         Assert.Contains(log, line => line.Contains("[Share]"));
 
-        GameObject.Find("CanvasUI").GetComponent<GameOverHandler>().OnRestart();
-        Frames.RunUntil(() => GameObject.Find("GameStage") == null, 600);
+        Find("CanvasUI").GetComponent<GameOverHandler>().OnRestart();
+        Frames.RunUntil(() => Find("GameStage") == null, 600);
         Assert.Equal(62, SaveManager.Instance.GetCoins());
         Assert.Equal(1, GameManager.Instance.CurrentLevel);
         Assert.Equal(0, GameManager.Instance.GetCurrentScore());
@@ -197,7 +204,7 @@ public class LevelTests
 
     static int ShownPowers()
     {
-        return GameObject.Find("CanvasUI/Power List").GetComponentsInChildren<RectTransform>().Count(t => t.name == "PowerIcon(Clone)");
+        return Find("CanvasUI/Power List").GetComponentsInChildren<RectTransform>().Count(t => t.name == "PowerIcon(Clone)");
     }
 
     [Fact]
@@ -216,7 +223,7 @@ public class LevelTests
         Engine.Step(1f / 60f);
         Assert.Equal(0, ShownPowers());
 
-        GameObject.Find("CanvasUI").GetComponent<PowerUpScreenHandler>().ShowPopUp(player);
+        Find("CanvasUI").GetComponent<PowerUpScreenHandler>().ShowPopUp(player);
         Engine.Step(1f / 60f);
         var texts = new[] { 1, 2, 3 }.Select(i => Popup("PowerUpPopup/Selection" + i + "/Text").GetComponent<UnityEngine.UI.Text>().text).ToArray();
         Assert.Equal(3, texts.Distinct().Count());
@@ -239,12 +246,12 @@ public class LevelTests
     public void EnemiesSpawnAsTheirSpawnersSayAndACrateBreaksIntoCoinsAndABarricadeBreaks()
     {
         var player = PlayEndless();
-        var rooms = GameObject.Find("GameStage").GetComponentsInChildren<RoomBehaviour>();
+        var rooms = Find("GameStage").GetComponentsInChildren<RoomBehaviour>();
         // A room whose enemies are gone teleports new ones in when the player enters.
         foreach (var enemy in rooms[2].GetComponentsInChildren<Entity>()) Object.DestroyImmediate(enemy.gameObject);
         player.transform.position = rooms[2].transform.position;
         Frames.RunUntil(() => EnemiesIn(rooms[2]) == 1, 300);
-        Assert.Single(GameObject.Find("CanvasUI/Locators").GetComponentsInChildren<EnemyLocator>());
+        Assert.Single(Find("CanvasUI/Locators").GetComponentsInChildren<EnemyLocator>());
 
         // A scout calls more of the room's enemies; a spawner keeps its total up.
         var scout = Object.Instantiate(Resources.Load<GameObject>(LevelScene.ENEMY), rooms[3].transform);
@@ -297,13 +304,13 @@ public class LevelTests
         spawner.Total = 1;
         waves.Spawners = new[] { spawner };
         Frames.RunUntil(() => GameManager.Instance.CurrentLevel == 2, 200);
-        Assert.Equal("WAVE 2", GameObject.Find("CanvasUI/LVL").GetComponent<UnityEngine.UI.Text>().text);
-        Assert.Equal("WAVE 2", GameObject.Find("CanvasTransition/Clear/Image/Text/Text").GetComponent<UnityEngine.UI.Text>().text);
+        Assert.Equal("WAVE 2", Find("CanvasUI/LVL").GetComponent<UnityEngine.UI.Text>().text);
+        Assert.Equal("WAVE 2", Find("CanvasTransition/Clear/Image/Text/Text").GetComponent<UnityEngine.UI.Text>().text);
         Frames.RunUntil(() => spawner.CurrentSpawns.Count > 0, 600);
 
         Frames.RunUntil(() => GamePauseHandler.Instance.DidGameStart, 600);
         Kill(Player());
-        GameObject.Find("CanvasTransition/PopupContinue(Clone)").GetComponent<PopupContinueHandler>().OnCancel();
+        Find("CanvasTransition/PopupContinue(Clone)").GetComponent<PopupContinueHandler>().OnCancel();
         Frames.RunUntil(() => Popup("GameOverPopup") != null, 60);
         Assert.Equal("000050", Popup("GameOverPopup/Best/Coins").GetComponent<UnityEngine.UI.Text>().text);
         Assert.EndsWith(" 3", Popup("GameOverPopup/Best/Level").GetComponent<UnityEngine.UI.Text>().text);
@@ -332,7 +339,7 @@ public class LevelTests
         Assert.Equal(20, level.score);
         Assert.Equal("000020", Popup("PostStoryPopup/Best/Coins").GetComponent<UnityEngine.UI.Text>().text);
 
-        GameObject.Find("CanvasUI").GetComponent<PostStoryHandler>().OnNextLevel();
+        Find("CanvasUI").GetComponent<PostStoryHandler>().OnNextLevel();
         Frames.RunUntil(() => SceneManager.GetActiveScene().name == "S1L3", 600);
         Assert.Equal(3, GameManager.Instance.CurrentLevel);
     }
@@ -345,10 +352,10 @@ public class LevelTests
         LevelScene.Enter("RandomMission");
         Frames.RunUntil(() => GamePauseHandler.Instance.DidGameStart, 600);
         Leave(Player());
-        Frames.RunUntil(() => GameObject.Find("GameStage") == null, 600);
+        Frames.RunUntil(() => Find("GameStage") == null, 600);
         Assert.Equal(2, GameManager.Instance.CurrentLevel);
         LevelScene.Enter("RandomMission");
-        Assert.Equal(8, GameObject.Find("GameStage").GetComponentsInChildren<RoomBehaviour>().Length);
-        Assert.EndsWith(" 2", GameObject.Find("CanvasUI/LVL").GetComponent<UnityEngine.UI.Text>().text);
+        Assert.Equal(8, Find("GameStage").GetComponentsInChildren<RoomBehaviour>().Length);
+        Assert.EndsWith(" 2", Find("CanvasUI/LVL").GetComponent<UnityEngine.UI.Text>().text);
     }
 }
