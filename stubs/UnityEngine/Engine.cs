@@ -88,6 +88,9 @@ namespace UnityEngine
         /// <summary>Reset, with the fresh first scene named sceneName.</summary>
         public static void Reset(string sceneName)
         {
+            // The scene's objects go first, while the registered prefabs that their OnDestroy may use still stand.
+            foreach (var go in s_Objects.ToArray())
+                if ((object)go.transform.parent == null && !go.m_Asset) DestroyNow(go);
             foreach (var go in s_Objects.ToArray())
                 if ((object)go.transform.parent == null) DestroyNow(go);
             s_Objects.Clear();

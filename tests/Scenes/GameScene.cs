@@ -37,6 +37,7 @@ public static class GameScene
             "Particles/abduct/abduct_anim", "Particles/disintegrate/Disintegrate", "Particles/teleport/teleport_anim",
             "Particles/teleport_weld/tp_anim", "Particles/x2", "Jetpack", "YellowExplosion", "FireBlast" })
             Prefab(path, typeof(ParticleSystem), typeof(ParticleSystemRenderer));
+        Child(Resources.Load<GameObject>("Particles/AlienImpact"), "Sparks", typeof(ParticleSystem));
         Prefab("WallJumpIndicator", typeof(SpriteRenderer));
         var floating = Prefab("UI/InGame/FloatingText", typeof(RectTransform));
         Child(floating, "Text", typeof(RectTransform), typeof(Text));
@@ -60,6 +61,12 @@ public static class GameScene
         var shot = bullet.AddComponent<Bullet>();
         shot.ParticleSmoke = Child(bullet, "Smoke", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
         shot.ParticleTrail = Child(bullet, "Trail", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+        Child(bullet, "Glow", typeof(SpriteRenderer));
+        bullet.GetComponent<BoxCollider2D>().isTrigger = true;
+        bullet.GetComponent<BoxCollider2D>().size = new Vector2(0.25f, 0.25f);
+        var growth = Prefab("Growth", typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(CollisionControl2D));
+        growth.GetComponent<BoxCollider2D>().isTrigger = true;
+        growth.AddComponent<GrowPassive>();
 
         // The alien: its body with physics, life and control, and the rig that DragonBones draws.
         var alien = Prefab("PlayerSprite", typeof(BoxCollider2D));
