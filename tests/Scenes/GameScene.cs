@@ -38,6 +38,8 @@ public static class GameScene
             "Particles/teleport_weld/tp_anim", "Particles/x2", "Jetpack", "YellowExplosion", "FireBlast" })
             Prefab(path, typeof(ParticleSystem), typeof(ParticleSystemRenderer));
         Child(Resources.Load<GameObject>("Particles/AlienImpact"), "Sparks", typeof(ParticleSystem));
+        foreach (string part in new[] { "Direction", "SpriteBot", "SpriteDirection" })
+            Child(Resources.Load<GameObject>("Particles/JumpDust/JumpDust"), part, typeof(ParticleSystem));
         Prefab("WallJumpIndicator", typeof(SpriteRenderer));
         var floating = Prefab("UI/InGame/FloatingText", typeof(RectTransform));
         Child(floating, "Text", typeof(RectTransform), typeof(Text));
@@ -82,6 +84,7 @@ public static class GameScene
         var control = alien.AddComponent<CharControl>();
         control.CloneNumber = -1;
         control.ReceivePlayerInput = true;
+        control.MaxJumps = 2;
     }
 
     /// <summary>An alien as GameManager makes it, placed on the stage and started as OnSceneStart starts the one that the player controls.</summary>
