@@ -1,0 +1,42 @@
+// Combat: an enemy soldier with its AI and rifle walks up to the player's alien, shoots it, and dies of the alien's weapon with its drops.
+using UnityEngine;
+using Xunit;
+
+public class EnemyTests
+{
+    /// <summary>An enemy as its prefab holds it: sprite, body, life, AI and weapon.</summary>
+    public static GameObject Enemy(Vector3 position, int health, params System.Type[] parts)
+    {
+        var enemy = new GameObject("Soldier", typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(CollisionControl2D));
+        enemy.tag = "Enemy";
+        enemy.layer = LayerMask.NameToLayer("Enemies");
+        enemy.transform.position = position;
+        var entity = enemy.AddComponent<Entity>();
+        entity.health = health;
+        entity.timeOut = -1;
+        WeaponTests.Standing(enemy);
+        foreach (var part in parts) enemy.AddComponent(part);
+        return enemy;
+    }
+
+    [Fact]
+    public void SoldierWalksUpShootsTheAlienAndDiesWithItsDrops()
+    {
+        FreshGame.Start("RandomMission");
+        GameScene.RegisterPrefabs();
+        GameScene.Build();
+        WeaponTests.Wall(new Vector3(0, -1.75f, 0), new Vector2(60, 1));
+        var alien = WeaponTests.Standing(GameScene.Alien(0, new Vector3(8, 0, 0)));
+        var life = alien.GetComponent<Entity>();
+        life.health = 40;
+        life.ResetEntity();
+        var soldier = Enemy(new Vector3(-4, 0, 0), 10, typeof(EnemyAIChase), typeof(SoldierShoot));
+        var entity = soldier.GetComponent<Entity>();
+
+        Frames.RunUntil(() => life.GetHealth() + life.GetShield() < life.GetMaxHealth() + life.GetMaxShield(), 600);
+        Assert.True(soldier.transform.position.x > -3);
+        Frames.RunUntil(() => entity.IsDead(), 1200);
+        Assert.True(Object.FindObjectsOfType<PickUpCoin>().Length + Object.FindObjectsOfType<PickupPowerup>().Length > 1);
+        Assert.Equal(1, AchievementManager.Instance.GetAchievements()[AchievementManager.ACHIEVEMENT_ELIMINATE].progress);
+    }
+}
