@@ -1,0 +1,57 @@
+// Combat: a boss goes through its phases under the alien's fire, shielded by its force field at each change, and dies with its drops.
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class BossTests
+{
+    /// <summary>The level's boss bar (CanvasUI/BossLife) and a boss made as its prefab is: sprite, body, life, its parts.</summary>
+    static GameObject Boss(Vector3 position, int health, params System.Type[] parts)
+    {
+        var bar = new GameObject("BossLife", typeof(RectTransform), typeof(Image));
+        bar.transform.SetParent(GameObject.Find("CanvasUI").transform, false);
+        bar.AddComponent<BossLifeHandler>();
+        var boss = EnemyTests.Enemy(position, health);
+        boss.transform.SetParent(GameObject.Find("GameStage").transform);
+        foreach (var part in parts) boss.AddComponent(part);
+        return boss;
+    }
+
+    static GameObject Fighter(int index)
+    {
+        var alien = WeaponTests.Standing(GameScene.Alien(index, Vector3.zero));
+        alien.GetComponent<Entity>().health = 100000;
+        alien.GetComponent<Entity>().ResetEntity();
+        // the player turns the alien to the left, where the boss comes from
+        Rewired.ReInput.players.GetPlayer(0).SetAxis("Walk", -1);
+        Engine.Step(1f / 60f);
+        Rewired.ReInput.players.GetPlayer(0).SetAxis("Walk", 0);
+        return alien;
+    }
+
+    [Fact]
+    public void XMaleGoesThroughItsPhasesAndDiesWithItsDrops()
+    {
+        FreshGame.Start("RandomMission");
+        GameScene.RegisterPrefabs();
+        GameScene.Build();
+        WeaponTests.Wall(new Vector3(0, -1.75f, 0), new Vector2(200, 1));
+        var alien = Fighter(1);
+        var life = alien.GetComponent<Entity>();
+        var boss = Boss(new Vector3(-6, 0, 0), 40, typeof(XMaleBossAI), typeof(XMaleBossSMG), typeof(XMaleBossShotgun),
+            typeof(XMaleBossMissile), typeof(BossForceField), typeof(XMaleBossPhases));
+        boss.GetComponent<XMaleBossAI>().MinX = -100;
+        var phases = boss.GetComponent<XMaleBossPhases>();
+        var entity = boss.GetComponent<Entity>();
+
+        Frames.RunUntil(() => phases.Phase == 2, 3000);
+        Assert.True(life.GetHealth() < life.GetMaxHealth());
+        int shielded = entity.GetHealth();
+        for (int f = 0; f < 150; f++) Engine.Step(1f / 60f);
+        Assert.Equal(shielded, entity.GetHealth());
+        Frames.RunUntil(() => entity.IsDead(), 6000);
+        Assert.Equal(4, phases.Phase);
+        Assert.NotEmpty(Object.FindObjectsOfType<PickupPowerup>());
+        Assert.False(GameObject.Find("CanvasUI").transform.Find("BossLife").gameObject.activeSelf);
+    }
+}
