@@ -70,6 +70,12 @@ public static class GameScene
         growth.GetComponent<BoxCollider2D>().isTrigger = true;
         growth.AddComponent<GrowPassive>();
 
+        // The soldier that the gunship boss summons.
+        var soldier = Prefab("Enemies/SoldierHunter", typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(CollisionControl2D));
+        soldier.tag = "Enemy";
+        soldier.layer = LayerMask.NameToLayer("Enemies");
+        foreach (Type t in new[] { typeof(Entity), typeof(EnemyAIChase), typeof(SoldierShoot) }) soldier.AddComponent(t);
+
         // The alien: its body with physics, life and control, and the rig that DragonBones draws.
         var alien = Prefab("PlayerSprite", typeof(BoxCollider2D));
         alien.tag = "Player";
