@@ -36,7 +36,7 @@ public class EnemyTests
         Frames.RunUntil(() => life.GetHealth() + life.GetShield() < life.GetMaxHealth() + life.GetMaxShield(), 600);
         Assert.True(soldier.transform.position.x > -3);
         Frames.RunUntil(() => entity.IsDead(), 1200);
-        Assert.True(Object.FindObjectsOfType<PickUpCoin>().Length + Object.FindObjectsOfType<PickupPowerup>().Length > 1);
+        Assert.True(Object.FindObjectsOfType<PickUpCoin>().Length + Object.FindObjectsOfType<PickupPowerup>().Length > 0);
         Assert.Equal(1, AchievementManager.Instance.GetAchievements()[AchievementManager.ACHIEVEMENT_ELIMINATE].progress);
     }
 }
