@@ -39,4 +39,24 @@ public class EnemyTests
         Assert.True(Object.FindObjectsOfType<PickUpCoin>().Length + Object.FindObjectsOfType<PickupPowerup>().Length > 0);
         Assert.Equal(1, AchievementManager.Instance.GetAchievements()[AchievementManager.ACHIEVEMENT_ELIMINATE].progress);
     }
+
+    [Fact]
+    public void AlarmDoorSeesTheAlienAndSummonsAScoutThatShootsIt()
+    {
+        FreshGame.Start("RandomMission");
+        GameScene.RegisterPrefabs();
+        GameScene.Build();
+        WeaponTests.Wall(new Vector3(0, -1.75f, 0), new Vector2(60, 1));
+        var alien = WeaponTests.Standing(GameScene.Alien(1, Vector3.zero));
+        alien.GetComponent<ShootBase>().enabled = false;
+        var life = alien.GetComponent<Entity>();
+        life.health = 1000;
+        life.ResetEntity();
+        var door = Enemy(new Vector3(-6, 0, 0), 1000);
+        door.AddComponent<EnemyScoutSpawn>().Enemies.Add("Enemies/SoldierHunter");
+        door.AddComponent<AlarmDoor>();
+
+        Frames.RunUntil(() => Object.FindObjectsOfType<SoldierShoot>().Length == 1, 300);
+        Frames.RunUntil(() => life.GetHealth() < life.GetMaxHealth(), 300);
+    }
 }
