@@ -38,4 +38,33 @@ public class PlayerControlTests
         Frames.RunUntil(() => Mathf.Abs(clone.transform.position.x - alien.transform.position.x) < 2.5f, 300);
         Assert.InRange(Camera.main.transform.position.x, 2f, 7f);
     }
+
+    [Fact]
+    public void OnScreenPadWalksTheAlienAndItsCloneTakesOverWhenItDies()
+    {
+        FreshGame.Start("RandomMission");
+        GameScene.RegisterPrefabs();
+        GameScene.Build();
+        WeaponTests.Wall(new Vector3(0, -1.75f, 0), new Vector2(40, 1));
+        var alien = WeaponTests.Standing(GameScene.Alien(0, Vector3.zero));
+        var clone = WeaponTests.Standing(GameScene.Alien(1, new Vector3(-1, 0, 0)));
+        clone.GetComponent<CharControl>().ReceivePlayerInput = false;
+        clone.GetComponent<CharControl>().CloneNumber = 0;
+        alien.GetComponent<CharControl>().CloneAdd(clone);
+        var pad = new GameObject("Controls", typeof(RectTransform));
+        foreach (string side in new[] { "Left", "Right" })
+            new GameObject(side, typeof(RectTransform), typeof(UnityEngine.EventSystems.EventTrigger)).transform.SetParent(pad.transform, false);
+        var handler = pad.AddComponent<VirtualPadHandler>();
+        Engine.Step(1f / 60f);
+
+        handler.DoRight();
+        Frames.RunUntil(() => alien.transform.position.x > 2, 120);
+        handler.StopMove();
+        Frames.RunUntil(() => Mathf.Abs(alien.GetComponent<CollisionControl2D>().GetVelocity().x) < 0.1f, 60);
+
+        alien.GetComponent<Entity>().TakeDamage(1000, null, new GameObject("Soldier"));
+        Frames.RunUntil(() => clone.GetComponent<CharControl>().CloneNumber == -1, 120);
+        Assert.True(clone.GetComponent<CharControl>().ReceivePlayerInput);
+        Assert.Same(clone, Camera.main.GetComponent<CameraTarget>().TargetObject);
+    }
 }
