@@ -59,4 +59,19 @@ public class WeaponTests
         Assert.True(log.Count == 0, string.Join("\n----\n", log.GetRange(0, System.Math.Min(4, log.Count))));
         Assert.Empty(unhurt);
     }
+
+    [Fact]
+    public void AnAliensDamageUpgradeMakesEachHitStronger()
+    {
+        FreshGame.Start("RandomMission");
+        SaveManager.Instance.AddUpgradeForUnit(0, 3);
+        SaveManager.Instance.AddUpgradeForUnit(0, 3);
+        GameScene.RegisterPrefabs();
+        GameScene.Build();
+        Wall(new Vector3(0, -1.75f, 0), new Vector2(20, 1));
+        Standing(GameScene.Alien(0, Vector3.zero));
+        var enemy = Enemy(new Vector3(2, 0, 0)).GetComponent<Entity>();
+        Frames.RunUntil(() => enemy.GetHealth() < enemy.GetMaxHealth(), 300);
+        Assert.Equal(1000 - 6, enemy.GetHealth());
+    }
 }
