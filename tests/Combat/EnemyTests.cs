@@ -59,4 +59,25 @@ public class EnemyTests
         Frames.RunUntil(() => Object.FindObjectsOfType<SoldierShoot>().Length == 1, 300);
         Frames.RunUntil(() => life.GetHealth() < life.GetMaxHealth(), 300);
     }
+
+    [Fact]
+    public void ScoutSeesTheAlienCountsDownAndSummonsASoldier()
+    {
+        FreshGame.Start("RandomMission");
+        GameScene.RegisterPrefabs();
+        GameScene.Build();
+        WeaponTests.Wall(new Vector3(0, -1.75f, 0), new Vector2(60, 1));
+        var alien = WeaponTests.Standing(GameScene.Alien(1, Vector3.zero));
+        alien.GetComponent<ShootBase>().enabled = false;
+        var scout = Enemy(new Vector3(-5, 0, 0), 1000);
+        var warning = new GameObject("Warning", typeof(TextMesh));
+        warning.transform.SetParent(scout.transform, false);
+        scout.GetComponent<CollisionControl2D>().CollisionMask = 1 << LayerMask.NameToLayer("Default");
+        scout.AddComponent<EnemyScoutSpawn>().Enemies.Add("Enemies/SoldierHunter");
+        scout.AddComponent<EnemyAIScoutRun>();
+
+        Frames.RunUntil(() => warning.GetComponent<TextMesh>().text == "4", 120);
+        Frames.RunUntil(() => Object.FindObjectsOfType<SoldierShoot>().Length == 1, 400);
+        Assert.False(warning.activeSelf);
+    }
 }
