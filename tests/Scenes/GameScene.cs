@@ -88,9 +88,9 @@ public static class GameScene
         alien.AddComponent<AnimatorAliens>();
         alien.AddComponent<PlayerControl>();
         var control = alien.AddComponent<CharControl>();
+        control.MaxJumps = 2;
         control.CloneNumber = -1;
         control.ReceivePlayerInput = true;
-        control.MaxJumps = 2;
     }
 
     /// <summary>An alien as GameManager makes it, placed on the stage and started as OnSceneStart starts the one that the player controls.</summary>
