@@ -36,10 +36,7 @@ public class BossTests
     [Fact]
     public void XMaleGoesThroughItsPhasesAndDiesWithItsDrops()
     {
-        FreshGame.Start("RandomMission");
-        GameScene.RegisterPrefabs();
-        GameScene.Build();
-        WeaponTests.Wall(new Vector3(0, -1.75f, 0), new Vector2(200, 1));
+        WeaponTests.Ground();
         var alien = Fighter(1);
         var life = alien.GetComponent<Entity>();
         var boss = Boss(new Vector3(-6, 0, 0), 40, typeof(XMaleBossAI), typeof(XMaleBossSMG), typeof(XMaleBossShotgun),
@@ -62,10 +59,7 @@ public class BossTests
     [Fact]
     public void HunterGoesThroughItsPhasesAndDiesWithItsDrops()
     {
-        FreshGame.Start("RandomMission");
-        GameScene.RegisterPrefabs();
-        GameScene.Build();
-        WeaponTests.Wall(new Vector3(0, -1.75f, 0), new Vector2(200, 1));
+        WeaponTests.Ground();
         WeaponTests.Wall(new Vector3(2.5f, 0, 0), new Vector2(1, 10));
         var alien = Fighter(1);
         var life = alien.GetComponent<Entity>();
@@ -88,10 +82,7 @@ public class BossTests
     [Fact]
     public void GunshipGoesThroughItsPhasesSummonsSoldiersAndDiesWithItsDrops()
     {
-        FreshGame.Start("RandomMission");
-        GameScene.RegisterPrefabs();
-        GameScene.Build();
-        WeaponTests.Wall(new Vector3(0, -1.75f, 0), new Vector2(200, 1));
+        WeaponTests.Ground();
         WeaponTests.Wall(new Vector3(2.5f, 0, 0), new Vector2(1, 10));
         var alien = Fighter(10);
         var life = alien.GetComponent<Entity>();

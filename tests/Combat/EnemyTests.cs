@@ -22,10 +22,7 @@ public class EnemyTests
     [Fact]
     public void SoldierWalksUpShootsTheAlienAndDiesWithItsDrops()
     {
-        FreshGame.Start("RandomMission");
-        GameScene.RegisterPrefabs();
-        GameScene.Build();
-        WeaponTests.Wall(new Vector3(0, -1.75f, 0), new Vector2(60, 1));
+        WeaponTests.Ground();
         var alien = WeaponTests.Standing(GameScene.Alien(0, new Vector3(8, 0, 0)));
         var life = alien.GetComponent<Entity>();
         life.health = 40;
@@ -43,10 +40,7 @@ public class EnemyTests
     [Fact]
     public void AlarmDoorSeesTheAlienAndSummonsAScoutThatShootsIt()
     {
-        FreshGame.Start("RandomMission");
-        GameScene.RegisterPrefabs();
-        GameScene.Build();
-        WeaponTests.Wall(new Vector3(0, -1.75f, 0), new Vector2(60, 1));
+        WeaponTests.Ground();
         var alien = WeaponTests.Standing(GameScene.Alien(1, Vector3.zero));
         alien.GetComponent<ShootBase>().enabled = false;
         var life = alien.GetComponent<Entity>();
@@ -63,10 +57,7 @@ public class EnemyTests
     [Fact]
     public void ScoutSeesTheAlienCountsDownAndSummonsASoldier()
     {
-        FreshGame.Start("RandomMission");
-        GameScene.RegisterPrefabs();
-        GameScene.Build();
-        WeaponTests.Wall(new Vector3(0, -1.75f, 0), new Vector2(60, 1));
+        WeaponTests.Ground();
         var alien = WeaponTests.Standing(GameScene.Alien(1, Vector3.zero));
         alien.GetComponent<ShootBase>().enabled = false;
         var scout = Enemy(new Vector3(-5, 0, 0), 1000);

@@ -8,10 +8,7 @@ public class PlayerControlTests
     [Fact]
     public void AlienWalksToAWallJumpsGrabsItAndIsFollowed()
     {
-        FreshGame.Start("RandomMission");
-        GameScene.RegisterPrefabs();
-        GameScene.Build();
-        WeaponTests.Wall(new Vector3(0, -1.75f, 0), new Vector2(40, 1));
+        WeaponTests.Ground();
         WeaponTests.Wall(new Vector3(5, 3, 0), new Vector2(1, 10));
         var alien = WeaponTests.Standing(GameScene.Alien(0, Vector3.zero));
         var clone = WeaponTests.Standing(GameScene.Alien(1, new Vector3(-1, 0, 0)));
@@ -42,10 +39,7 @@ public class PlayerControlTests
     [Fact]
     public void OnScreenPadWalksTheAlienAndItsCloneTakesOverWhenItDies()
     {
-        FreshGame.Start("RandomMission");
-        GameScene.RegisterPrefabs();
-        GameScene.Build();
-        WeaponTests.Wall(new Vector3(0, -1.75f, 0), new Vector2(40, 1));
+        WeaponTests.Ground();
         var alien = WeaponTests.Standing(GameScene.Alien(0, Vector3.zero));
         var clone = WeaponTests.Standing(GameScene.Alien(1, new Vector3(-1, 0, 0)));
         clone.GetComponent<CharControl>().ReceivePlayerInput = false;

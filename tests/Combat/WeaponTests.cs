@@ -28,6 +28,15 @@ public class WeaponTests
         return wall;
     }
 
+    /// <summary>A fresh game in a level's scene, with ground under the whole fight.</summary>
+    public static void Ground()
+    {
+        FreshGame.Start("RandomMission");
+        GameScene.RegisterPrefabs();
+        GameScene.Build();
+        Wall(new Vector3(0, -1.75f, 0), new Vector2(200, 1));
+    }
+
     /// <summary>The alien's body as its prefab would set it: as tall as its rig, which stands 1.25 below its
     /// centre, and stopped by the level's ground and obstacles.</summary>
     public static GameObject Standing(GameObject unit)
@@ -46,10 +55,7 @@ public class WeaponTests
         var unhurt = new List<string>();
         for (int i = 0; i < 13; i++)
         {
-            FreshGame.Start("RandomMission");
-            GameScene.RegisterPrefabs();
-            GameScene.Build();
-            Wall(new Vector3(0, -1.75f, 0), new Vector2(20, 1));
+            Ground();
             var alien = Standing(GameScene.Alien(i, Vector3.zero));
             var enemy = Enemy(new Vector3(2, 0, 0)).GetComponent<Entity>();
             for (int f = 0; f < 300 && enemy != null && enemy.GetHealth() == enemy.GetMaxHealth(); f++) Engine.Step(1f / 60f);
@@ -63,12 +69,9 @@ public class WeaponTests
     [Fact]
     public void AnAliensDamageUpgradeMakesEachHitStronger()
     {
-        FreshGame.Start("RandomMission");
+        Ground();
         SaveManager.Instance.AddUpgradeForUnit(0, 3);
         SaveManager.Instance.AddUpgradeForUnit(0, 3);
-        GameScene.RegisterPrefabs();
-        GameScene.Build();
-        Wall(new Vector3(0, -1.75f, 0), new Vector2(20, 1));
         Standing(GameScene.Alien(0, Vector3.zero));
         var enemy = Enemy(new Vector3(2, 0, 0)).GetComponent<Entity>();
         Frames.RunUntil(() => enemy.GetHealth() < enemy.GetMaxHealth(), 300);
