@@ -34,6 +34,8 @@ public class PlayerControlTests
         Frames.RunUntil(() => alien.GetComponent<CollisionControl2D>().FrameCollisions.below, 600);
         Frames.RunUntil(() => Mathf.Abs(clone.transform.position.x - alien.transform.position.x) < 2.5f, 300);
         Assert.InRange(Camera.main.transform.position.x, 2f, 7f);
+        camera.ZoomCamera(5, 0.5f);
+        Frames.RunUntil(() => Mathf.Abs(Camera.main.orthographicSize - 5) < 0.05f, 60);
     }
 
     [Fact]
