@@ -37,6 +37,9 @@ public static class GameScene
             "Particles/abduct/abduct_anim", "Particles/disintegrate/Disintegrate", "Particles/teleport/teleport_anim",
             "Particles/teleport_weld/tp_anim", "Particles/x2", "Jetpack", "YellowExplosion", "FireBlast" })
             Prefab(path, typeof(ParticleSystem), typeof(ParticleSystemRenderer));
+        Child(Resources.Load<GameObject>("Particles/AlienImpact"), "Sparks", typeof(ParticleSystem));
+        foreach (string part in new[] { "Direction", "SpriteBot", "SpriteDirection" })
+            Child(Resources.Load<GameObject>("Particles/JumpDust/JumpDust"), part, typeof(ParticleSystem));
         Prefab("WallJumpIndicator", typeof(SpriteRenderer));
         var floating = Prefab("UI/InGame/FloatingText", typeof(RectTransform));
         Child(floating, "Text", typeof(RectTransform), typeof(Text));
@@ -60,6 +63,18 @@ public static class GameScene
         var shot = bullet.AddComponent<Bullet>();
         shot.ParticleSmoke = Child(bullet, "Smoke", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
         shot.ParticleTrail = Child(bullet, "Trail", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+        Child(bullet, "Glow", typeof(SpriteRenderer));
+        bullet.GetComponent<BoxCollider2D>().isTrigger = true;
+        bullet.GetComponent<BoxCollider2D>().size = new Vector2(0.25f, 0.25f);
+        var growth = Prefab("Growth", typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(CollisionControl2D));
+        growth.GetComponent<BoxCollider2D>().isTrigger = true;
+        growth.AddComponent<GrowPassive>();
+
+        // The soldier that the gunship boss summons.
+        var soldier = Prefab("Enemies/SoldierHunter", typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(CollisionControl2D));
+        soldier.tag = "Enemy";
+        soldier.layer = LayerMask.NameToLayer("Enemies");
+        foreach (Type t in new[] { typeof(Entity), typeof(EnemyAIChase), typeof(SoldierShoot) }) soldier.AddComponent(t);
 
         // The alien: its body with physics, life and control, and the rig that DragonBones draws.
         var alien = Prefab("PlayerSprite", typeof(BoxCollider2D));
@@ -73,6 +88,7 @@ public static class GameScene
         alien.AddComponent<AnimatorAliens>();
         alien.AddComponent<PlayerControl>();
         var control = alien.AddComponent<CharControl>();
+        control.MaxJumps = 2;
         control.CloneNumber = -1;
         control.ReceivePlayerInput = true;
         // What the alien's prefab holds before it starts: the rig's renderer, and the buff list that the power list shows.
