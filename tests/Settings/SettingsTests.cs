@@ -135,6 +135,9 @@ public class SettingsTests : IDisposable
             Assert.Equal(start == 1, SaveManager.Instance.GetAudioOn());
             Assert.Equal(start == 0, music.mute);
             Assert.Equal(start == 1 ? "img_audio_on" : "img_audio_off", iconOf(sound));
+            AudioSource effects = Camera.main.GetComponents<AudioSource>()[1];
+            AudioManager.Instance.PlayOneShot(Resources.Load<AudioClip>("Audio/jump"), 1f);
+            Assert.Equal(start == 1 ? 1 : 0, effects.oneShots.Count);
 
             AudioManager.Instance.PauseBackground(true);
             Assert.False(music.isPlaying);
