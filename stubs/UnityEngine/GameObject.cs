@@ -86,10 +86,6 @@ namespace UnityEngine
                 if (m_Components.Count > 0 && m_Components[0] is RectTransform) return m_Components[0];
                 if (m_Components.Count > 0) return ((Transform)m_Components[0]).ToRectTransform();
             }
-            foreach (RequireComponent r in componentType.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (var required in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
-                    if (required != null && typeof(Component).IsAssignableFrom(required) && GetComponent(required) == null)
-                        AddComponentInternal(required);
             var c = (Component)Activator.CreateInstance(componentType, true);
             c.m_GameObject = this;
             c.name = name;
