@@ -19,7 +19,6 @@ public class AdScene : System.IDisposable
     public AdScene(bool startServices = true, bool firstPlay = false)
     {
         FreshGame.Start("MainMenu");
-        AdHandlerFuse.DidInitialize = false;
         _keep = (condition, stackTrace, type) => Log.Add(type + " " + condition);
         Application.logMessageReceived += _keep;
         if (!firstPlay) SaveManager.Instance.GetInstallTime();
@@ -93,11 +92,10 @@ public class AdScene : System.IDisposable
         return found;
     }
 
-    /// <summary>Forgets the log, and the Fuse flag that outlives a process in no other way.</summary>
+    /// <summary>Forgets the log.</summary>
     public void Dispose()
     {
         Application.logMessageReceived -= _keep;
-        AdHandlerFuse.DidInitialize = false;
     }
 
     public void AssertNoErrors()

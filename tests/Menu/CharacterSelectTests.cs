@@ -138,25 +138,18 @@ public class CharacterSelectTests
         FreshGame.Start("CharacterSelect");
         CharacterScrollerHandler.LastSelectedChar = 0;
         SaveManager.WebDemoMode = true;
-        try
-        {
-            BuildCharacterSelect();
-            Engine.Step();
-            Assert.False(GameObject.Find("Canvas/UIBackButton").activeSelf);
-            Assert.True(GameObject.Find("Canvas/UITutorial").activeSelf);
-            Assert.False(GameObject.Find("Canvas/UICoins/BuyCoins").activeSelf);
-            Assert.Equal(-152f, GameObject.Find("Canvas/UICoins").GetComponent<RectTransform>().anchoredPosition.x);
+        BuildCharacterSelect();
+        Engine.Step();
+        Assert.False(GameObject.Find("Canvas/UIBackButton").activeSelf);
+        Assert.True(GameObject.Find("Canvas/UITutorial").activeSelf);
+        Assert.False(GameObject.Find("Canvas/UICoins/BuyCoins").activeSelf);
+        Assert.Equal(-152f, GameObject.Find("Canvas/UICoins").GetComponent<RectTransform>().anchoredPosition.x);
 
-            var scene = Camera.main.GetComponent<UISceneHandler>();
-            scene.BuyCoins();
-            Assert.Null(GameObject.Find("CanvasTransition/PopupShop(Clone)"));
-            scene.LoadNewSceneWithTransition("MainMenu");
-            Frames.RunUntil(() => GameObject.Find("Canvas") == null, 120);
-            Assert.Equal("CharacterSelect", SceneManager.GetActiveScene().name);
-        }
-        finally
-        {
-            SaveManager.WebDemoMode = false;
-        }
+        var scene = Camera.main.GetComponent<UISceneHandler>();
+        scene.BuyCoins();
+        Assert.Null(GameObject.Find("CanvasTransition/PopupShop(Clone)"));
+        scene.LoadNewSceneWithTransition("MainMenu");
+        Frames.RunUntil(() => GameObject.Find("Canvas") == null, 120);
+        Assert.Equal("CharacterSelect", SceneManager.GetActiveScene().name);
     }
 }

@@ -69,54 +69,46 @@ public class MainMenuTests
     [Fact]
     public void IntroThenWhatsNewOnAnUpdateThenDailyLoginNewsAndRouletteOnTheNextStartsWithBadgeScoresAndCoins()
     {
-        try
-        {
-            FreshGame.Start("MainMenu");
-            SaveManager.Instance.SetGamepad(1);
-            SaveManager.Instance.AddCoins(1234);
-            SaveManager.Instance.SetHighScoreEndless(4321, 7);
-            SagaMapManager.Instance.TriggerPostCredits = true;
-            var menu = BuildMainMenu();
-            var left = menu.transform.Find("Left").GetComponent<RectTransform>();
-            Assert.Equal(-800f, left.anchoredPosition.x);
+        FreshGame.Start("MainMenu");
+        SaveManager.Instance.SetGamepad(1);
+        SaveManager.Instance.AddCoins(1234);
+        SaveManager.Instance.SetHighScoreEndless(4321, 7);
+        SagaMapManager.Instance.TriggerPostCredits = true;
+        var menu = BuildMainMenu();
+        var left = menu.transform.Find("Left").GetComponent<RectTransform>();
+        Assert.Equal(-800f, left.anchoredPosition.x);
 
-            Frames.RunUntil(() => MainMenuScene.OpenPopup("PopupNotif") != null, 300);
+        Frames.RunUntil(() => MainMenuScene.OpenPopup("PopupNotif") != null, 300);
 
-            Assert.Equal(GameMode.ENDLESS, GameManager.Instance.Mode);
-            Assert.NotNull(GameObject.Find("Canvas/7_EndCreds(Clone)"));
-            Assert.Equal("001234", MainMenuScene.Text("Canvas/UICoins/Coins"));
-            Assert.Equal("BEST SCORE:\nLVL 7 - 004321", MainMenuScene.Text("Canvas/Scores/High"));
-            Assert.Equal(-300f, left.anchoredPosition.x);
-            Frames.RunUntil(() => menu.transform.Find("Center/Ehdi").GetComponent<UIHover>() != null, 120);
-            Assert.Equal(Vector3.one, menu.transform.Find("Center/Title").localScale);
-            Assert.NotNull(menu.transform.Find("Left/Story/Glow").GetComponent<RectTransform>());
-            Assert.NotNull(menu.transform.Find("ActivitiesNotif/NotifIcon(Clone)"));
-            Assert.Contains(Application.version, MainMenuScene.Text("CanvasTransition/PopupNotif(Clone)/Image/Title"));
-            Assert.Equal(Application.version, SaveManager.Instance.LastVersion);
-            Assert.Null(MainMenuScene.OpenPopup("PopupDailyLogin"));
+        Assert.Equal(GameMode.ENDLESS, GameManager.Instance.Mode);
+        Assert.NotNull(GameObject.Find("Canvas/7_EndCreds(Clone)"));
+        Assert.Equal("001234", MainMenuScene.Text("Canvas/UICoins/Coins"));
+        Assert.Equal("BEST SCORE:\nLVL 7 - 004321", MainMenuScene.Text("Canvas/Scores/High"));
+        Assert.Equal(-300f, left.anchoredPosition.x);
+        Frames.RunUntil(() => menu.transform.Find("Center/Ehdi").GetComponent<UIHover>() != null, 120);
+        Assert.Equal(Vector3.one, menu.transform.Find("Center/Title").localScale);
+        Assert.NotNull(menu.transform.Find("Left/Story/Glow").GetComponent<RectTransform>());
+        Assert.NotNull(menu.transform.Find("ActivitiesNotif/NotifIcon(Clone)"));
+        Assert.Contains(Application.version, MainMenuScene.Text("CanvasTransition/PopupNotif(Clone)/Image/Title"));
+        Assert.Equal(Application.version, SaveManager.Instance.LastVersion);
+        Assert.Null(MainMenuScene.OpenPopup("PopupDailyLogin"));
 
-            Relaunch();
-            Frames.RunUntil(() => MainMenuScene.OpenPopup("PopupDailyLogin") != null, 300);
-            Assert.Null(MainMenuScene.OpenPopup("PopupNotif"));
-            Assert.Equal(1, DailyManager.Instance.DidDailyLogin);
+        Relaunch();
+        Frames.RunUntil(() => MainMenuScene.OpenPopup("PopupDailyLogin") != null, 300);
+        Assert.Null(MainMenuScene.OpenPopup("PopupNotif"));
+        Assert.Equal(1, DailyManager.Instance.DidDailyLogin);
 
-            DailyManager.Instance.DidDailyLogin = 2;
-            NewsFeedDownloader.DidUpdateNews = true;
-            Relaunch();
-            Frames.RunUntil(() => MainMenuScene.OpenPopup("PopupNewsFeed") != null, 300);
-            Assert.Null(MainMenuScene.OpenPopup("PopupDailyLogin"));
-            Assert.False(NewsFeedDownloader.DidUpdateNews);
+        DailyManager.Instance.DidDailyLogin = 2;
+        NewsFeedDownloader.DidUpdateNews = true;
+        Relaunch();
+        Frames.RunUntil(() => MainMenuScene.OpenPopup("PopupNewsFeed") != null, 300);
+        Assert.Null(MainMenuScene.OpenPopup("PopupDailyLogin"));
+        Assert.False(NewsFeedDownloader.DidUpdateNews);
 
-            Relaunch();
-            Frames.RunUntil(() => MainMenuScene.OpenPopup("PopupNotif") != null, 600);
-            Assert.Null(MainMenuScene.OpenPopup("PopupNewsFeed"));
-            Assert.Equal(LocalizableText.getLocalTextAt("roulette_spin"), MainMenuScene.Text("CanvasTransition/PopupNotif(Clone)/Image/Title"));
-        }
-        finally
-        {
-            // The next test's start is a new process, whose Fuse session is not started yet.
-            AdHandlerFuse.DidInitialize = false;
-        }
+        Relaunch();
+        Frames.RunUntil(() => MainMenuScene.OpenPopup("PopupNotif") != null, 600);
+        Assert.Null(MainMenuScene.OpenPopup("PopupNewsFeed"));
+        Assert.Equal(LocalizableText.getLocalTextAt("roulette_spin"), MainMenuScene.Text("CanvasTransition/PopupNotif(Clone)/Image/Title"));
     }
 
     [Fact]
