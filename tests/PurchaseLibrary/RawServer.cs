@@ -1,5 +1,6 @@
 // Test helper: a loopback HTTP server that answers every request with one fixed reply, or never.
 using System;
+using System.Collections.Generic;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -8,6 +9,8 @@ using System.Threading;
 public sealed class RawServer : IDisposable
 {
     readonly TcpListener m_Listener = new TcpListener(IPAddress.Loopback, 0);
+    // Held, so that a waiting connection is not closed when the collector finalizes it.
+    readonly List<TcpClient> m_Waiting = new List<TcpClient>();
 
     public string BaseUrl { get; private set; }
 
@@ -23,7 +26,7 @@ public sealed class RawServer : IDisposable
                 TcpClient client;
                 try { client = m_Listener.AcceptTcpClient(); }
                 catch (Exception) { return; }
-                if (status == 0) continue;
+                if (status == 0) { lock (m_Waiting) m_Waiting.Add(client); continue; }
                 var stream = client.GetStream();
                 var buffer = new byte[65536];
                 stream.ReadAtLeast(buffer, 1, false);
@@ -36,5 +39,5 @@ public sealed class RawServer : IDisposable
         }) { IsBackground = true }.Start();
     }
 
-    public void Dispose() { m_Listener.Stop(); }
+    public void Dispose() { m_Listener.Stop(); lock (m_Waiting) m_Waiting.ForEach(c => c.Close()); }
 }
