@@ -25,7 +25,8 @@ namespace UnityEngine
 
         public Vector3 localPosition { get { return m_LocalPosition; } set { m_LocalPosition = value; hasChanged = true; } }
 
-        public Quaternion localRotation { get { return m_LocalRotation; } set { m_LocalRotation = value; hasChanged = true; } }
+        // An all-zero rotation, as default(Quaternion) gives, is kept as no rotation.
+        public Quaternion localRotation { get { return m_LocalRotation; } set { m_LocalRotation = value.Equals(default(Quaternion)) ? Quaternion.identity : value; hasChanged = true; } }
 
         public Vector3 localScale { get { return m_LocalScale; } set { m_LocalScale = value; hasChanged = true; } }
 
@@ -40,7 +41,11 @@ namespace UnityEngine
         public Quaternion rotation
         {
             get { return (object)m_Parent == null ? m_LocalRotation : m_Parent.rotation * m_LocalRotation; }
-            set { localRotation = (object)m_Parent == null ? value : Quaternion.Inverse(m_Parent.rotation) * value; }
+            set
+            {
+                if (value.Equals(default(Quaternion))) value = Quaternion.identity;
+                localRotation = (object)m_Parent == null ? value : Quaternion.Inverse(m_Parent.rotation) * value;
+            }
         }
 
         public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }

@@ -1,6 +1,7 @@
 // The daily rewards' jobs through the game's own classes, on a menu scene built as the scene would
 // hold it and with handlers called as their buttons would; then the rules they rest on.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -96,21 +97,36 @@ public class DailyTests : IDisposable
         Frames.RunUntil(() => DailyScene.Open<RoulleteAnimator>() != null);
         Assert.False(button.GetComponent<Button>().interactable);
 
-        var wheel = DailyScene.Open<RoulleteAnimator>();
-        int tickets = Enumerable.Range(0, 12).Sum(SaveManager.Instance.GetTicketsAlien);
-        wheel.DoSpin();
-        Frames.RunUntil(() => !wheel.enabled, 5000, 0.05f);
+        UnityEngine.Random.InitState(3);
+        var pieces = new List<int>();
+        for (int spin = 0; spin < 2; spin++)
+        {
+            if (spin > 0)
+            {
+                Daily.RouletteShow();
+                Engine.Step(1f / 60f);
+            }
+            var wheel = DailyScene.Open<RoulleteAnimator>();
+            int tickets = Enumerable.Range(0, 12).Sum(SaveManager.Instance.GetTicketsAlien);
+            int coins = Coins, continues = SaveManager.Instance.TicketsContinue;
+            wheel.DoSpin();
+            Frames.RunUntil(() => !wheel.enabled, 5000, 0.05f);
 
-        float pointer = (wheel.transform.Find("Spinner").eulerAngles.z + 330f) % 360f;
-        int piece = 5 - Mathf.FloorToInt(pointer / 60f);
-        Assert.Equal(piece, (int)wheel.SpinSelect);
-        int alienTickets = Enumerable.Range(0, 12).Sum(SaveManager.Instance.GetTicketsAlien) - tickets;
-        if (piece == 0)
-            Assert.True(alienTickets == 1 && Coins == 0 || alienTickets == 0 && Coins == 1500);
-        else
-            Assert.Equal(new[] { 0, 700, 0, 100, 300, 0 }[piece], Coins);
-        Assert.Equal(new[] { 0, 0, 1, 0, 0, 3 }[piece], SaveManager.Instance.TicketsContinue);
-        Assert.Equal(2, Daily.CurrentRoulette);
+            float pointer = (wheel.transform.Find("Spinner").eulerAngles.z + 330f) % 360f;
+            int piece = 5 - Mathf.FloorToInt(pointer / 60f);
+            Assert.Equal(piece, (int)wheel.SpinSelect);
+            int alienTickets = Enumerable.Range(0, 12).Sum(SaveManager.Instance.GetTicketsAlien) - tickets;
+            if (piece == 0)
+                Assert.True(alienTickets == 1 && Coins == coins || alienTickets == 0 && Coins == coins + 1500);
+            else
+                Assert.Equal(new[] { 0, 700, 0, 100, 300, 0 }[piece], Coins - coins);
+            Assert.Equal(new[] { 0, 0, 1, 0, 0, 3 }[piece], SaveManager.Instance.TicketsContinue - continues);
+            pieces.Add(piece);
+            wheel.DoSpin();
+            Frames.RunUntil(() => wheel == null);
+        }
+        Assert.NotEqual(pieces[0], pieces[1]);
+        Assert.Equal(1, Daily.CurrentRoulette);
         Frames.RunUntil(() => LocalNotification.Sent.Any(n => n.id == 2 && n.delaySeconds == 4 * 3600));
         Assert.True(Daily.RouletteTimeLeft() > TimeSpan.FromHours(3.9));
     }
