@@ -52,11 +52,11 @@ public class AlarmDoor : MonoBehaviour {
 
 		if (room != null) {                                                                 //find rooms with non-null pos
 			_isLocked = true;                                                               //lock doors if that's the case
-			sendDoorMessage ();
 
 			//save our last bit of data so we can set it later on when the player leaves the building if our door happens to die.
 			_target = target;
             _currentRoom = room.gameObject;                                   //save location of current room
+			sendDoorMessage ();
 		}
 
         // Runs even when no room was found, passing the target saved by the last successful room

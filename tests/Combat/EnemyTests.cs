@@ -1,4 +1,5 @@
 // Combat: an enemy soldier with its AI and rifle walks up to the player's alien, shoots it, and dies of the alien's weapon with its drops.
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -49,7 +50,12 @@ public class EnemyTests
         var door = Enemy(new Vector3(-6, 0, 0), 1000);
         door.AddComponent<EnemyScoutSpawn>().Enemies.Add("Enemies/SoldierHunter");
         door.AddComponent<AlarmDoor>();
+        var room = GameObject.Find("GameStage/Room");
+        var walls = room.AddComponent<RoomBehaviour>();
+        walls.Size = new Vector2(40, 10);
+        walls.MakeWalls(RoomBehaviour.WallLoc.LEFT, RoomBehaviour.WallLoc.RIGHT);
 
+        Frames.RunUntil(() => room.GetComponentsInChildren<WallProperties>().Count(w => w.IsDoor) == 2, 30);
         Frames.RunUntil(() => Object.FindObjectsOfType<SoldierShoot>().Length == 1, 300);
         Frames.RunUntil(() => life.GetHealth() < life.GetMaxHealth(), 300);
     }
