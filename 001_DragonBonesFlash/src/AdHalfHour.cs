@@ -125,7 +125,7 @@ public class AdHalfHour : MonoBehaviour {
     if (didSucceed) {
       Trace.Log("[AdHandler] REWARD SUCCESS");
       SaveManager.Instance.AddCoins(100);
-      AnalyticsManager.Instance.LogSessionCoins(100, 3, GameManager.Instance.GetGameModeLevel());
+      AnalyticsManager.Instance.LogSessionCoins(100, 4, GameManager.Instance.GetGameModeLevel());
       Camera.main.GetComponent<UISceneHandler>().UpdateCoins(100);
       
       GameObject popup = (GameObject) Instantiate(AssetManager.Instance.Load("UI/Popup/PopupNotif"), Vector3.zero, new Quaternion());

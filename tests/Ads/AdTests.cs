@@ -35,7 +35,7 @@ public class AdTests
     }
 
     [Fact]
-    public void HalfHourAdPays100ThenLocksItsButtonUntilTheHalfHourHasRunOut()
+    public void HalfHourAdPays100AsAdsCoinsThenLocksItsButtonUntilTheHalfHourHasRunOut()
     {
         using (var scene = new AdScene())
         {
@@ -47,6 +47,7 @@ public class AdTests
             Frames.RunUntil(() => DailyManager.Instance.IsHalfAdsWaiting());
             Engine.Step();
             Assert.Equal(coins + 100, SaveManager.Instance.GetCoins());
+            Assert.Contains("event Coins From Game Mode > Ads > 0 > 100", scene.Analytics.Hits);
             Assert.Single(FuseSDK.Shown);
             Assert.False(button.GetComponent<Button>().interactable);
             Assert.Null(button.GetComponent<GenericButton>());
