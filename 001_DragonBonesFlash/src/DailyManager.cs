@@ -472,7 +472,7 @@ public class DailyManager
 
     public int GetGameBoostHour()
     {
-        return DateTime.Today.Hour;
+        return DateTime.Now.Hour;
     }
     #endregion
 

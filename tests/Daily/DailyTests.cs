@@ -132,15 +132,18 @@ public class DailyTests : IDisposable
     }
 
     [Fact]
-    public void AnAdTurnsOnTheCoinBoostForTheNextThreeGames()
+    public void AnAdTurnsOnTheCoinBoostForTheNextThreeGamesAndLogsTheHour()
     {
         DailyScene.Build(Morning);
         var button = DailyScene.AdButton("Boost", typeof(DailyBoostHandler));
         Vector3 where = Vector3.zero;
         int plain = GameManager.Instance.CoinSpawnRate(where);
         Frames.RunUntil(() => button.GetComponent<NotifIconHandler>().transform.childCount > 1);
+        int hour = DateTime.Now.Hour;
         button.GetComponent<DailyBoostHandler>().DoActivateBoost();
         Frames.RunUntil(() => !button.GetComponent<Button>().interactable);
+        var hits = GameObject.Find("GAv4").GetComponent<GoogleAnalyticsV4>().Hits;
+        Assert.Contains(hits, h => h == "event Boost Ads > Boost Time > " + hour + " > 0" || h == "event Boost Ads > Boost Time > " + DateTime.Now.Hour + " > 0");
 
         Assert.Equal(3, Daily.GetRemainingGameBoosts());
         for (int game = 0; game < 3; game++)
