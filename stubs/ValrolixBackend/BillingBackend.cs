@@ -4,8 +4,9 @@
  * the request it gets. Every call needs a bearer token. The catalogue lists the SKUs asked for, at
  * the prices it was given; a purchase makes an order and is then refused as unpaid through a push
  * message with status 466 (insufficient balance), so nobody has any purchases (only a test's subclass
- * may settle an order otherwise, through Settle); a fulfilment notice
- * for a known order gets an invoice; user data comes from the users it was given.
+ * may settle an order otherwise, through Settle); a user's purchases are their orders settled as paid
+ * (status 200); a fulfilment notice for a known order gets an invoice; user data comes from the users
+ * it was given.
  */
 using System;
 using System.Collections.Generic;
@@ -25,7 +26,7 @@ namespace ValrolixBackend
 
         readonly HttpListener m_Listener = new HttpListener();
         readonly Dictionary<string, string> m_Registrations = new Dictionary<string, string>();
-        readonly Dictionary<int, string> m_Orders = new Dictionary<int, string>();
+        readonly Dictionary<int, Order> m_Orders = new Dictionary<int, Order>();
         readonly object m_Lock = new object();
         int m_NextOrder = 1000;
         int m_NextInvoice = 5000;
@@ -40,6 +41,15 @@ namespace ValrolixBackend
         public readonly List<KeyValuePair<string, string>> Requests = new List<KeyValuePair<string, string>>();
 
         public string BaseUrl { get; private set; }
+
+        /// <summary>An order: what was bought, by whom, when, and whether it was settled as paid.</summary>
+        class Order
+        {
+            public string Sku;
+            public long UserId;
+            public DateTime Date;
+            public bool Paid;
+        }
 
         /// <summary>The push-message status that settles an order: every order is unpaid.</summary>
         protected virtual int Settle(string sku) { return StatusInsufficientBalance; }
@@ -140,20 +150,35 @@ namespace ValrolixBackend
                     return;
                 }
                 int orderId;
+                int status = Settle(sku);
                 string registration;
                 lock (m_Lock)
                 {
                     orderId = m_NextOrder++;
-                    m_Orders[orderId] = sku;
+                    m_Orders[orderId] = new Order { Sku = sku, UserId = body.ContainsKey("user_id") ? Convert.ToInt64(body["user_id"]) : 0, Date = DateTime.UtcNow, Paid = status == 200 };
                     m_Registrations.TryGetValue(token, out registration);
                 }
                 Reply(context, 200, new Dictionary<string, object> { { "id", orderId } });
                 GCM.Send(registration, new Dictionary<string, object> {
-                    { "orderid", orderId.ToString() }, { "status", Settle(sku).ToString() }, { "sku", sku } });
+                    { "orderid", orderId.ToString() }, { "status", status.ToString() }, { "sku", sku } });
             }
-            else if (request.HttpMethod == "GET" && Regex.IsMatch(path, @"^publishers/\d+/products/\d+/users/\d+/purchases$"))
+            else if (request.HttpMethod == "GET" && (m = Regex.Match(path, @"^publishers/\d+/products/(\d+)/users/(\d+)/purchases$")).Success)
             {
-                Reply(context, 200, new List<object>());
+                int productId = int.Parse(m.Groups[1].Value);
+                long userId = long.Parse(m.Groups[2].Value);
+                var purchases = new List<object>();
+                lock (m_Lock)
+                {
+                    foreach (var order in m_Orders)
+                    {
+                        if (!order.Value.Paid || order.Value.UserId != userId) continue;
+                        double price;
+                        Prices.TryGetValue(order.Value.Sku, out price);
+                        purchases.Add(new Dictionary<string, object> {
+                            { "order_id", order.Key }, { "order_date", order.Value.Date.ToString("o") }, { "product_id", productId }, { "amount", price } });
+                    }
+                }
+                Reply(context, 200, purchases);
             }
             else if (request.HttpMethod == "GET" && (m = Regex.Match(path, @"^publishers/\d+/users/(\d+)$")).Success)
             {

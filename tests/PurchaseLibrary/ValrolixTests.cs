@@ -17,7 +17,7 @@ public class ValrolixTests : IDisposable
     {
     }
 
-    readonly BillingBackend backend = new BillingBackend();
+    readonly PaidBackend backend = new PaidBackend();
     readonly Listener listener = new Listener();
 
     public ValrolixTests()
@@ -52,6 +52,7 @@ public class ValrolixTests : IDisposable
 
     GCMResponse Buy(string sku)
     {
+        listener.Purchase = null;
         var buyer = new GameObject("buyer").AddComponent<Buyer>();
         buyer.StartCoroutine(valrolix.PrePurchaseCoroutine(sku));
         Frames.RunUntil(() => listener.Purchase != null);
@@ -88,14 +89,25 @@ public class ValrolixTests : IDisposable
     }
 
     [Fact]
-    public void ListingPurchasesGivesNone()
+    public void ListingPurchasesGivesTheAskingUsersPaidOrdersOnly()
     {
         Initialize();
+        Buy("package_3000_coins");
+        backend.Paid = true;
+        int paid = Buy("package_12000_coins").orderid;
 
         valrolix.GetPurchases();
         Frames.RunUntil(() => listener.Purchases != null);
-
         Assert.Null(listener.Purchases.httpStatus);
+        PurchaseInfo purchase = Assert.Single(listener.Purchases.response);
+        Assert.Equal(paid, purchase.order_id);
+        Assert.Equal(5, purchase.product_id);
+        Assert.Equal(99.0, purchase.amount);
+
+        System.Environment.SetEnvironmentVariable("REGULARSDK_CREDENTIAL", "token-43;43;09170000001");
+        listener.Purchases = null;
+        valrolix.GetPurchases();
+        Frames.RunUntil(() => listener.Purchases != null);
         Assert.Empty(listener.Purchases.response);
     }
 

@@ -13,14 +13,6 @@ using Xunit;
 
 public class ShopTests : IDisposable
 {
-    /// <summary>The backend stand-in, paid when a test says so.</summary>
-    class PaidBackend : BillingBackend
-    {
-        public bool Paid;
-
-        protected override int Settle(string sku) { return Paid ? 200 : base.Settle(sku); }
-    }
-
     readonly List<string> log;
     readonly Action stopLog;
 
