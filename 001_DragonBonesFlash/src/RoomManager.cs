@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 // DESC: Generates a random stage: a path of rooms joined by doors within the size and count ranges
 // the game manager sets, with the entrance, the exit, and the enemies, civilians, obstacles,
-// sensors and reactors that its biases give
+// sensors and reactors that its biases give; a boss level has its boss in the last room
 public class RoomManager : MonoBehaviour
 {
 	public enum RoomState { EMPTY, ENTERED, CLEARED };
@@ -49,6 +49,8 @@ public class RoomManager : MonoBehaviour
 	public const string SENSOR = "LevelDesign/GameStage/Objects/Sensor";
 	public const string REACTOR = "LevelDesign/GameStage/Objects/Reactor";
 	public const string CIVILIAN = "Civilian";
+	// The five bosses, BOSS + 1 to BOSS + 5, as GameManager.NextBossEnemy picks them (0.2 to 1.0)
+	public const string BOSS = "Enemies/Bosses/Boss";
 
 	public Sprite[] Tiles { get { return _tiles; } }
 
@@ -106,6 +108,8 @@ public class RoomManager : MonoBehaviour
 
 			if (i == rooms - 1)
 				room.Place(EXIT, new Vector3(room.Size.x / 2f - 2f, -room.Size.y / 2f + 1f, 0));
+			if (i == rooms - 1 && (GameManager.Instance.Mode == GameMode.BOSSRUSH || GameManager.Instance.IsCampaignBoss()))
+				room.Place(BOSS + Mathf.RoundToInt(GameManager.Instance.NextBossEnemy() * 5f), new Vector3(0, -room.Size.y / 2f + 1f, 0));
 			if (i == 0)
 			{
 				EntrancePos = room.transform.position + new Vector3(-room.Size.x / 2f + 2f, -room.Size.y / 2f + 1f, 0);

@@ -1,6 +1,6 @@
 // Test helper: what a level's scene adds to GameScene for the generator, the exit and the popups:
 // the prefabs that the rooms place (an enemy, a civilian, the exit, a crate, an obstacle, a
-// sensor, a reactor), and the canvases' popups that pause, continue, game over and stage clear
+// sensor, a reactor, the bosses), and the canvases' popups that pause, continue, game over and stage clear
 // look up (scenes and prefabs are not written).
 using System;
 using UnityEngine;
@@ -24,6 +24,12 @@ public static class LevelScene
     // The enemies that GameManager's lists name; each stands in as the same plain enemy
     static readonly string[] Enemies = { "Enemies/SoldierCareful", "Enemies/SwarmLeader", "Enemies/SoldierHunter", "Enemies/Tank",
         "Enemies/ScoutHelicopter", "Enemies/ShieldSpec", "Enemies/Helicopter", "Enemies/SwordSpec" };
+
+    // The bosses that the generator places on a boss level, made of the boss classes that exist
+    static readonly Type[][] Bosses = {
+        new[] { typeof(XMaleBossAI), typeof(XMaleBossSMG), typeof(XMaleBossShotgun), typeof(XMaleBossMissile), typeof(BossForceField), typeof(XMaleBossPhases) },
+        new[] { typeof(HunterBossGuns), typeof(HunterBossHMissiles), typeof(BossForceField), typeof(HunterBossPhases), typeof(HunterBossMovement) },
+        new[] { typeof(GunshipBossGuns), typeof(GunshipBossHMissiles), typeof(BossForceField), typeof(GunshipBossMovement), typeof(GunshipBossPhases) } };
 
     static GameObject Prefab(string path, string layer, params Type[] components)
     {
@@ -75,6 +81,16 @@ public static class LevelScene
         Prefab(RoomManager.REACTOR, "Enemies");
         Prefab("DoodadFire", "Default");
         Prefab("Civilian", "Doodads", typeof(PickUpCivilian)).tag = "Rescue";
+        for (int b = 1; b <= 5; b++)
+        {
+            var boss = Prefab(RoomManager.BOSS + b, "Enemies", typeof(SpriteRenderer), typeof(CollisionControl2D), typeof(Entity));
+            boss.tag = "Enemy";
+            boss.GetComponent<Entity>().health = 40;
+            boss.GetComponent<Entity>().timeOut = -1;
+            foreach (string part in new[] { "LaserCenter", "LaserLeft", "LaserRight", "Armature" })
+                UI(boss, part).SetActive(part == "Armature");
+            foreach (Type t in Bosses[(b - 1) % Bosses.Length]) boss.AddComponent(t);
+        }
         foreach (string popup in new[] { "UI/Popup/PopupConfirm", "UI/Popup/PopupNotif", "UI/Popup/PopupDailyQuests" })
         {
             var confirm = Prefab(popup, "UI");
@@ -175,6 +191,7 @@ public static class LevelScene
         UI(icon, "Ammo/Text", typeof(Text));
         icon.SetActive(false);
         ui.transform.Find("Power List").GetComponent<PowerListHandler>().Prefab = icon;
+        UI(ui, "BossLife", typeof(Image), typeof(BossLifeHandler));
         ui.AddComponent<GamePauseHandler>();
         ui.AddComponent<GameOverHandler>();
         ui.AddComponent<PowerUpScreenHandler>();

@@ -344,12 +344,22 @@ public class LevelTests
         Assert.Equal(3, GameManager.Instance.CurrentLevel);
     }
 
+    /// <summary>The one boss of a boss level, which stands in its last room.</summary>
+    static string LastRoomBoss()
+    {
+        var rooms = Find("GameStage").GetComponentsInChildren<RoomBehaviour>();
+        var boss = Assert.Single(Find("GameStage").GetComponentsInChildren<Entity>(), e => e.name.StartsWith("Boss"));
+        Assert.Same(rooms[rooms.Length - 1].transform, boss.transform.parent);
+        return boss.name;
+    }
+
     [Fact]
-    public void ABossRushStageClearLeadsToTheNextBossLevel()
+    public void ABossRushStageClearLeadsToTheNextBossLevelWithAnotherBoss()
     {
         Menu();
         Camera.main.GetComponent<UISceneHandler>().StartBossGameManager();
         LevelScene.Enter("RandomMission");
+        string boss = LastRoomBoss();
         Frames.RunUntil(() => GamePauseHandler.Instance.DidGameStart, 600);
         Leave(Player());
         Frames.RunUntil(() => Find("GameStage") == null, 600);
@@ -357,5 +367,18 @@ public class LevelTests
         LevelScene.Enter("RandomMission");
         Assert.Equal(8, Find("GameStage").GetComponentsInChildren<RoomBehaviour>().Length);
         Assert.EndsWith(" 2", Find("CanvasUI/LVL").GetComponent<UnityEngine.UI.Text>().text);
+        Assert.NotEqual(boss, LastRoomBoss());
+    }
+
+    [Fact]
+    public void TheCampaignsBossLevelHoldsABossInItsLastRoom()
+    {
+        Menu();
+        GameManager.Instance.Mode = GameMode.CAMPAIGN;
+        GameManager.Instance.StartNewCampaignGame(1, 11);
+        LevelScene.Enter("RandomMission");
+        Assert.Equal(8, Find("GameStage").GetComponentsInChildren<RoomBehaviour>().Length);
+        LastRoomBoss();
+        Assert.Empty(LevelScene.Errors);
     }
 }
