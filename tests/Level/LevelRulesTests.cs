@@ -87,10 +87,13 @@ public class LevelRulesTests
     }
 
     [Fact]
-    public void SkippedLevelsStartEndlessFurtherOnWithCoinsWorthMore()
+    public void LevelsSkippedInThePopupStartEndlessFurtherOnWithCoinsWorthMore()
     {
         LevelTests.Menu();
-        GameManager.Instance.SkippedLevels = 8;
+        var popup = new GameObject("Popup", typeof(SkipStageHandler)); // as character select opens it on UIStart
+        popup.GetComponent<SkipStageHandler>().OnPopUp();
+        popup.GetComponent<SkipStageHandler>().OnSkip(8);
+        Assert.False(popup.activeSelf);
         Camera.main.GetComponent<UISceneHandler>().StartEndlessGameManager();
         LevelScene.Enter("RandomMission");
         Assert.Equal(8, GameManager.Instance.CurrentLevel);
