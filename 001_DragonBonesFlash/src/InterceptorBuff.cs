@@ -11,16 +11,24 @@ public class InterceptorBuff : BuffBase
 		_weapon = GetComponent<ShootBase>();
 		if (_weapon != null)
 		{
-			_wasIntercept = _weapon.BulletIntercept;
+			// A buff already running holds the weapon's own value
+			InterceptorBuff first = GetComponent<InterceptorBuff>();
+			_wasIntercept = first != this ? first._wasIntercept : _weapon.BulletIntercept;
 			_weapon.BulletIntercept = true;
 		}
 		DisplayIcon = AssetManager.Instance.LoadSprite("Sprites/Powerups/asset_interceptor");
 		Apply(gameObject, gameObject, 10f);
 	}
 
+	// Interception ends with the last interceptor buff
 	void OnDestroy()
 	{
-		if (_weapon != null) _weapon.BulletIntercept = _wasIntercept;
+		if (_weapon == null) return;
+		foreach (InterceptorBuff other in GetComponents<InterceptorBuff>())
+		{
+			if (other != this && other._duration > 0) return;
+		}
+		_weapon.BulletIntercept = _wasIntercept;
 	}
 
 	void Update()

@@ -237,6 +237,22 @@ public class LevelTests
         Assert.True(control.enabled);
     }
 
+    [Fact]
+    public void OverlappingInterceptorsKeepInterceptionOnUntilTheLastEnds()
+    {
+        var player = PlayEndless();
+        var weapon = player.GetComponent<ShootBase>();
+        bool own = weapon.BulletIntercept;
+        player.AddComponent<InterceptorBuff>(); // as PickupPowerup gives each
+        float start = Time.time;
+        Frames.RunUntil(() => Time.time > start + 5f, 400);
+        var second = player.AddComponent<InterceptorBuff>();
+        Frames.RunUntil(() => player.GetComponents<InterceptorBuff>().Length == 1, 400);
+        Assert.True(weapon.BulletIntercept);
+        Frames.RunUntil(() => second == null, 400);
+        Assert.Equal(own, weapon.BulletIntercept);
+    }
+
     static int EnemiesIn(RoomBehaviour room)
     {
         return room.GetComponentsInChildren<Entity>().Count(e => e.tag == "Enemy");
