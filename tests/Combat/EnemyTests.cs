@@ -39,7 +39,7 @@ public class EnemyTests
     }
 
     [Fact]
-    public void AlarmDoorSeesTheAlienAndSummonsAScoutThatShootsIt()
+    public void AlarmDoorSeesTheAlienLocksItsRoomAndSummonsAScoutThatShootsIt()
     {
         WeaponTests.Ground();
         var alien = WeaponTests.Standing(GameScene.Alien(1, Vector3.zero));
