@@ -2,8 +2,8 @@
  * Stand-ins for Unity's rendering types. Nothing is drawn: textures, sprites, materials, property
  * blocks, meshes and renderers hold the values set on them. A Texture2D reads
  * its size from the PNG or JPEG bytes it loads and encodes itself to PNG (those bytes, or a blank
- * image of its size). A renderer counts as visible while it is enabled, active and inside the
- * view of an enabled camera (see Camera).
+ * image of its size, as after ReadPixels, since the screen is blank). A renderer counts as visible
+ * while it is enabled, active and inside the view of an enabled camera (see Camera).
  */
 using System;
 using System.Collections.Generic;
@@ -45,6 +45,11 @@ namespace UnityEngine
             m_Encoded = (byte[])data.Clone();
             return true;
         }
+
+        /// <summary>Reads the screen into the texture; the screen is blank, so the texture becomes blank.</summary>
+        public void ReadPixels(Rect source, int destX, int destY) { m_Encoded = null; }
+
+        public void Apply() { }
 
         /// <summary>The PNG bytes this texture was loaded from, else a blank (transparent) PNG of its size.</summary>
         public byte[] EncodeToPNG()
