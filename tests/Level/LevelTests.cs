@@ -189,10 +189,14 @@ public class LevelTests
         Assert.Equal("000012", Popup("GameOverPopup/Best/Coins").GetComponent<UnityEngine.UI.Text>().text);
         Assert.Equal(12, SaveManager.Instance.GetHighScoreEndless());
 
-        var log = new System.Collections.Generic.List<string>();
-        Application.logMessageReceived += (text, trace, type) => log.Add(text);
+        // Share saves the screen as a PNG at the end of the frame and starts Android's ACTION_SEND with it.
+        string png = Application.persistentDataPath + "/share.png";
         Find("CanvasUI").GetComponent<GameOverHandler>().OnShare();
-        Assert.Contains(log, line => line.Contains("[Share]"));
+        Engine.Step(1f / 60f);
+        Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, System.IO.File.ReadAllBytes(png).Take(4));
+        var activity = new AndroidJavaClass("com.unity3d.player.UnityPlayer").GetStatic<AndroidJavaObject>("currentActivity");
+        Assert.Contains("startActivity(android.content.Intent{setAction(android.intent.action.SEND); setType(image/png); "
+            + "putExtra(android.intent.extra.STREAM, android.net.Uri.parse(file://" + png + "))})", activity.Calls);
 
         Find("CanvasUI").GetComponent<GameOverHandler>().OnRestart();
         Frames.RunUntil(() => Find("GameStage") == null, 600);
