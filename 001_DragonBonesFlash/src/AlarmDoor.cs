@@ -57,11 +57,8 @@ public class AlarmDoor : MonoBehaviour {
 			_target = target;
             _currentRoom = room.gameObject;                                   //save location of current room
 			sendDoorMessage ();
+			gameObject.GetComponent<EnemyScoutSpawn>().Summon(_target, room);
 		}
-
-        // Runs even when no room was found, passing the target saved by the last successful room
-        // lookup.
-        gameObject.GetComponent<EnemyScoutSpawn>().Summon(_target, room);
     }
 
     void OnVisionLost() {

@@ -109,6 +109,7 @@ public class AppAds : MonoBehaviour
                 }
                 else
                 {
+                    AudioManager.Instance.PauseBackground(false);
                     callback(false);
                 }
                 

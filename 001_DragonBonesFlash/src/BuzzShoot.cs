@@ -59,8 +59,8 @@ public class BuzzShoot : ShootBase {
 		}
 
 		//upgrade path 3
-		if (SaveManager.Instance.GetUpgradeForUnit (10, 2) > 0) {
-			this.BulletHP += SaveManager.Instance.GetUpgradeForUnit (10, 2);
+		if (SaveManager.Instance.GetUpgradeForUnit (10, 3) > 0) {
+			this.BulletHP += SaveManager.Instance.GetUpgradeForUnit (10, 3);
 		}
 
 

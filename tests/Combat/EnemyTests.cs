@@ -61,6 +61,24 @@ public class EnemyTests
     }
 
     [Fact]
+    public void AlarmDoorSummonsNoScoutForATargetOutsideEveryRoom()
+    {
+        WeaponTests.Ground();
+        var room = GameObject.Find("GameStage/Room");
+        room.transform.position = new Vector3(-6, 0, 0);
+        room.GetComponent<BoxCollider2D>().size = new Vector2(4, 4);
+        var target = new GameObject("Alien", typeof(BoxCollider2D));
+        target.layer = LayerMask.NameToLayer("Players");
+        var door = Enemy(new Vector3(-6, 0, 0), 1000);
+        door.AddComponent<EnemyScoutSpawn>().Enemies.Add("Enemies/SoldierHunter");
+        door.AddComponent<AlarmDoor>();
+
+        Frames.RunUntil(() => target.transform.childCount > 0, 300);
+        for (int i = 0; i < 120; i++) Engine.Step(1f / 60f);
+        Assert.Empty(Object.FindObjectsOfType<SoldierShoot>());
+    }
+
+    [Fact]
     public void ScoutSeesTheAlienCountsDownAndSummonsASoldier()
     {
         WeaponTests.Ground();

@@ -77,4 +77,16 @@ public class WeaponTests
         Frames.RunUntil(() => enemy.GetHealth() < enemy.GetMaxHealth(), 300);
         Assert.Equal(1000 - 6, enemy.GetHealth());
     }
+
+    [Fact]
+    public void BuzzsLevelledUpgradeGivesItsBulletsMoreHitsAndItsUniqueOneNone()
+    {
+        Ground();
+        SaveManager.Instance.AddUpgradeForUnit(10, 3);
+        SaveManager.Instance.AddUpgradeForUnit(10, 3);
+        Assert.Equal(4, GameScene.Alien(10, Vector3.zero).GetComponent<BuzzShoot>().BulletHP);
+        SaveManager.Instance.ResetUpgradeForUnit(10, 3);
+        SaveManager.Instance.AddUpgradeForUnit(10, 2);
+        Assert.Equal(2, GameScene.Alien(10, Vector3.zero).GetComponent<BuzzShoot>().BulletHP);
+    }
 }
