@@ -71,17 +71,17 @@ public class CameraTarget : MonoBehaviour
 
         if (TargetObject != null)
         {
-            if(_rigidBody == null)
+            if(_rigidBody == null || _rigidBody.gameObject != TargetObject)
             {
                 _rigidBody = TargetObject.GetComponent<Rigidbody2D>();
             }
 
-            if (_charControl == null)
+            if (_charControl == null || _charControl.gameObject != TargetObject)
             {
                 _charControl = TargetObject.GetComponent<CharControl>();
             }
 
-            if (_collision2D == null)
+            if (_collision2D == null || _collision2D.gameObject != TargetObject)
             {
                 _collision2D = TargetObject.GetComponent<CollisionControl2D>();
             }

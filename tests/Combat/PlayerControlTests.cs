@@ -36,6 +36,10 @@ public class PlayerControlTests
         Assert.InRange(Camera.main.transform.position.x, 2f, 7f);
         camera.ZoomCamera(5, 0.5f);
         Frames.RunUntil(() => Mathf.Abs(Camera.main.orthographicSize - 5) < 0.05f, 60);
+
+        var other = WeaponTests.Standing(GameScene.Alien(2, new Vector3(-20, 0, 0)));
+        camera.ZoomCamera(8, 0.5f, other);
+        Frames.RunUntil(() => Camera.main.transform.position.x < -15, 300);
     }
 
     [Fact]
