@@ -78,6 +78,11 @@ public class CharacterScrollerHandler : MonoBehaviour
 					Destroy(character.transform.parent.Find("?").gameObject);
 				}
 
+				if (character.transform.Find("AlienTicket(Clone)"))
+				{
+					Destroy(character.transform.Find("AlienTicket(Clone)").gameObject);
+				}
+
 				if(GameManager.Instance.LockedAlienIndices().Contains(i))
 				{
 					GameObject _txtTicket = (GameObject)Instantiate(AssetManager.Instance.Load("UI/AlienTicket"), Vector3.zero, new Quaternion(), character.transform);
@@ -88,6 +93,11 @@ public class CharacterScrollerHandler : MonoBehaviour
 			else
 			{
 				GOMacros.SetScale(character, 0, 0, 0);
+
+				if (character.transform.parent.Find("?"))
+				{
+					Destroy(character.transform.parent.Find("?").gameObject);
+				}
 
 				GameObject _icon = new GameObject();
 				_icon.transform.SetParent(character.transform.parent);

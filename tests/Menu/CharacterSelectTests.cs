@@ -1,4 +1,5 @@
 // Character select: the aliens listed, one chosen and shown, unlocked and upgraded for coins, kept for the game; demo mode.
+using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
@@ -17,6 +18,7 @@ public class CharacterSelectTests
         MainMenuScene.Prefab("UI/Popup/PopupRate", go => { });
         MainMenuScene.Prefab("UI/CoinSparks", go => go.AddComponent<Image>());
         MainMenuScene.Prefab("UI/CoinAnim", go => go.AddComponent<Image>());
+        MainMenuScene.Prefab("UI/AlienTicket", go => go.AddComponent<Text>());
         var canvas = MainMenuScene.Common();
         var popup = MainMenuScene.UI("Popup", canvas, typeof(SkipStageHandler));
         popup.SetActive(false);
@@ -94,6 +96,7 @@ public class CharacterSelectTests
         FreshGame.Start("CharacterSelect");
         CharacterScrollerHandler.LastSelectedChar = 0;
         SaveManager.Instance.AddCoins(2000);
+        SaveManager.Instance.AddTicketsAlien(2, 1);
         var scroller = BuildCharacterSelect();
         Engine.Step();
         Assert.NotNull(GameObject.Find("Canvas/Character Scroller/Scroll View/Viewport/Content/Char1/?"));
@@ -117,6 +120,9 @@ public class CharacterSelectTests
         Assert.True(GameObject.Find("Canvas/Character Info/Image/UpgradesButton").activeSelf);
         Engine.Step();
         Assert.Null(GameObject.Find("Canvas/Character Scroller/Scroll View/Viewport/Content/Char1/?"));
+        var content = GameObject.Find("Canvas/Character Scroller/Scroll View/Viewport/Content").transform;
+        Assert.Single(content.Find("Char2/Image").Cast<Transform>(), t => t.name.StartsWith("AlienTicket"));
+        Assert.Single(content.Find("Char3").Cast<Transform>(), t => t.name == "?");
 
         scroller.DoUpgrade();
         var upgrade = SaveManager.Instance.CharData[1].upgrades[0];
