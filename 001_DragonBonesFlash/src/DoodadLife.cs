@@ -22,7 +22,8 @@ public class DoodadLife : MonoBehaviour
 
     private void Awake()
     {
-        Sprites = new List<Sprite>();
+        if (Sprites == null)
+            Sprites = new List<Sprite>();
         _coin = AssetManager.Instance.Load("LevelDesign/GameStage/Objects/Coins");
     }
 

@@ -74,12 +74,14 @@ public static class LevelScene
         enemy.GetComponent<Entity>().timeOut = -1;
         foreach (string path in Enemies) Resources.Register(path, enemy);
         Prefab(RoomManager.EXIT, "Doodads", typeof(PickUpExit));
-        Prefab(RoomBehaviour.DOODAD, "Doodads", typeof(SpriteRenderer), typeof(Crate), typeof(DoodadLife));
+        var cracked = Sprite.Create(new Texture2D(8, 8), new Rect(0, 0, 8, 8), new Vector2(0.5f, 0.5f));
+        cracked.name = "Cracked";
+        Prefab(RoomBehaviour.DOODAD, "Doodads", typeof(SpriteRenderer), typeof(Crate), typeof(DoodadLife)).GetComponent<DoodadLife>().Sprites = new System.Collections.Generic.List<Sprite> { cracked };
         Prefab("RescueParticle", "Default", typeof(ParticleSystem), typeof(ParticleSystemRenderer));
         Prefab(RoomManager.OBSTACLE, "Obstacles", typeof(ObstacleMove));
         Prefab(RoomManager.SENSOR, "Enemies");
         Prefab(RoomManager.REACTOR, "Enemies");
-        Prefab("DoodadFire", "Default");
+        Prefab("DoodadFire", "Default", typeof(ParticleSystem));
         Prefab("Civilian", "Doodads", typeof(PickUpCivilian)).tag = "Rescue";
         for (int b = 1; b <= 5; b++)
         {

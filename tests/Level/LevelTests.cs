@@ -301,11 +301,17 @@ public class LevelTests
 
         var crate = Object.FindObjectsOfType<DoodadLife>()[0];
         int coins = Object.FindObjectsOfType<PickUpCoin>().Length;
-        for (int hit = 0; hit < 4; hit++) crate.OnHit();
+        crate.Respawn = true;
+        crate.OnHit();
+        Assert.Equal("Cracked", crate.GetComponent<SpriteRenderer>().sprite?.name);
+        for (int hit = 1; hit < 4; hit++) crate.OnHit();
         Assert.Equal(coins + GameManager.Instance.CoinSpawnRate(crate.transform.position) / 2, Object.FindObjectsOfType<PickUpCoin>().Length);
         var wall = new GameObject("Barricade", typeof(SpriteRenderer)).AddComponent<DestructibleLife>();
         for (int hit = 0; hit < 5; hit++) wall.OnHit();
-        Frames.RunUntil(() => crate == null && wall == null, 60);
+        Frames.RunUntil(() => !crate.gameObject.activeSelf && wall == null, 60);
+        crate.GetComponent<SpriteRenderer>().sprite = null;
+        Frames.RunUntil(() => crate.gameObject.activeSelf, 60, 0.25f);
+        Assert.Equal("Cracked", crate.GetComponent<SpriteRenderer>().sprite?.name);
     }
 
     [Fact]
