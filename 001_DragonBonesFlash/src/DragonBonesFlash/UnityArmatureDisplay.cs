@@ -101,10 +101,13 @@ namespace DragonBonesFlash
                 // end.
                 _slot = slotList[slotList.Count - i - 1];
 
-                // A slot without a display writes nothing, so its entries keep whatever the arrays
-                // already held.
+                // A slot without a display gets degenerate triangles, so nothing of it is drawn;
+                // its vertices and UVs keep whatever the arrays already held.
                 if (_slot.getDisplay() == null)
+                {
+                    System.Array.Clear(_triangles, _triangleCount - (i + 1) * 6, 6);
                     continue;
+                }
 
                 // The display supplies eight floats per array: four x,y pairs, one for each quad
                 // corner.
