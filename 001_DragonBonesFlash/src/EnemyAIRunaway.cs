@@ -132,7 +132,7 @@ public class EnemyAIRunaway : EnemyAIBase {
 		float sX1 = Mathf.Sign(_walkSpeed);
 		float sX2 = Mathf.Sign(Mathf.Cos(GOMacros.getAngleTo(gameObject, _lastTarget) * Mathf.Deg2Rad));
 		
-		if (sX1 == sX2) { reverseWalk(); }
+		if (sX1 == sX2) { _resetTime = 0.0f; reverseWalk(); }
 	}
 	
 	// Play AI damage animation

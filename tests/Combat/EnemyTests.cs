@@ -79,6 +79,24 @@ public class EnemyTests
     }
 
     [Fact]
+    public void ARunawayEnemyAtAnEdgeTurnsAwayFromTheAlien()
+    {
+        FreshGame.Start("RandomMission");
+        GameScene.RegisterPrefabs();
+        GameScene.Build();
+        var ground = WeaponTests.Wall(new Vector3(0, -1.75f, 0), new Vector2(10, 1));
+        WeaponTests.Wall(new Vector3(8.5f, -1.75f, 0), new Vector2(6, 1));
+        var alien = WeaponTests.Standing(GameScene.Alien(1, new Vector3(6.6f, 0, 0)));
+        alien.GetComponent<ShootBase>().enabled = false;
+        var enemy = Enemy(new Vector3(3, 0, 0), 1000, typeof(EnemyAIRunaway));
+        Frames.RunUntil(() => enemy.transform.position.x > 3.2f && enemy.GetComponent<CollisionControl2D>().GetVelocity().x == 0, 60);
+
+        // The ground ends under it: it turns its back on the alien and runs.
+        ground.transform.position = new Vector3(enemy.transform.position.x - 4.8f, -1.75f, 0);
+        Frames.RunUntil(() => enemy.transform.position.x < 1, 120);
+    }
+
+    [Fact]
     public void ScoutSeesTheAlienCountsDownAndSummonsASoldier()
     {
         WeaponTests.Ground();
