@@ -8,6 +8,7 @@ public class Entity : MonoBehaviour, IPreloadable {
 	private LifebarScript _lifeBarScript;
 	private CharControl _charControl;
 	private BuffList _buffList;
+	private float _healCarry, _shieldCarry;
 
 	public int health;
 	public int shield;
@@ -335,8 +336,10 @@ public class Entity : MonoBehaviour, IPreloadable {
 					//regen health
 					float heal = _buffList.TotalHealth();
 					float shld = _buffList.TotalShield();
-					heal *= Time.deltaTime;
-					shld *= Time.deltaTime;
+					heal = heal * Time.deltaTime + _healCarry;
+					shld = shld * Time.deltaTime + _shieldCarry;
+					_healCarry = heal - (int)heal;
+					_shieldCarry = shld - (int)shld;
 
 					SetHealth((int)Mathf.Min(GetHealth() + heal, GetMaxHealth()));
 					SetShield((int)Mathf.Min(GetShield() + shld, GetMaxShield()));

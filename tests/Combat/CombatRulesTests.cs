@@ -49,6 +49,21 @@ public class CombatRulesTests
     }
 
     [Fact]
+    public void AHealthBuffHealsItsWholeAmountOverItsTime()
+    {
+        var alien = Alien(0);
+        var entity = alien.GetComponent<Entity>();
+        entity.health = 1000;
+        entity.ResetEntity();
+        entity.SetHealth(500);
+        var buff = new BuffBase(); // as PickupPowerup gives it
+        buff.AddHealth(100, 0, null);
+        buff.Apply(alien, alien, 0.5f);
+        Frames.RunUntil(() => alien.GetComponent<BuffList>()._list.Count == 0, 60);
+        Assert.InRange(entity.GetHealth(), 548, 552);
+    }
+
+    [Fact]
     public void AnEnemyOutOfRangeOrBehindIsNotShot()
     {
         var alien = Alien(1);
