@@ -231,7 +231,7 @@ public class UISceneHandler : MonoBehaviour
             buyButton.GetComponent<Button>().interactable = false;
             Destroy(buyButton.GetComponent<GenericButton>());
             Destroy(buyButton.GetComponent<UnityEngine.EventSystems.EventTrigger>());
-            Destroy(buyButton.transform.Find("sparks"));
+            Destroy(buyButton.transform.Find("sparks").gameObject);
             
             LeanTween.scale(coins.GetComponent<RectTransform>(), Vector3.zero, 0.16f).setDelay(2f).setOnComplete(() =>
             {
