@@ -151,7 +151,7 @@ public class UISelector : MonoBehaviour
             {
                 listCtrl.moveContentBy(-1);
             }
-            else if (_rePlayer.GetAxis("UIVertical") < 0.2f || _rePlayer.GetAxis("UIHorizontal") < 0.2f)
+            else if (_rePlayer.GetAxis("UIVertical") < -0.2f || _rePlayer.GetAxis("UIHorizontal") < -0.2f)
             {
                 listCtrl.moveContentBy(1);
 
@@ -167,7 +167,7 @@ public class UISelector : MonoBehaviour
             {
                 listLayer.snapPrev(1);
             }
-            else if (_rePlayer.GetAxis("UIVertical") < 0.2f || _rePlayer.GetAxis("UIHorizontal") < 0.2f)
+            else if (_rePlayer.GetAxis("UIVertical") < -0.2f || _rePlayer.GetAxis("UIHorizontal") < -0.2f)
             {
                 listLayer.snapNext(1);
             }
