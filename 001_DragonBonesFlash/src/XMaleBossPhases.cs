@@ -44,9 +44,10 @@ public class XMaleBossPhases : MonoBehaviour
             this._guns.Activate(false);
             this._movement.WillFollow = true;
             this._movement.WillRun = false;
-            LeanTween.delayedCall(2f, delegate ()
+            LeanTween.delayedCall(base.gameObject, 2f, delegate ()
             {
-                this._shots.Activate(true);
+                if (this.Phase == 2)
+                    this._shots.Activate(true);
             });
         }
         if (this.Phase == 2 && this._entity.GetPercHealth() <= 0.6f)
@@ -55,9 +56,10 @@ public class XMaleBossPhases : MonoBehaviour
             this._forcefield.Activate(true);
             this._movement.WillPlatform = true;
             this._shots.Activate(false);
-            LeanTween.delayedCall(2f, delegate ()
+            LeanTween.delayedCall(base.gameObject, 2f, delegate ()
             {
-                this._guns.Activate(true);
+                if (this.Phase == 3)
+                    this._guns.Activate(true);
             });
         }
         if (this.Phase == 3 && this._entity.GetPercHealth() <= 0.33333334f)
@@ -68,9 +70,10 @@ public class XMaleBossPhases : MonoBehaviour
             this._movement.WillRun = true;
             this._movement.WillFollow = false;
             this._guns.Activate(false);
-            LeanTween.delayedCall(2f, delegate ()
+            LeanTween.delayedCall(base.gameObject, 2f, delegate ()
             {
-                this._missiles.Activate(true);
+                if (this.Phase == 4)
+                    this._missiles.Activate(true);
             });
         }
     }
