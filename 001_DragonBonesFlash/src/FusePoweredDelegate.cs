@@ -142,12 +142,14 @@ public class FusePoweredDelegate {
 
   /// <summary>
   /// _didShow marks a showing in progress so AdWillClose can tell it apart from any other close.
-  /// Each handler removes itself when it fires, so every showing adds exactly one subscription of
-  /// each.
+  /// Each handler removes itself when it fires, and one left from an earlier showing is removed
+  /// before it is added, so each is subscribed once.
   /// </summary>
   public void SetupCallbacks() {
     _didShow = true;
+    FuseSDK.RewardedAdCompletedWithObject -= FuseSDK_RewardedAdCompletedWithObject;
     FuseSDK.RewardedAdCompletedWithObject += FuseSDK_RewardedAdCompletedWithObject;
+    FuseSDK.AdWillClose -= FuseSDK_AdWillClose;
     FuseSDK.AdWillClose += FuseSDK_AdWillClose;
   }
 
