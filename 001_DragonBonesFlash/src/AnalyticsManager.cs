@@ -144,7 +144,7 @@ public class AnalyticsManager
 	{
 		grabAnalyticsObject ();
 
-		if (name != _currentScene) {
+		if (splitName (name) != _currentScene) {
 			LogScreenExit (_currentScene);
 		}
 
