@@ -230,7 +230,7 @@ public class BuzzShoot : ShootBase {
 		}
 		
 		if (SaveManager.Instance.GetUpgradeForUnit (10, 2) > 0) {
-			if (attempts >= 5) {
+			if (attempts >= 5 && bounceTarget == null) {
 				_returning[bullet] = true;
 				bounceTarget = this.gameObject;
 				LeanTween.delayedCall(this.gameObject, 1f, delegate() {
