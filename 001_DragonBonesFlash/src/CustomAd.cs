@@ -115,6 +115,9 @@ public class CustomAd : MonoBehaviour
                 var oldFile = localPath + oldManifestNode[jsonFilenameIndex];
                 if (IsUnderLocalPath(oldFile))
                     File.Delete(oldFile);
+                var oldIcon = localPath + oldManifestNode[BTN_KEY];
+                if (IsUnderLocalPath(oldIcon))
+                    File.Delete(oldIcon);
             }
         }
 
