@@ -44,11 +44,11 @@ public class DailyBoostHandler : MonoBehaviour
 
             if (LocalizableText.getCurrentLanguage() == SystemLanguage.English.ToString())
             {
-			    gameObject.GetComponentInChildren<Text>().text = LocalizableText.getLocalTextAt("button_coinboost") + 
+			    gameObject.GetComponentInChildren<Text>(true).text = LocalizableText.getLocalTextAt("button_coinboost") + 
   								 "\n" + "For the next " + DailyManager.Instance.GetRemainingGameBoosts() + plural;
             } else
             {
-			    gameObject.GetComponentInChildren<Text>().text = LocalizableText.getLocalTextAt("button_coinboost") + 
+			    gameObject.GetComponentInChildren<Text>(true).text = LocalizableText.getLocalTextAt("button_coinboost") + 
 		  								 "\n" + LocalizableText.getLocalTextAt("button_boost_active1")+ DailyManager.Instance.GetRemainingGameBoosts() + 
 		  								 LocalizableText.getLocalTextAt("button_boost_active2");
             }
