@@ -128,12 +128,12 @@ public class EnemyAIChase : EnemyAIBase {
 	private void jumpChase() {
 		if (_lastTarget == null) { return; }
 
-		_resetTime = 0.2f;
-		
 		float sX1 = Mathf.Sign(_walkSpeed);
 		float sX2 = Mathf.Sign(Mathf.Cos(GOMacros.getAngleTo(gameObject, _lastTarget) * Mathf.Deg2Rad));
 		
 		if (sX1 != sX2) { reverseWalk(); DebugExtension.DebugCircle(gameObject.transform.position, Vector3.forward, Color.cyan, 0.33f, 0.16f, true); }
+
+		_resetTime = 0.2f;
 		
 		if (!IsFlying) {
 			_control2D.setVelocityY(JumpVel);
