@@ -46,6 +46,7 @@ public class EnemySpawner : MonoBehaviour {
 					
 					CurrentSpawns.RemoveAt(i);
 					CurrentSpawns.TrimExcess();
+					i--;
 					
 				} 
 				
@@ -69,7 +70,7 @@ public class EnemySpawner : MonoBehaviour {
 						yield return new WaitForEndOfFrame();
 					}
 						
-					Vector3 offset = gameObject.transform.position + new Vector3( Random.Range( -1, 1 ), Random.Range(1, 2), 0 );
+					Vector3 offset = gameObject.transform.position + new Vector3( Random.Range( -1f, 1f ), Random.Range(1f, 2f), 0 );
 					GameObject _spawnPoof = ( GameObject ) Instantiate( AssetManager.Instance.Load ( "Particles/teleport/teleport_anim" ), offset, new Quaternion() );
 					_spawnPoof.transform.SetParent( GameObject.Find("Enemies").transform );
 					
@@ -83,9 +84,9 @@ public class EnemySpawner : MonoBehaviour {
 						
 						foreach( RoomManager.EnemySpawn spawn in GameManager.Instance.EnemyList ) {
 							current += spawn.chance;
+							chosen = spawn.path;
 							
 							if( weight < current ) {
-								chosen = spawn.path;
 								Debug.Log( "Spawn: " + chosen );
 								break;
 							} else continue;
