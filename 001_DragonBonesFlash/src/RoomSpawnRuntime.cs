@@ -37,9 +37,9 @@ public class RoomSpawnRuntime : MonoBehaviour
 		foreach (RoomManager.EnemySpawn spawn in _behaviour.Manager.EnemyList)
 		{
             val += spawn.chance;
+            enemyId = spawn.path;
             if (rng < val)
 			{
-                enemyId = spawn.path;
                 break;
 			}
 		}
