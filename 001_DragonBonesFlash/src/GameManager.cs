@@ -363,7 +363,7 @@ public class GameManager
 		_aliens.Clear();
 		_aliens.Add(CreateAlien(_startingCharacter));
 
-		AnalyticsService.Manager.LogAlienStart(_aliens[0].name, (int)Mode, (CurrentSector - 1) * 10 + CurrentLevel);
+		AnalyticsService.Manager.LogAlienStart(_aliens[0].name, (int)Mode, GetGameModeLevel());
 
 		ShowAchievements = true;
 		GameStarted = false;
