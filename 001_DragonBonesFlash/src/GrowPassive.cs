@@ -33,7 +33,8 @@ public class GrowPassive : MonoBehaviour {
 
 	void OnDestroy()
 	{
-		Source.explodeParticle(gameObject, 0.25f);
+		if (Source != null && GameObject.Find("GameStage") != null)
+			Source.explodeParticle(gameObject, 0.25f);
 	}
 
 
@@ -73,7 +74,7 @@ public class GrowPassive : MonoBehaviour {
 			if (i_bullet != null)
 			{
 				// Check if hit unit of opposing team, don't kill nodes
-				if (i_bullet.Source.gameObject.tag == "Enemy")
+				if (i_bullet.Source != null && i_bullet.Source.gameObject.tag == "Enemy")
 				{
 					Destroy(i_col.gameObject);
 				}
