@@ -98,6 +98,7 @@ public class GunshipBossPhases : MonoBehaviour
 				summonSoldiers();
 				LeanTween.delayedCall(3f,()=>
 				{
+					if(_laserC == null) return;
 					_laserC.SetActive(true);
 					_laserL.SetActive(true);
 					_laserR.SetActive(true);
@@ -161,6 +162,7 @@ public class GunshipBossPhases : MonoBehaviour
 				_guns.Activate(false);
 				LeanTween.delayedCall(3f,()=>
 				{
+					if(_laserC == null) return;
 					_laserC.SetActive(true);
 					_laserL.SetActive(true);
 					_laserR.SetActive(true);
