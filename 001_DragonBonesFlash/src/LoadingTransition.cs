@@ -126,7 +126,7 @@ public class LoadingTransition : MonoBehaviour
             if (_currentTime <= doorLength)
             {
                 _currentTime += Time.deltaTime;
-                float t = _currentTime;
+                float t = Mathf.Min(_currentTime, doorLength);
                 float d = doorLength;
                 float c = _targetPos - _prevPos;
                 float b = _prevPos;
