@@ -128,8 +128,9 @@ public partial class PopupMovieHandler : MonoBehaviour {
     }
 
     public void ClosePopup() {
+        if (_cancelled) return;
+        _cancelled = true;
         LeanTween.scale(_image, new Vector3(0f, 0f, 0f), 0.15f).setOnComplete(()=>{
-            _cancelled = true;
             Destroy(gameObject);
             if(_closeCallback != null) {
                 _closeCallback();
