@@ -13,6 +13,7 @@ public class DisplacementsEffect : MonoBehaviour {
 	{
 		if ( !DisplacementShader || !DisplacementMaterial )
 		{
+			Graphics.Blit(source, destination);
 			return;
 		}
 		Graphics.Blit(source, destination, DisplacementMaterial, 0);

@@ -17,6 +17,7 @@ public class ObjectGlowsEffect : MonoBehaviour {
 	{
 		if ( !OGShader || !OGMaterial )
 		{
+			Graphics.Blit(source, destination);
 			return;
 		}
 		
