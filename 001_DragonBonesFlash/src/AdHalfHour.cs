@@ -66,7 +66,7 @@ public class AdHalfHour : MonoBehaviour {
     }
     else if (_counter <= 0 && DailyManager.Instance.IsHalfAdsWaiting()) {
       DailyManager.Instance.CheckHalfAdsReset();
-      setWaitingState();
+      if (DailyManager.Instance.IsHalfAdsWaiting()) setWaitingState();
       _counter = 7200;
     }
   }
@@ -92,6 +92,8 @@ public class AdHalfHour : MonoBehaviour {
 
     this.gameObject.GetComponent<NotifIconHandler>().RemoveIcon();
 
+    // One countdown at a time: a refresh replaces the running one.
+    StopAllCoroutines();
     StartCoroutine(timer());
   }
 

@@ -85,7 +85,7 @@ public class AdRoulette : MonoBehaviour {
 
 	void setActiveState()
 	{
-		if(!_hasNotif && DailyManager.Instance.CurrentRoulette > 0)
+		if(!_hasNotif && DailyManager.Instance.CurrentRoulette > 0 && gameObject.GetComponent<AppAds>().IsVideoReady())
 		{
 			_hasNotif = true;
 			gameObject.GetComponent<NotifIconHandler>().AddIcon();

@@ -120,6 +120,11 @@ public class CustomAd : MonoBehaviour
 
         _downloaderFinished = false;
         var jsonImages = Json.Deserialize(manifestText) as List<object>;
+        if (jsonImages == null) {
+            Debug.LogError("[CustomAd] Manifest is not a list: " + manifestText);
+            _downloaderFinished = true;
+            yield break;
+        }
 
         for (int i = 0; i < jsonImages.Count; i++) {
             var node = jsonImages[i] as Dictionary<string, object>;

@@ -151,9 +151,9 @@ public class DailyManager
             TemporalY = TemporalY.AddSeconds(-TemporalY.Second);
 
             DateTime TemporalX = GetNetworkTimeSaved();
-            TemporalX = TemporalX.AddHours(-TemporalY.Hour);
-            TemporalX = TemporalX.AddMinutes(-TemporalY.Minute);
-            TemporalX = TemporalX.AddSeconds(-TemporalY.Second);
+            TemporalX = TemporalX.AddHours(-TemporalX.Hour);
+            TemporalX = TemporalX.AddMinutes(-TemporalX.Minute);
+            TemporalX = TemporalX.AddSeconds(-TemporalX.Second);
 
             int Hours = 0;
 

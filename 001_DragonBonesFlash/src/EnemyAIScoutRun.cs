@@ -209,7 +209,7 @@ public class EnemyAIScoutRun : EnemyAIBase {
 	private void spawnNewEnemies() {
 		_didSpawn = true;
 
-		gameObject.GetComponent<EnemyScoutSpawn>().Summon(_currentTarget, null);
+		gameObject.GetComponent<EnemyScoutSpawn>().Summon(_currentTarget != null ? _currentTarget : _lastTarget, null);
 	}
 
 	// Destroy additional gameobjects

@@ -256,7 +256,7 @@ public class FireShoot : ShootBase
 					if (SaveManager.Instance.GetUpgradeForUnit(0x8, 0x2) > 0)
 					{
 						// Explode again if enemy is killed by this bullet
-						if (i_g.GetComponent<Entity>().GetHealth() < bullet.Damage)
+						if (i_g.GetComponent<Entity>().GetHealth() <= 0)
 						{
 							_explodeScale = 2f;
 							explosion(bullet);

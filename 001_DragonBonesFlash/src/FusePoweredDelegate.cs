@@ -15,7 +15,7 @@ public class FusePoweredDelegate {
   private List<string> _zonesDaily;
   /// <summary>
   /// Per-zone flag that is true from a preload request until an availability response finds the
-  /// zone filled or ShowAd clears it.
+  /// zone filled or reports a failure, or ShowAd clears it.
   /// </summary>
   private Dictionary<string, bool> _isZonePreloading;
 
@@ -71,11 +71,15 @@ public class FusePoweredDelegate {
 
   /// <summary>
   /// The response names no zone, so every zone is checked again and each filled one is marked as no
-  /// longer loading.
+  /// longer loading; a failure marks every zone so, and the next PreloadAd asks again.
   /// </summary>
   private void FuseSDK_AdAvailabilityResponse(bool available, FuseMisc.FuseError error) {
     if (!available) {
       Trace.Log("[AdHandler] FusePowered Is Not Available " + error.ToString());
+      _isZonePreloading[_zoneContinue] = false;
+      foreach (string zone in _zonesDaily) {
+        _isZonePreloading[zone] = false;
+      }
     }
     if (FuseSDK.IsAdAvailableForZoneID(_zoneContinue)) {
       Trace.Log("[AdHandler] FusePowered Is Available " + _zoneContinue);

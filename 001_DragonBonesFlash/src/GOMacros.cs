@@ -195,11 +195,13 @@ public static class GOMacros {
     public static void flipParticleSystem(this GameObject o, bool flipX) {
         var main = o.GetComponent<ParticleSystem>().main;
         Vector3 pos = o.transform.localPosition;
+        // The scale's z is -1 while flipped, so the position changes side only when the state does.
+        if(flipX != o.transform.localScale.z < 0) pos.x *= -1;
         if(flipX) {
             main.startSpeed = new ParticleSystem.MinMaxCurve(0.01f);
             o.gameObject.SetScale(1, 1, -1);
 
-            o.transform.localPosition = new Vector3( pos.x * -1, pos.y, pos.z);
+            o.transform.localPosition = new Vector3( pos.x, pos.y, pos.z);
         } else {
             main.startSpeed = new ParticleSystem.MinMaxCurve(-0.01f);
             o.gameObject.SetScale(1,1,1);

@@ -84,7 +84,7 @@ public class GSGameCenter : GSInterface
 
 		AchievementManager.AchievementData _ad = AchievementManager.Instance.GetAchievements()[id];
 
-		float _pct = (float)_ad.progress / (float)_ad.tiers[_ad.tiers.Count-1];
+		float _pct = 100f * (float)_ad.progress / (float)_ad.tiers[_ad.tiers.Count-1];
 
 		if(_a == null || _a.percentCompleted < _pct)
 		{

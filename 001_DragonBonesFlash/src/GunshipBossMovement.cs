@@ -18,6 +18,7 @@ public class GunshipBossMovement : MonoBehaviour
 		_isRandom = false;
 		_period = 4f;
 		_rest = 0.016f;
+		_randY = RoomCenter.y;
 		StartPatrol();
 		StartRandom();
 

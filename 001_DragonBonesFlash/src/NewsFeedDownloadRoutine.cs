@@ -103,6 +103,10 @@ public class NewsFeedDownloadRoutine : MonoBehaviour
 
 
         var jsonImages = Json.Deserialize(manifestText) as List<object>;
+        if (jsonImages == null) {
+            Debug.LogError("[NewsFeed] Manifest is not a list: " + manifestText);
+            yield break;
+        }
 	
         for (int i = 0; i < jsonImages.Count; i++) {
             var node = jsonImages[i] as Dictionary<string, object>;

@@ -26,7 +26,7 @@ public class NewsFeedLoader : MonoBehaviour
         var manifestNodes = new List<object>();
         try {
             Debug.Log ("[NewsFeed] local Manifest: " + File.ReadAllText(NewsFeedDownloadRoutine.localManifestPath));
-            manifestNodes = Json.Deserialize( File.ReadAllText(NewsFeedDownloadRoutine.localManifestPath) ) as List<object>;
+            manifestNodes = Json.Deserialize( File.ReadAllText(NewsFeedDownloadRoutine.localManifestPath) ) as List<object> ?? manifestNodes;
         }
         catch(Exception){
         }

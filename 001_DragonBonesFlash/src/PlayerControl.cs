@@ -14,7 +14,7 @@ public class PlayerControl : MonoBehaviour
     public float TouchTime = -1;
     public float TouchOffTime = 1;
     public bool TouchDidRelease; // Set to false after first actual touch
-    public float TouchThreshold = Screen.width * 0.008f;
+    public float TouchThreshold; // Screen.width * 0.008f, set in Start
     const float touchOffLimit = 0.06f;
     const float touchVerticalLimit = 50;
     const float touchSwapLimit = 0.3f;

@@ -12,6 +12,7 @@ public class PowerUpScreenHandler : MonoBehaviour
 	List<string> _icons;
 	float _prevZoom;
 	bool _didTake = false;
+	bool _didClose = false;
 
 	void Awake ()
 	{
@@ -207,6 +208,7 @@ public class PowerUpScreenHandler : MonoBehaviour
 	public void ShowPopUp(GameObject newOwner, bool endScene = false)
 	{
 		_didTake = false;
+		_didClose = false;
 
 		_prevZoom = GameObject.Find("Main Camera").GetComponent<Camera>().orthographicSize;
 
@@ -370,6 +372,13 @@ public class PowerUpScreenHandler : MonoBehaviour
 	
 	public void ClosePopUp()
 	{
+		if (_didClose)
+		{
+			return;
+		}
+
+		_didClose = true;
+
 		LeanTween.scale(_selectScreen.transform.Find("PowerUpPopup").gameObject, new Vector3(0,0,0), 0.15F).setOnComplete(() => {
 			_pauseHandler.PauseGameTime(false);
 			_selectScreen.SetActive(false);

@@ -27,11 +27,12 @@ public class ProgressDotsHandler : MonoBehaviour
 
     private void OnDisable()
     {
-
+        StopAllCoroutines();
     }
 
     private void initDots()
     {
+        _dots.Clear();
         _dots.Add(gameObject.transform.Find("Ehdi").gameObject);
         _dots.Add(gameObject.transform.Find("Matta").gameObject);
         _dots.Add(gameObject.transform.Find("Queen").gameObject);
@@ -42,7 +43,7 @@ public class ProgressDotsHandler : MonoBehaviour
         foreach (var dot in _dots)
         {
             dot.GetComponent<Image>().color = Color.clear;
-            dot.AddComponent<UIHover>();
+            if (dot.GetComponent<UIHover>() == null) dot.AddComponent<UIHover>();
             LeanTween.cancel(dot);
         }
     }

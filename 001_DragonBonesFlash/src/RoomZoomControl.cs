@@ -45,7 +45,7 @@ public class RoomZoomControl : MonoBehaviour
     {
         while (gameObject != null)
         {
-            if (gameObject.GetComponent<Renderer>().isVisible) // removing jankyness with the zoom resizing
+            if (gameObject.GetComponent<Renderer>() == null || gameObject.GetComponent<Renderer>().isVisible) // removing jankyness with the zoom resizing
             {
                 searchPlayer();
             }
@@ -152,6 +152,9 @@ public class RoomZoomControl : MonoBehaviour
         } 
         else 
         {
+            // the zoom is over: the offset takes the place that its smoothing was heading for
+            if (_camTarget != null)
+                _camTarget.TargetOffset = new Vector3(_newOffX, _newOffY, _prevOffset.z);
             _camTarget    = null;
             _willUpdate   = false;
         }

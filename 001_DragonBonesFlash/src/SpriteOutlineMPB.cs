@@ -27,7 +27,7 @@ public class SpriteOutlineMPB : MonoBehaviour {
 	private void applyOutlineColor() {
 		Renderer[] renderers = this.gameObject.GetComponentsInChildren<Renderer>(true);
 		foreach (Renderer r in renderers) {
-			Material m = r.material;
+			Material m = r.sharedMaterial;
 			if (m.shader.name.Contains("Master")) {
 				r.GetPropertyBlock(_mpb);
 				

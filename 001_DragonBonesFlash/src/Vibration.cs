@@ -20,7 +20,7 @@ public static class Vibration
 		if (vibrator == null)
 			return;
 		Cancel();
-		vibrator.Call("vibrate");
+		Handheld.Vibrate();
 	}
 
 	public static void Vibrate(long milliseconds)

@@ -40,11 +40,11 @@ public class VirtualPadHandler : MonoBehaviour {
 			_controlImage.sprite = AssetManager.Instance.LoadSprite ("UI/Version6/img_touch_screen");
 		}
 
+		resetScale();
+
 		if (!Application.isMobilePlatform && !Application.isEditor) {
 			_controls.transform.localScale = Vector3.zero;
 		}
-
-		resetScale();
 	}
 
 	private void resetScale() {

@@ -24,11 +24,15 @@ public static class FuseSDK
     /// <summary>Zones shown, in order.</summary>
     public static readonly List<string> Shown = new List<string>();
 
+    /// <summary>Zones asked to preload, in order.</summary>
+    public static readonly List<string> Preloaded = new List<string>();
+
     /// <summary>Forgets the session, the ads shown and the listeners (Engine.Reset).</summary>
     internal static void Forget()
     {
         s_SessionStarted = false;
         Shown.Clear();
+        Preloaded.Clear();
         SessionStartReceived = null;
         SessionLoginError = null;
         GameConfigurationReceived = null;
@@ -55,6 +59,7 @@ public static class FuseSDK
     public static void PreloadAdForZoneID(string zoneId)
     {
         bool available = s_SessionStarted;
+        Preloaded.Add(zoneId);
         Engine.Post(() =>
         {
             if (AdAvailabilityResponse != null)

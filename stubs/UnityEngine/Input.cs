@@ -2,7 +2,7 @@
  * Stand-ins for Unity's device side. Input has no device: no key, button or touch is ever down
  * and the mouse rests at the origin. Screen is landscape 1920x1080 unless the settings
  * UNITY_SCREEN_WIDTH and UNITY_SCREEN_HEIGHT give another size; SetResolution changes it.
- * Handheld.PlayFullScreenMovie returns at once: no movie is played.
+ * Handheld.PlayFullScreenMovie returns at once: no movie is played; Handheld.Vibrate is only logged.
  */
 using System;
 
@@ -75,5 +75,8 @@ namespace UnityEngine
             Debug.Log("Handheld.PlayFullScreenMovie " + path);
             return true;
         }
+
+        /// <summary>There is no device to shake: the vibration is logged.</summary>
+        public static void Vibrate() { Debug.Log("Handheld.Vibrate"); }
     }
 }

@@ -69,7 +69,7 @@ public class GamesServicesTests
     }
 
     [Fact]
-    public void GameCenterReportsProgressAsAShareOfTheLastTierAndOpensItsScreen()
+    public void GameCenterReportsProgressAsAPercentOfTheLastTierAndOpensItsScreen()
     {
         FreshGame.Start("MainMenu");
         AchievementManager.Instance.AddAchievementCounter(AchievementManager.ACHIEVEMENT_STAGES, 25);
@@ -86,7 +86,7 @@ public class GamesServicesTests
         Social.LoadAchievements(a => loaded = a);
         Frames.RunUntil(() => loaded != null, 10);
         var stages = System.Array.Find(loaded, a => a.id == AchievementManager.ACHIEVEMENT_STAGES);
-        Assert.Equal(0.25, stages.percentCompleted, 3);
+        Assert.Equal(25, stages.percentCompleted, 3);
 
         gameCenter.OpenNativeAchievements();
         Assert.Equal(1, ((Local)Social.Active).AchievementsUIShown);

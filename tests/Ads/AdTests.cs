@@ -112,6 +112,8 @@ public class AdTests
             AdHandlerFuse.DidInitialize = true;
             Camera.main.GetComponent<UISceneHandler>().InitializeServices();
             Frames.RunUntil(() => AdScene.HasIcon(button));
+            // Each failed preload is asked for again.
+            Frames.RunUntil(() => FuseSDK.Preloaded.FindAll(z => z == AppAdsSettings.AndroidContinueZoneIdFuse).Count > 1, 600);
             button.DoActivateHalfAds();
             Frames.RunUntil(() => DailyManager.Instance.IsHalfAdsWaiting());
 

@@ -77,4 +77,20 @@ public class WeaponTests
         Frames.RunUntil(() => enemy.GetHealth() < enemy.GetMaxHealth(), 300);
         Assert.Equal(1000 - 6, enemy.GetHealth());
     }
+
+    [Fact]
+    public void AFireBlastExplodesAgainOnlyForAnEnemyItKills()
+    {
+        Ground();
+        SaveManager.Instance.AddUpgradeForUnit(8, 2);
+        Standing(GameScene.Alien(8, Vector3.zero));
+        var shot = Enemy(new Vector3(2, 0, 0)).GetComponent<Entity>();
+        var beside = Enemy(new Vector3(2.8f, 0, 0)).GetComponent<Entity>();
+        shot.health = 1;
+        beside.health = 5;
+        Engine.Step(1f / 60f);
+        Frames.RunUntil(() => shot.GetHealth() < 1, 300);
+        // The killing blast and the one that the kill sets off: 2 damage each.
+        Assert.Equal(1, beside.GetHealth());
+    }
 }
