@@ -146,6 +146,29 @@ public class AnimationTests
         Frames.RunUntil(() => flashing.GetComponent<FlashSprite>() == null && pulsing.GetComponent<PulseSprite>() == null, 60);
         Assert.True(flashing.GetComponent<SpriteRenderer>().enabled);
         Assert.Equal(Vector3.one, pulsing.transform.localScale);
+
+        // A particle emitter flipped, flipped again and set back is where it began.
+        var emitter = new GameObject("Emitter", typeof(ParticleSystem));
+        emitter.transform.localPosition = new Vector3(1, 0, 0);
+        emitter.flipParticleSystem(true);
+        emitter.flipParticleSystem(true);
+        Assert.Equal(new Vector3(-1, 0, 0), emitter.transform.localPosition);
+        emitter.flipParticleSystem(false);
+        Assert.Equal(new Vector3(1, 0, 0), emitter.transform.localPosition);
+    }
+
+    [Fact]
+    public void AnOutlineIsSetThroughEachRenderersPropertiesAndLeavesTheirMaterialShared()
+    {
+        FreshGame.Start();
+        var material = new Material(new Shader { name = "Sprites/Master" });
+        var outlined = new GameObject("Outlined", typeof(SpriteRenderer));
+        new GameObject("Part", typeof(SpriteRenderer)).transform.SetParent(outlined.transform);
+        foreach (var renderer in outlined.GetComponentsInChildren<Renderer>()) renderer.sharedMaterial = material;
+        outlined.AddComponent<SpriteOutlineMPB>();
+        Engine.Step(1f / 60f);
+
+        Assert.All(outlined.GetComponentsInChildren<Renderer>(), r => Assert.Same(material, r.sharedMaterial));
     }
 
     [Fact]
