@@ -323,7 +323,8 @@ public class NewsTests : IDisposable
         Serve("ads", CustomAd.JSON_FILENAME, "<html>moved</html>");
         var ad = HouseAd();
         ad.StartDownloader();
-        Frames.RunUntil(() => log.FindAll(l => l.StartsWith("Exception")).Count == 2);
+        Frames.RunUntil(() => log.FindAll(l => l.StartsWith("Error")).Count == 2);
         Assert.Equal("[]", File.ReadAllText(Local("addata.json")).Trim());
+        Assert.DoesNotContain(log, l => l.StartsWith("Exception"));
     }
 }
