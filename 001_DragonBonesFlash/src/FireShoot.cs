@@ -191,7 +191,7 @@ public class FireShoot : ShootBase
 		if (bullet.HP <= 0)
 		{
 			bullet.DetachParticle();
-			Destroy(bullet);
+			Destroy(bullet.gameObject);
 		}
 	}
 
@@ -223,9 +223,10 @@ public class FireShoot : ShootBase
 	{
 		Collider2D[] i_unitList = Physics2D.OverlapCircleAll(new Vector2(bullet.transform.position.x, bullet.transform.position.y), 2f, TargetFunctions.getTargetMask(gameObject));
 		
+		int i_damage = bullet.Damage;
 		if (SaveManager.Instance.GetUpgradeForUnit(0x8, 0x1) > 0)
 		{
-			bullet.Damage += 3;
+			i_damage += 3;
 		}
 		
 
@@ -235,7 +236,7 @@ public class FireShoot : ShootBase
 			{
 				if (i_g.GetComponent<Entity>().GetHealth() > 0)
 				{
-					i_g.GetComponent<Entity>().TakeDamage(bullet.Damage, bullet, gameObject);
+					i_g.GetComponent<Entity>().TakeDamage(i_damage, bullet, gameObject);
 
 					// Instantiate impact particle
 					GameObject i_destroyParticle = Instantiate(_particleHit, gameObject.transform.position, gameObject.transform.rotation) as GameObject;

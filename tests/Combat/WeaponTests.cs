@@ -105,4 +105,23 @@ public class WeaponTests
         // The killing blast and the one that the kill sets off: 2 damage each.
         Assert.Equal(1, beside.GetHealth());
     }
+
+    [Fact]
+    public void AFireBulletBlastsEachCrateWithTheSameBonusAndIsGoneWhenSpent()
+    {
+        Ground();
+        SaveManager.Instance.AddUpgradeForUnit(8, 1);
+        var fire = Standing(GameScene.Alien(8, Vector3.zero)).GetComponent<FireShoot>();
+        var enemy = Enemy(new Vector3(1, 0, 0)).GetComponent<Entity>();
+        var bullet = new GameObject("FireBall", typeof(BoxCollider2D)).AddComponent<Bullet>();
+        bullet.HP = 2;
+        bullet.Damage = 2;
+        Engine.Step(1f / 60f);
+        var ball = bullet.gameObject;
+        for (int crate = 0; crate < 2; crate++)
+            fire.OnDoodHit(bullet, new GameObject("Crate", typeof(SpriteRenderer), typeof(BoxCollider2D)).AddComponent<DoodadLife>().gameObject);
+        Engine.Step(1f / 60f);
+        Assert.Equal(1000 - 2 * (2 + 3), enemy.GetHealth());
+        Assert.True(ball == null);
+    }
 }
