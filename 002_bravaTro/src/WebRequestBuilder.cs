@@ -100,8 +100,9 @@ namespace bravaTro
                 // The form only provides a header dictionary; with a null body, WWW sends a GET
                 // carrying those headers.
                 WWWForm form = new WWWForm();
-                form.headers[HEADER_KEY_AUTHORIZATION] = string.Format(HEADER_VALUE_AUTHORIZATION_FORMAT, accessToken);
-                return new WWW(requestUrl + requestParameters, null, form.headers);
+                Dictionary<string, string> h = form.headers;
+                h[HEADER_KEY_AUTHORIZATION] = string.Format(HEADER_VALUE_AUTHORIZATION_FORMAT, accessToken);
+                return new WWW(requestUrl + requestParameters, null, h);
             } else
                 return new WWW(requestUrl + requestParameters);
         }

@@ -6,7 +6,8 @@
  * "404 Not Found" and keeps the body in text). Yielding a WWW waits until it is done. A file:// URL
  * reads that file on this machine. The setting UNITY_WWW_MAP points addresses elsewhere: pairs
  * "prefix=replacement" separated by ';' (a URL that starts with prefix is fetched from replacement
- * and the rest of the URL), so that a host the game names can be served on this machine.
+ * and the rest of the URL), so that a host the game names can be served on this machine. Dispose
+ * aborts the request, and reading text, bytes or error afterwards throws.
  */
 using System;
 using System.Collections.Generic;
@@ -24,6 +25,7 @@ namespace UnityEngine
 
         readonly CancellationTokenSource m_Cancel = new CancellationTokenSource();
         volatile bool m_Done;
+        bool m_Disposed;
         byte[] m_Bytes = new byte[0];
         string m_Error;
         Dictionary<string, string> m_ResponseHeaders = new Dictionary<string, string>();
@@ -115,11 +117,13 @@ namespace UnityEngine
 
         public float progress { get { return m_Done ? 1f : 0f; } }
 
-        public string error { get { return m_Done ? m_Error : null; } }
+        public string error { get { NotDisposed(); return m_Done ? m_Error : null; } }
 
-        public byte[] bytes { get { return m_Done ? m_Bytes : new byte[0]; } }
+        public byte[] bytes { get { NotDisposed(); return m_Done ? m_Bytes : new byte[0]; } }
 
-        public string text { get { return m_Done ? Encoding.UTF8.GetString(m_Bytes) : ""; } }
+        public string text { get { NotDisposed(); return m_Done ? Encoding.UTF8.GetString(m_Bytes) : ""; } }
+
+        void NotDisposed() { if (m_Disposed) throw new ObjectDisposedException("WWW"); }
 
         /// <summary>A new texture from the downloaded image: the stand-in's Texture2D reads the bytes
         /// through its LoadImage(byte[]), where it has one.</summary>
@@ -138,7 +142,7 @@ namespace UnityEngine
 
         public override bool keepWaiting { get { return !m_Done; } }
 
-        public void Dispose() { m_Cancel.Cancel(); }
+        public void Dispose() { m_Disposed = true; m_Cancel.Cancel(); }
 
         public static string EscapeURL(string s) { return WebUtility.UrlEncode(s); }
 
@@ -148,20 +152,15 @@ namespace UnityEngine
     public class WWWForm
     {
         readonly List<KeyValuePair<string, string>> m_Fields = new List<KeyValuePair<string, string>>();
-        readonly Dictionary<string, string> m_Headers = new Dictionary<string, string>();
 
         public void AddField(string fieldName, string value) { m_Fields.Add(new KeyValuePair<string, string>(fieldName, value)); }
 
         public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
 
-        /// <summary>Headers for the request; Content-Type is that of a url-encoded form.</summary>
+        /// <summary>Headers for the request, a new dictionary at each call; Content-Type is that of a url-encoded form.</summary>
         public Dictionary<string, string> headers
         {
-            get
-            {
-                if (!m_Headers.ContainsKey("Content-Type")) m_Headers["Content-Type"] = "application/x-www-form-urlencoded";
-                return m_Headers;
-            }
+            get { return new Dictionary<string, string> { { "Content-Type", "application/x-www-form-urlencoded" } }; }
         }
 
         public byte[] data
