@@ -172,8 +172,8 @@ namespace bravaTro
             try
             {
                 string validRespStr = TryGetValidResponseString(result);
-                // A reply with no brace, such as an empty body or a bare value, is not parsed and
-                // gives default(U) while still reporting 200 OK.
+                // A reply with no brace, such as a bare value, is not parsed and gives default(U)
+                // while still reporting 200 OK.
                 if(validRespStr.Contains("{"))
                 {
                     Dictionary<string,object> jsonResponse = (Dictionary<string, object>)Json.Deserialize(validRespStr);
@@ -214,11 +214,11 @@ namespace bravaTro
 
 			// Empty or unparsable text deserialises to null and is treated as a transport failure;
 			// an UnknownHostException error text selects the connection message, and any other
-			// error text selects the generic one.
+			// error text, or none, selects the generic one.
 			object deserializeValue = Json.Deserialize(result.text);
             if (deserializeValue == null)
             {
-                if (result.error.Contains("UnknownHostException") || result.error.Contains("Unable to resolve host"))
+                if (result.error != null && (result.error.Contains("UnknownHostException") || result.error.Contains("Unable to resolve host")))
                 {
                     throw new HttpInternalServerErrorException("Unable to connect to the server. Please try again.");
                 } else

@@ -46,8 +46,8 @@ namespace bravaTro
 		private static ProductData s_productDataCache = null;
 
 		/// <summary>
-		/// Set by the GCM message callback and cleared by PurchaseCoroutine after it parses the
-		/// message held in gcm.
+		/// Set by the GCM message callback and cleared by PurchaseCoroutine before it sends a
+		/// purchase and after it parses the message held in gcm.
 		/// </summary>
 		private bool hasMsg = false;
 		/// <summary>
@@ -449,7 +449,8 @@ namespace bravaTro
 			RegularSDKHelper.ShowLoadingDialog("Purchase", "Processing purchase...");
 			yield return new WaitForSeconds(5);
 			// The request is built only after the 5-second wait, while the loading dialog stays on
-			// screen.
+			// screen. A message that came before it belongs to an earlier purchase.
+			Instance.hasMsg = false;
 			WWW request = PurchaseOperation.WWWBuilder(_config.publisherId, postPurchase, str4);
 
 			while (!request.isDone)
@@ -467,7 +468,8 @@ namespace bravaTro
 			PurchaseResult result = new PurchaseResult();
 			ReceiveMessageResult msgResult = new ReceiveMessageResult();
 			Debug.Log ("Timeout is " + timeOut);
-			Debug.Log("valrolix.cs Request Text: " + request.text + "; Request Error: " + request.error);
+			// A timed-out request was disposed above, so its text can no longer be read.
+			if (!timeOut) Debug.Log("valrolix.cs Request Text: " + request.text + "; Request Error: " + request.error);
 			if (timeOut)
 			{
 				result = ResultParser.TimeoutResult<PurchaseResult, OrderId>();
@@ -527,8 +529,8 @@ namespace bravaTro
 
 		/// <summary>
 		/// Closes the loading dialog opened in PurchaseCoroutine, then shows a modal with one OK
-		/// button whose action is null. Status -1 shows the HTTP description; any other status
-		/// shows the push message's title and message.
+		/// button whose action is null. No push message or status -1 shows the HTTP description;
+		/// any other status shows the push message's title and message.
 		/// </summary>
 		private static void PurchaseFinished(PurchaseResult pResult, HttpStatus status, GCMResponse gcmMsg)
 		{
@@ -541,7 +543,7 @@ namespace bravaTro
 			gmc.negativeButton = null;
 			gmc.title = "Purchase";
 			Debug.Log("valrolix.cs status description: " + status.statusDescription + "; " + status.statusCode);
-			if (gcmMsg.status == -1) {
+			if (gcmMsg == null || gcmMsg.status == -1) {
 				gmc.message = status.statusDescription;
 			} else {
 				gmc.title = gcmMsg.title;

@@ -50,12 +50,12 @@ public class ValrolixTests : IDisposable
         Frames.RunUntil(() => listener.ProductData != null);
     }
 
-    GCMResponse Buy(string sku)
+    GCMResponse Buy(string sku, float deltaTime = 1f / 60f)
     {
         listener.Purchase = null;
         var buyer = new GameObject("buyer").AddComponent<Buyer>();
         buyer.StartCoroutine(valrolix.PrePurchaseCoroutine(sku));
-        Frames.RunUntil(() => listener.Purchase != null);
+        Frames.RunUntil(() => listener.Purchase != null, 20000, deltaTime);
         return listener.PurchaseMessage;
     }
 
@@ -86,6 +86,34 @@ public class ValrolixTests : IDisposable
         Assert.Equal("Insufficient Balance", message.title);
         Assert.Contains(RegularSDKHelper.Shown, s => s.StartsWith("Modal: Insufficient Balance"));
         Assert.False(RegularSDKHelper.LoadingDialogOpen);
+    }
+
+    [Fact]
+    public void APurchaseWithNoAnswerOrNoPushMessageTimesOutAndALateMessageIsNotTheNextOnes()
+    {
+        Initialize();
+        foreach (var server in new[] { new RawServer(0, null), new RawServer(200, "{\"id\": 7}") })
+            using (server)
+            {
+                UseBackend(server.BaseUrl);
+                RegularSDKHelper.Shown.Clear();
+
+                Buy("package_3000_coins", 0.05f);
+
+                Assert.Equal(408, (int)listener.PurchaseStatus.statusCode);
+                Assert.Contains("Modal: Purchase - Request timed out. Please try again.", RegularSDKHelper.Shown);
+                Assert.False(RegularSDKHelper.LoadingDialogOpen);
+            }
+
+        string registrationId = (string)typeof(GCM).GetField("s_RegistrationId", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+        GCM.Send(registrationId, new Dictionary<string, object> { { "orderid", "7" }, { "status", "200" }, { "sku", "package_3000_coins" } });
+        Engine.Step(1f);
+        using (var noMessage = new RawServer(200, "{\"id\": 8}"))
+        {
+            UseBackend(noMessage.BaseUrl);
+            Assert.Null(Buy("package_3000_coins", 0.05f));
+            Assert.Equal(408, (int)listener.PurchaseStatus.statusCode);
+        }
     }
 
     [Fact]
