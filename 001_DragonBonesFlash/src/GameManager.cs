@@ -332,9 +332,9 @@ public class GameManager
 	public void StartNewCampaignGame(int sector, int level)
 	{
 		initRoomGen();
-		updateGeneratorSettings();
 		CurrentSector = sector;
 		CurrentLevel = level;
+		updateGeneratorSettings();
 		TileSet = CurrentSector;
 		CoinMultiplier = 0.0f;
 

@@ -400,5 +400,9 @@ public class LevelTests
         Assert.Equal(8, Find("GameStage").GetComponentsInChildren<RoomBehaviour>().Length);
         LastRoomBoss();
         Assert.Empty(LevelScene.Errors);
+
+        // The next sector's boss level, after that game, gets that sector's enemies.
+        GameManager.Instance.StartNewCampaignGame(2, 11);
+        Assert.Contains(GameManager.Instance.EnemyList, e => e.path == "Enemies/Tank");
     }
 }
