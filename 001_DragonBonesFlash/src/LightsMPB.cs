@@ -24,6 +24,7 @@ public class LightsMPB : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 		IntensityFactor += Random.Range (-IntensityRandom, IntensityRandom);
+		updateMPB ();
 	}
 	
 	// Update is called once per frame

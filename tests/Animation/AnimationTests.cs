@@ -149,6 +149,20 @@ public class AnimationTests
     }
 
     [Fact]
+    public void ALightsRandomIntensityReachesItsRenderer()
+    {
+        FreshGame.Start();
+        var light = new GameObject("Light", typeof(SpriteRenderer)).AddComponent<LightsMPB>();
+        Engine.Step(1f / 60f);
+
+        var block = new MaterialPropertyBlock();
+        light.GetComponent<Renderer>().GetPropertyBlock(block);
+        var get = typeof(MaterialPropertyBlock).GetMethod("Get", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).MakeGenericMethod(typeof(float));
+        Assert.NotEqual(0.5f, light.IntensityFactor);
+        Assert.Equal(light.IntensityFactor, (float)get.Invoke(block, new object[] { "_IntensityFactor", 0f }));
+    }
+
+    [Fact]
     public void AParallaxQuadFollowsTheCameraAndScrollsItsTexture()
     {
         FreshGame.Start();
