@@ -296,6 +296,12 @@ public class PlayerControl : MonoBehaviour
             }
 
         }
+        if (!foundJump)
+        {
+            _touchToKeyJumpDown = false;
+            _touchToKeyJump = false;
+            _touchToKeyJumpUp = false;
+        }
     }
 
     void LateUpdate()
