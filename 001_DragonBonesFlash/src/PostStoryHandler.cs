@@ -288,6 +288,7 @@ public class PostStoryHandler : MonoBehaviour
     ///</summary>
     public void ClosePopup()
     {
+        _didPopup = false;
         GameObject.Find("CanvasTransition").transform.Find("LoadingFade").gameObject.SetActive(true);
         LeanTween.scale(_popup.transform.Find("PostStoryPopup").gameObject, new Vector3(0, 0, 0), 0.15f);
     }
@@ -298,6 +299,7 @@ public class PostStoryHandler : MonoBehaviour
     public void OnContinue(GameObject lastAlien)
     {
         _lastUnit = lastAlien;
+        _didPopup = false;
 
         if (_lastUnit != null) 
         {

@@ -98,6 +98,11 @@ public class ResultsTests
 
         handler.OnRestart();
         Assert.Equal(700, SaveManager.Instance.GetCoins());
+        var start = Rewired.ReInput.players.GetPlayer(0);
+        start.SetButton("UIStart", true);
+        Engine.Step(1f / 60f);
+        start.SetButton("UIStart", false);
+        Assert.Single(Object.FindObjectOfType<GoogleAnalyticsV4>().Hits, hit => hit.StartsWith("event Start With Alien > "));
         Frames.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "S1L4" && GameObject.Find("CanvasUI") == null, 120);
         Assert.Equal(4, GameManager.Instance.CurrentLevel);
         Assert.False(SagaMapManager.Instance.Sectors[0].levels[4].unlocked);
