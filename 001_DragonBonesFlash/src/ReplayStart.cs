@@ -5,6 +5,7 @@ public class ReplayStart : MonoBehaviour {
 	private UnityEngine.UI.Image _icon;
 
     void Awake() {
+        _icon = GetComponent<UnityEngine.UI.Image> ();
         gameObject.SetActive (false);
     }
 

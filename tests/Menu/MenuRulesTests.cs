@@ -1,4 +1,5 @@
-// The rules the menus rest on: an unlock without enough coins, an upgrade at its top, the title screen's loop, a generic button.
+// The rules the menus rest on: an unlock without enough coins, an upgrade at its top, the title screen's loop, a generic button,
+// the record toggle.
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -87,5 +88,19 @@ public class MenuRulesTests
         button.GetComponent<Button>().onClick.Invoke();
 
         Assert.Contains(Object.FindObjectOfType<GoogleAnalyticsV4>().Hits, hit => hit.Contains("Spin"));
+    }
+
+    [Fact]
+    public void TheRecordToggleTurnsAutoRecordingOnAndOffAndColoursItsIcon()
+    {
+        FreshGame.Start("MainMenu");
+        var record = new GameObject("Record", typeof(Image)).AddComponent<ReplayStart>();
+        bool was = ReplayManager.Instance.AutoRecording;
+
+        record.DoStart();
+        Assert.Equal(!was, ReplayManager.Instance.AutoRecording);
+        Assert.Equal(was ? Color.white : Color.red, record.GetComponent<Image>().color);
+        record.DoStart();
+        Assert.Equal(was, ReplayManager.Instance.AutoRecording);
     }
 }
