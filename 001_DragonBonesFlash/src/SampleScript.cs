@@ -14,24 +14,11 @@ public class SampleScript : MonoBehaviour
 
             UniAndroidPermission.RequestPremission(AndroidPermission.WRITE_EXTERNAL_STORAGE, () =>
             {
-                //success
+                Debug.Log("PERMISSION SUCCESS");
             },
             () =>
             {
-                //fail
-            });
-
-            LeanTween.delayedCall(gameObject, 1f, () =>
-            {
-                if (UniAndroidPermission.IsPermitted(AndroidPermission.WRITE_EXTERNAL_STORAGE))
-                {
-                    Debug.Log("PERMISSION SUCCESS");
-                }
-                else
-                {
-                    Debug.Log("PERMISSION DENIED");
-
-                }
+                Debug.Log("PERMISSION DENIED");
             });
         }
     }
