@@ -9,8 +9,8 @@ using UnityEngine;
 
 public class ShootManualModifier : MonoBehaviour {
     /// <summary>
-    /// Counter grown by the fixed timestep and capped at FireRate; held fire is allowed only while
-    /// it equals FireRate.
+    /// Counter grown by the fixed timestep and capped at FireRate; held fire is allowed once it
+    /// reaches FireRate, and each held shot starts it again from zero.
     /// </summary>
     private float _manualRate = 0.0f;
     private GameObject _dummyTarget = null;
@@ -48,7 +48,7 @@ public class ShootManualModifier : MonoBehaviour {
 
     public bool HoldShoot(){
         if( _manualRate >= _shootBase.FireRate ) {
-            _manualRate = _shootBase.FireRate;
+            _manualRate = 0.0f;
             return true;
         } else { return false; }
     }
