@@ -131,8 +131,10 @@ public class CarouselFilmLayer : MonoBehaviour {
   public void DrawItems(){
     resetContentPos();
 
-    RectTransform[] childItems = _contentLayer.GetComponentsInChildren<RectTransform>();
+    // Inactive children too: a redraw finds the items that the last draw hid
+    RectTransform[] childItems = _contentLayer.GetComponentsInChildren<RectTransform>(true);
     _itemSize = 0;
+    _items.Clear();
 
     foreach (RectTransform rt in childItems)
     {

@@ -205,5 +205,10 @@ public class AnimationTests
         float centre = items[2].GetComponent<RectTransform>().anchoredPosition.x;
         Assert.Equal(centre + 300, items[3].GetComponent<RectTransform>().anchoredPosition.x);
         Assert.Equal(centre - 300, items[1].GetComponent<RectTransform>().anchoredPosition.x);
+
+        layer.DrawItems(); // a redraw, as a loader does after adding items
+        Assert.Equal(items, layer.GetItems());
+        Assert.Same(items[2], layer.GetCurrentItem());
+        Assert.Equal(new[] { false, true, true, true, false }, System.Array.ConvertAll(items, item => item.activeSelf));
     }
 }
