@@ -172,6 +172,20 @@ public class AnimationTests
     }
 
     [Fact]
+    public void ALightsRandomIntensityReachesItsRenderer()
+    {
+        FreshGame.Start();
+        var light = new GameObject("Light", typeof(SpriteRenderer)).AddComponent<LightsMPB>();
+        Engine.Step(1f / 60f);
+
+        var block = new MaterialPropertyBlock();
+        light.GetComponent<Renderer>().GetPropertyBlock(block);
+        var get = typeof(MaterialPropertyBlock).GetMethod("Get", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).MakeGenericMethod(typeof(float));
+        Assert.NotEqual(0.5f, light.IntensityFactor);
+        Assert.Equal(light.IntensityFactor, (float)get.Invoke(block, new object[] { "_IntensityFactor", 0f }));
+    }
+
+    [Fact]
     public void AParallaxQuadFollowsTheCameraAndScrollsItsTexture()
     {
         FreshGame.Start();
@@ -214,5 +228,10 @@ public class AnimationTests
         float centre = items[2].GetComponent<RectTransform>().anchoredPosition.x;
         Assert.Equal(centre + 300, items[3].GetComponent<RectTransform>().anchoredPosition.x);
         Assert.Equal(centre - 300, items[1].GetComponent<RectTransform>().anchoredPosition.x);
+
+        layer.DrawItems(); // a redraw, as a loader does after adding items
+        Assert.Equal(items, layer.GetItems());
+        Assert.Same(items[2], layer.GetCurrentItem());
+        Assert.Equal(new[] { false, true, true, true, false }, System.Array.ConvertAll(items, item => item.activeSelf));
     }
 }
