@@ -92,6 +92,9 @@ public static class LevelScene
             foreach (string part in new[] { "LaserCenter", "LaserLeft", "LaserRight", "Armature" })
                 UI(boss, part).SetActive(part == "Armature");
             foreach (Type t in Bosses[(b - 1) % Bosses.Length]) boss.AddComponent(t);
+            // The boss moves about the centre of the room that holds it, which is the room's origin.
+            foreach (var part in boss.GetComponents<MonoBehaviour>())
+                part.GetType().GetField("RoomCenter")?.SetValue(part, Vector3.zero);
         }
         foreach (string popup in new[] { "UI/Popup/PopupConfirm", "UI/Popup/PopupNotif", "UI/Popup/PopupDailyQuests" })
         {
