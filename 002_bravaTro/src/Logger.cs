@@ -6,6 +6,7 @@
 namespace bravaTro
 {
     using System.Diagnostics;
+    using System.Net;
     using UnityEngine;
 
     internal static class Logger
@@ -36,7 +37,7 @@ namespace bravaTro
             {
 				// Any code other than 200 is logged as a failure with its description, including
 				// the 408 timeout and the parser's 400 and 500.
-				if((int)result.httpStatus.statusCode == 200)
+				if(result.httpStatus.statusCode == HttpStatusCode.OK)
                 	Log (string.Format ("Status OK: {0}", (int)result.httpStatus.statusCode));
 				else
                 	Log (string.Format ("Operation failed with status code {0} and msg: {1}", (int)result.httpStatus.statusCode, result.httpStatus.statusDescription));

@@ -28,7 +28,7 @@ namespace bravaTro
             T result = new T();
             result.response = null;
             result.httpStatus = new HttpStatus();
-			result.httpStatus.statusCode = (HttpStatusCode)408;
+			result.httpStatus.statusCode = HttpStatusCode.RequestTimeout;
 			result.httpStatus.statusDescription = "Request timed out. Please try again.";
 
             return result;
@@ -44,7 +44,7 @@ namespace bravaTro
             T result = new T();
             result.response = default(U);
             result.httpStatus = new HttpStatus();
-			result.httpStatus.statusCode = (HttpStatusCode)408;
+			result.httpStatus.statusCode = HttpStatusCode.RequestTimeout;
 			result.httpStatus.statusDescription = "Request timed out. Please try again.";
 
             return result;
@@ -82,11 +82,11 @@ namespace bravaTro
                 // description.
                 if (e is HttpInternalServerErrorException)
                 {
-                    genResult.httpStatus.statusCode = (HttpStatusCode)500;
+                    genResult.httpStatus.statusCode = HttpStatusCode.InternalServerError;
                 }
                 else if (e is HttpBadRequestException)
                 {
-                    genResult.httpStatus.statusCode = (HttpStatusCode)400;
+                    genResult.httpStatus.statusCode = HttpStatusCode.BadRequest;
                 }
             }
 
@@ -183,7 +183,7 @@ namespace bravaTro
 
                 genResult.httpStatus = new HttpStatus();
                 genResult.httpStatus.statusDescription = "OK";
-                genResult.httpStatus.statusCode = (HttpStatusCode)200;
+                genResult.httpStatus.statusCode = HttpStatusCode.OK;
             }
             catch (Exception e)
             {
@@ -192,10 +192,10 @@ namespace bravaTro
                 genResult.httpStatus.statusDescription = e.Message;
                 if (e is HttpInternalServerErrorException)
                 {
-                    genResult.httpStatus.statusCode = (HttpStatusCode)500;
+                    genResult.httpStatus.statusCode = HttpStatusCode.InternalServerError;
                 } else if (e is HttpBadRequestException)
                 {
-                    genResult.httpStatus.statusCode = (HttpStatusCode)400;
+                    genResult.httpStatus.statusCode = HttpStatusCode.BadRequest;
                 }
             }
             return genResult;
@@ -253,7 +253,7 @@ namespace bravaTro
             T resp = new T();
             foreach (KeyValuePair<string, object> kvpTuple in jsonResponse)
             {
-                System.Reflection.PropertyInfo respProperty = resp.GetType().GetProperty("" + kvpTuple.Key);
+                System.Reflection.PropertyInfo respProperty = resp.GetType().GetProperty(kvpTuple.Key);
                 if (respProperty == null) continue; // skip if response kv does not belong in this model
                 // A nested object is parsed by calling this same generic method through reflection
                 // for the property's type. Its value must be a Dictionary<string, object>, or
