@@ -10,6 +10,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Net;
 using RegularSDK;
 
 using UnityEngine;
@@ -689,7 +690,7 @@ namespace bravaTro
 				result = ResultParser.ParseResult<LoginGCMResult, GCMInfo>(request);
 				// Only a 200 reply marks the login done. The result reaches no delegate, so a
 				// failure shows only as gcmDone staying false.
-				if ((int)result.httpStatus.statusCode == 200) {
+				if (result.httpStatus.statusCode == HttpStatusCode.OK) {
 					Instance.gcmDone = true;
 					Debug.Log("valrolix.cs Instance.gcmDone true");
 
@@ -720,9 +721,9 @@ namespace bravaTro
 		/// Follows the same timeout loop as GetPurchasesCoroutine, but returns a single UserData
 		/// instead of a list.
 		/// </summary>
-		private IEnumerator GetUserDataCoroutine(int int1, string str1)
+		private IEnumerator GetUserDataCoroutine(int userId, string accessToken)
 		{
-			WWW request = UserDataOperation.WWWBuilder(_config.publisherId, int1, str1);
+			WWW request = UserDataOperation.WWWBuilder(_config.publisherId, userId, accessToken);
 			float timer = 0f;
 			bool timeOut = false;
 			int retryCount = 0;
@@ -732,7 +733,7 @@ namespace bravaTro
 				timeOut = false; 
 				timer = 0f;
 				
-				request = UserDataOperation.WWWBuilder(_config.publisherId, int1, str1);
+				request = UserDataOperation.WWWBuilder(_config.publisherId, userId, accessToken);
 				while (!request.isDone)
 				{
 					if (timer > TIMEOUT)
