@@ -16,10 +16,8 @@ namespace bravaTro
 		public static WWW WWWBuilder(PostLoginGCM loginGCM, string accessToken)
         {
             string url = Config.API_BASE + Config.API_ENDPOINT_LOGIN_GCM;
-            string valrolixAuthUri = string.Format (
-                url);
 
-			return WebRequestBuilder.BuildPostRawJson(valrolixAuthUri, loginGCM.ToJsonString(), accessToken);
+			return WebRequestBuilder.BuildPostRawJson(url, loginGCM.ToJsonString(), accessToken);
         }
     }
 }

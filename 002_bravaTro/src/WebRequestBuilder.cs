@@ -45,13 +45,13 @@ namespace bravaTro
 
 			// The form only supplies a header dictionary; Content-Type is set to JSON because the
 			// body is raw JSON, not form fields.
-			Dictionary<string, string> h = form.headers;
-			h[HEADER_KEY_CONTENT_TYPE] = HEADER_VALUE_CONTENT_TYPE_JSON;
+			Dictionary<string, string> headers = form.headers;
+			headers[HEADER_KEY_CONTENT_TYPE] = HEADER_VALUE_CONTENT_TYPE_JSON;
             if(!string.IsNullOrEmpty (accessToken))
             {
-				h[HEADER_KEY_AUTHORIZATION] = string.Format(HEADER_VALUE_AUTHORIZATION_FORMAT, accessToken);
+				headers[HEADER_KEY_AUTHORIZATION] = string.Format(HEADER_VALUE_AUTHORIZATION_FORMAT, accessToken);
             }
-            return new WWW(requestUrl, jByte, h);
+            return new WWW(requestUrl, jByte, headers);
         }
 
         internal static WWW BuildPost(string requestUrl, NameValueCollection parameters)
@@ -92,7 +92,7 @@ namespace bravaTro
             } else
             {
                 requestParameters = "?";
-                requestParameters += string.Join("&", parameters.AllKeys.Select(k => string.Format("{0}={1}", k, EscapeUrlFix(parameters[k]))).Cast<string>().ToArray());
+                requestParameters += string.Join("&", parameters.AllKeys.Select(k => string.Format("{0}={1}", k, EscapeUrlFix(parameters[k]))).ToArray());
             }
 
             if(!string.IsNullOrEmpty(accessToken))
@@ -100,9 +100,9 @@ namespace bravaTro
                 // The form only provides a header dictionary; with a null body, WWW sends a GET
                 // carrying those headers.
                 WWWForm form = new WWWForm();
-                Dictionary<string, string> h = form.headers;
-                h[HEADER_KEY_AUTHORIZATION] = string.Format(HEADER_VALUE_AUTHORIZATION_FORMAT, accessToken);
-                return new WWW(requestUrl + requestParameters, null, h);
+                Dictionary<string, string> headers = form.headers;
+                headers[HEADER_KEY_AUTHORIZATION] = string.Format(HEADER_VALUE_AUTHORIZATION_FORMAT, accessToken);
+                return new WWW(requestUrl + requestParameters, null, headers);
             } else
                 return new WWW(requestUrl + requestParameters);
         }

@@ -20,7 +20,7 @@ namespace UnityEngine.Purchasing
                     }
                 default:
                     {
-                        Debug.Log(string.Format("Unrecognized productId \"{0}\"", (object)productId));
+                        Debug.Log(string.Format("Unrecognized productId \"{0}\"", productId));
                         break;
                     }
             }
