@@ -573,9 +573,9 @@ namespace bravaTro
 			Instance.StartCoroutine(Instance.GetPurchasesCoroutine(cr.user_id, cr.token));
 		}
 
-		private IEnumerator GetPurchasesCoroutine(int int1, string str1)
+		private IEnumerator GetPurchasesCoroutine(int userId, string accessToken)
 		{
-			WWW request = PurchasesOperation.WWWBuilder(_config.publisherId, _config.productId, int1, str1);
+			WWW request = PurchasesOperation.WWWBuilder(_config.publisherId, _config.productId, userId, accessToken);
 			float timer = 0f;
 			bool timeOut = false;
 			int retryCount = 0;
@@ -585,7 +585,7 @@ namespace bravaTro
 				timeOut = false;
 				timer = 0f;
 				
-				request = PurchasesOperation.WWWBuilder(_config.publisherId, _config.productId, int1, str1);
+				request = PurchasesOperation.WWWBuilder(_config.publisherId, _config.productId, userId, accessToken);
 				while (!request.isDone)
 				{
 					if (timer > TIMEOUT)
