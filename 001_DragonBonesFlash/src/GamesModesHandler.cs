@@ -54,25 +54,25 @@ public class GamesModesHandler : MonoBehaviour
 
 	private void checkEndless()
 	{
-		GameObject gameObject = base.gameObject.transform.Find("Scroll View/Viewport/Content/ModeSlot1/Button").gameObject;
+		GameObject button = base.gameObject.transform.Find("Scroll View/Viewport/Content/ModeSlot1/Button").gameObject;
 		if (SaveManager.Instance.GetEndlessUnlocked())
 		{
-			GOMacros.SetColor(gameObject, 255, 255, 255, 255);
-			gameObject.transform.Find("Lock").gameObject.SetActive(false);
+			GOMacros.SetColor(button, 255, 255, 255, 255);
+			button.transform.Find("Lock").gameObject.SetActive(false);
 			if (!SaveManager.Instance.FirstEndless)
 			{
-				GameObject gameObject2 = (GameObject)UnityEngine.Object.Instantiate(AssetManager.Instance.Load("UI/Popup/PopupNotif"), Vector3.zero, default(Quaternion));
-				gameObject2.transform.SetParent(GameObject.Find("CanvasTransition").transform, false);
-				gameObject2.GetComponent<PopupConfirmHandler>().SetText(LocalizableText.getLocalTextAt("tutorial_endless"), LocalizableText.getLocalTextAt("tutorial_endless_mes"));
-				gameObject2.GetComponent<PopupConfirmHandler>().SetCallBacks(null, null);
+				GameObject popup = (GameObject)UnityEngine.Object.Instantiate(AssetManager.Instance.Load("UI/Popup/PopupNotif"), Vector3.zero, default(Quaternion));
+				popup.transform.SetParent(GameObject.Find("CanvasTransition").transform, false);
+				popup.GetComponent<PopupConfirmHandler>().SetText(LocalizableText.getLocalTextAt("tutorial_endless"), LocalizableText.getLocalTextAt("tutorial_endless_mes"));
+				popup.GetComponent<PopupConfirmHandler>().SetCallBacks(null, null);
 				SaveManager.Instance.FirstEndless = true;
 				FeedbackManager.Instance.NotifSuccess();
 			}
 		}
 		else
 		{
-			GOMacros.SetColor(gameObject, 64, 64, 64, 255);
-			gameObject.transform.Find("Lock").gameObject.SetActive(true);
+			GOMacros.SetColor(button, 64, 64, 64, 255);
+			button.transform.Find("Lock").gameObject.SetActive(true);
 		}
 	}
 
@@ -112,16 +112,16 @@ public class GamesModesHandler : MonoBehaviour
 
 	private void checkBoss()
 	{
-		GameObject gameObject = base.gameObject.transform.Find("Scroll View/Viewport/Content/ModeSlot3/Button").gameObject;
+		GameObject button = base.gameObject.transform.Find("Scroll View/Viewport/Content/ModeSlot3/Button").gameObject;
 		if (SaveManager.Instance.GetBossRushUnlocked())
 		{
-			GOMacros.SetColor(gameObject, 255, 255, 255, 255);
-			gameObject.transform.Find("Lock").gameObject.SetActive(false);
+			GOMacros.SetColor(button, 255, 255, 255, 255);
+			button.transform.Find("Lock").gameObject.SetActive(false);
 		}
 		else
 		{
-			GOMacros.SetColor(gameObject, 64, 64, 64, 255);
-			gameObject.transform.Find("Lock").gameObject.SetActive(true);
+			GOMacros.SetColor(button, 64, 64, 64, 255);
+			button.transform.Find("Lock").gameObject.SetActive(true);
 		}
 	}
 
@@ -161,16 +161,16 @@ public class GamesModesHandler : MonoBehaviour
 
 	private void checkSurvival()
 	{
-		GameObject gameObject = base.gameObject.transform.Find("Scroll View/Viewport/Content/ModeSlot2/Button").gameObject;
+		GameObject button = base.gameObject.transform.Find("Scroll View/Viewport/Content/ModeSlot2/Button").gameObject;
 		if (SaveManager.Instance.GetSurvivalUnlocked())
 		{
-			GOMacros.SetColor(gameObject, 255, 255, 255, 255);
-			gameObject.transform.Find("Lock").gameObject.SetActive(false);
+			GOMacros.SetColor(button, 255, 255, 255, 255);
+			button.transform.Find("Lock").gameObject.SetActive(false);
 		}
 		else
 		{
-			GOMacros.SetColor(gameObject, 64, 64, 64, 255);
-			gameObject.transform.Find("Lock").gameObject.SetActive(true);
+			GOMacros.SetColor(button, 64, 64, 64, 255);
+			button.transform.Find("Lock").gameObject.SetActive(true);
 		}
 	}
 }
