@@ -71,10 +71,10 @@ public class GamesServicesManager
         }
         else
         {
-            GameObject obj = (GameObject)UnityEngine.Object.Instantiate(AssetManager.Instance.Load("UI/Popup/PopupConfirm"), Vector3.zero, default(Quaternion));
-            obj.transform.SetParent(GameObject.Find("CanvasTransition").transform, false);
-            obj.GetComponent<PopupConfirmHandler>().SetText(LocalizableText.getLocalTextAt("gpgs_header"), LocalizableText.getLocalTextAt("gpgs_signout"));
-            obj.GetComponent<PopupConfirmHandler>().SetCallBacks(ManualSignOut, null);
+            GameObject popup = (GameObject)UnityEngine.Object.Instantiate(AssetManager.Instance.Load("UI/Popup/PopupConfirm"), Vector3.zero, default(Quaternion));
+            popup.transform.SetParent(GameObject.Find("CanvasTransition").transform, false);
+            popup.GetComponent<PopupConfirmHandler>().SetText(LocalizableText.getLocalTextAt("gpgs_header"), LocalizableText.getLocalTextAt("gpgs_signout"));
+            popup.GetComponent<PopupConfirmHandler>().SetCallBacks(ManualSignOut, null);
 
             FeedbackManager.Instance.NotifWarning();
         }
