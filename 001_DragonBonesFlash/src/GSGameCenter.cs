@@ -79,17 +79,17 @@ public class GSGameCenter : GSInterface
 			return;
 		}
 
-		IAchievement _a;
-		_currentAchievements.TryGetValue(_achievementID[id], out _a);
+		IAchievement achievement;
+		_currentAchievements.TryGetValue(_achievementID[id], out achievement);
 
-		AchievementManager.AchievementData _ad = AchievementManager.Instance.GetAchievements()[id];
+		AchievementManager.AchievementData data = AchievementManager.Instance.GetAchievements()[id];
 
-		float _pct = 100f * (float)_ad.progress / (float)_ad.tiers[_ad.tiers.Count-1];
+		float percent = 100f * data.progress / data.tiers[data.tiers.Count-1];
 
-		if(_a == null || _a.percentCompleted < _pct)
+		if(achievement == null || achievement.percentCompleted < percent)
 		{
             Social.ReportProgress(_achievementID[id],
-                                  _pct, (bool result)=>
+                                  percent, (bool result)=>
             {
                 if(result)
                 {

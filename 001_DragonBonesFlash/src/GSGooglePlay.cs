@@ -11,9 +11,9 @@ public class GSGooglePlay : GSInterface
 {
 	public override void Initialize()
 	{
-		PlayGamesClientConfiguration _config = new PlayGamesClientConfiguration.Builder()
+		PlayGamesClientConfiguration config = new PlayGamesClientConfiguration.Builder()
 		.Build();
-		PlayGamesPlatform.InitializeInstance(_config);
+		PlayGamesPlatform.InitializeInstance(config);
 		PlayGamesPlatform.DebugLogEnabled = true;
 		PlayGamesPlatform.Activate();
 
@@ -45,14 +45,14 @@ public class GSGooglePlay : GSInterface
 
 	public override void IncrementAchievement(string id)
 	{
-		Achievement _a = (Achievement)PlayGamesPlatform.Instance.GetAchievement(_achievementID[id]);
+		Achievement achievement = PlayGamesPlatform.Instance.GetAchievement(_achievementID[id]);
 
-		if(_a.CurrentSteps < AchievementManager.Instance.GetAchievements()[id].progress)
+		if(achievement.CurrentSteps < AchievementManager.Instance.GetAchievements()[id].progress)
 		{
-			int _stepsToIncrement = AchievementManager.Instance.GetAchievements()[id].progress - _a.CurrentSteps;
+			int stepsToIncrement = AchievementManager.Instance.GetAchievements()[id].progress - achievement.CurrentSteps;
 
 			PlayGamesPlatform.Instance.IncrementAchievement(_achievementID[id],
-			                                                _stepsToIncrement, (bool success) =>
+			                                                stepsToIncrement, (bool success) =>
 			{
 			});
 		}
