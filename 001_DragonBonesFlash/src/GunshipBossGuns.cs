@@ -3,9 +3,9 @@ using UnityEngine;
 // The gunship boss's guns: bursts aimed down at the player while its phase has them active
 public class GunshipBossGuns : ShootBase
 {
-	public void Activate(bool b)
+	public void Activate(bool active)
 	{
-		_isActive = b;
+		_isActive = active;
 		_currentCooldown = Cooldown;
 		_currentBurst = 0;
 		_currentRate = FireRate;

@@ -23,9 +23,9 @@ public class GunshipBossHMissiles : ShootBase
 	}
 
 	private bool _isActive = false;
-	public void Activate(bool b)
+	public void Activate(bool active)
 	{
-		_isActive = b;
+		_isActive = active;
 		_currentCooldown = Cooldown;
 		_currentBurst = 0;
 		_currentRate = FireRate;
@@ -111,11 +111,11 @@ public class GunshipBossHMissiles : ShootBase
 		b.Anim.enabled						= true;
 		b.Anim.runtimeAnimatorController	= _bulletAnimator;
 
-		ParticleSystem temp     	= b.ParticleSmoke;
-		ParticleSystem.EmissionModule	em	= temp.emission;
+		ParticleSystem smoke    	= b.ParticleSmoke;
+		ParticleSystem.EmissionModule	em	= smoke.emission;
 		em.rate							= new ParticleSystem.MinMaxCurve(8);
-		temp.startLifetime			= 1.25f;
-		temp.startSize				= 1.25f;
+		smoke.startLifetime			= 1.25f;
+		smoke.startSize				= 1.25f;
 
 		AudioManager.Instance.PlayOneShot(_fireAudio, 0.5f);
 

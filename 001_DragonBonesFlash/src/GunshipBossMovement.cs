@@ -38,9 +38,9 @@ public class GunshipBossMovement : MonoBehaviour
 		_rest		= 	1.0f;
 	}
 
-	public void SetHighGround(bool b)
+	public void SetHighGround(bool highGround)
 	{
-		_isHighGround = b;
+		_isHighGround = highGround;
 	}
 
 	public void StartPatrol()

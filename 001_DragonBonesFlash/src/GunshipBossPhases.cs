@@ -183,8 +183,8 @@ public class GunshipBossPhases : MonoBehaviour
 		{
 			if(this != null && gameObject != null)
 			{
-				GameObject tempPre = (GameObject)Instantiate(_spawnParticle, spawnPos, new Quaternion());                    
-				tempPre.transform.SetParent(gameObject.transform.parent, false);
+				GameObject spawnEffect = (GameObject)Instantiate(_spawnParticle, spawnPos, new Quaternion());                    
+				spawnEffect.transform.SetParent(gameObject.transform.parent, false);
 			}
 		});                                           
 
@@ -196,13 +196,13 @@ public class GunshipBossPhases : MonoBehaviour
 				int prevSoldierLevel = GameManager.Instance.SoldierLevel;
 				GameManager.Instance.CurrentLevel = 4;
 				GameManager.Instance.SoldierLevel = 2;
-				GameObject temp = (GameObject)Instantiate(AssetManager.Instance.Load(enemy));
-				temp.GetComponent<Entity>().timeOut 				= -1;
-				temp.GetComponent<SoldierShoot>().BulletLife 		= 1;
-				temp.transform.SetParent(gameObject.transform.parent, false);
-				temp.transform.localPosition	= spawnPos;
-				temp.GetComponent<CollisionControl2D>().AddVelocity(new Vector3(0, -1, 0.0f));
-				EnemyAIBase eai = temp.GetComponent<EnemyAIBase>();
+				GameObject soldier = (GameObject)Instantiate(AssetManager.Instance.Load(enemy));
+				soldier.GetComponent<Entity>().timeOut 				= -1;
+				soldier.GetComponent<SoldierShoot>().BulletLife 		= 1;
+				soldier.transform.SetParent(gameObject.transform.parent, false);
+				soldier.transform.localPosition	= spawnPos;
+				soldier.GetComponent<CollisionControl2D>().AddVelocity(new Vector3(0, -1, 0.0f));
+				EnemyAIBase eai = soldier.GetComponent<EnemyAIBase>();
 				if (eai!=null)
 					eai.SetCurrentTarget(_guns.GetCurrentTarget());
 				GameManager.Instance.CurrentLevel = prevLv;

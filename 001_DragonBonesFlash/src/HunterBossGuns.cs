@@ -2,9 +2,9 @@ using UnityEngine;
 
 public class HunterBossGuns : ShootBase
 {
-	public void Activate(bool b)
+	public void Activate(bool active)
 	{
-		_isActive = b;
+		_isActive = active;
 		_currentCooldown = Cooldown;
 		_currentBurst = 0;
 		_currentRate = FireRate;
