@@ -78,12 +78,12 @@ public class MapNodeHandler : MonoBehaviour
 	Vector2 getBezierQuad(float t, Vector2 p0, Vector2 p1, Vector2 p2)
 	{
 		float u = 1 - t;
-		float tt = u * u;
-		float uu = t * t;
+		float uu = u * u;
+		float tt = t * t;
 
-		Vector2 p = tt * p0;
+		Vector2 p = uu * p0;
 		p += 2 * u * t * p1;
-		p += uu * p2;
+		p += tt * p2;
 
 		return p;
 	}
@@ -91,15 +91,15 @@ public class MapNodeHandler : MonoBehaviour
 	Vector2 getBezierCube(float t, Vector2 p0, Vector2 p1, Vector2 p2, Vector2 p3)
 	{
 		float u = 1 - t;
-		float tt = u * u;
-		float uu = tt * u;
-		float ttt = t * t;
-		float tuu = ttt * t;
+		float uu = u * u;
+		float uuu = uu * u;
+		float tt = t * t;
+		float ttt = tt * t;
 
-		Vector2 p = uu * p0;
-		p += 3 * tt * t * p1;
-		p += 3 * u * ttt * p2;
-		p += tuu * p3;
+		Vector2 p = uuu * p0;
+		p += 3 * uu * t * p1;
+		p += 3 * u * tt * p2;
+		p += ttt * p3;
 
 		return p;
 	}
