@@ -41,14 +41,14 @@ public class PopupDailyLoginHandler : MonoBehaviour {
 		}
 	}
 
-	private int updateIcon (int d, int i, int recent) {
-		GameObject btn = gameObject.transform.Find("Image").Find("Days").Find(d.ToString()).gameObject;
+	private int updateIcon (int day, int state, int recent) {
+		GameObject btn = gameObject.transform.Find("Image").Find("Days").Find(day.ToString()).gameObject;
 		Image sprite = btn.GetComponent<Image>();
 		Text text = btn.transform.Find("Coins").GetComponent<Text>();
-		if (i == 0) {
+		if (state == 0) {
 			sprite.sprite = AssetManager.Instance.LoadSprite ("UI/Version6/btn_level_container_gray");
 			text.text = LocalizableText.getLocalTextAt("button_done");
-		} else if (i == 1) {
+		} else if (state == 1) {
 			sprite.sprite = AssetManager.Instance.LoadSprite ("UI/Version6/btn_level_container_yellow");
 			text.text = LocalizableText.getLocalTextAt("button_done");
 			if (recent == 1) {
@@ -57,16 +57,16 @@ public class PopupDailyLoginHandler : MonoBehaviour {
 				GameObject star = (GameObject)Instantiate(AssetManager.Instance.Load("Particles/GalakZ/StarPop"), new Vector3(0, 0, -20), new Quaternion());
 				star.transform.SetParent (btn.transform, false);
 				star.SetScale(1f, 1f, 1f);
-				text.text = "+" + _prizes[d-1] + "\n" + LocalizableText.getLocalTextAt("coins_suffix");
-				SaveManager.Instance.AddCoins(_prizes[d-1]);
-                Camera.main.GetComponent<UISceneHandler>().UpdateCoins(_prizes[d-1]);
+				text.text = "+" + _prizes[day-1] + "\n" + LocalizableText.getLocalTextAt("coins_suffix");
+				SaveManager.Instance.AddCoins(_prizes[day-1]);
+                Camera.main.GetComponent<UISceneHandler>().UpdateCoins(_prizes[day-1]);
 				AnalyticsManager.Instance.LogDailyLogin(DailyManager.Instance.CurrentLogins);
 				FeedbackManager.Instance.NotifSuccess();
-				Debug.Log("DAY " + (d-1) + " PRIZE " + _prizes[d-1]);
+				Debug.Log("DAY " + (day-1) + " PRIZE " + _prizes[day-1]);
 			}
 		} else {
 			sprite.sprite = AssetManager.Instance.LoadSprite ("UI/Version6/btn_level_container");
-			text.text = "+" + _prizes[d-1] + "\n" + LocalizableText.getLocalTextAt("coins_suffix");
+			text.text = "+" + _prizes[day-1] + "\n" + LocalizableText.getLocalTextAt("coins_suffix");
 		}
 		return recent;
 	}

@@ -38,9 +38,9 @@ public class PopupDailyQuestsHandler : MonoBehaviour
     {
     }
 
-    private int updateQuest(int i, int cleared)
+    private int updateQuest(int quest, int cleared)
     {
-        GameObject btn = gameObject.transform.Find("Image/Quests/" + i).gameObject;
+        GameObject btn = gameObject.transform.Find("Image/Quests/" + quest).gameObject;
         Image sprite = btn.GetComponent<Image>();
         Text text = btn.transform.Find("Coins").GetComponent<Text>();
         if (cleared > 0)
@@ -54,9 +54,9 @@ public class PopupDailyQuestsHandler : MonoBehaviour
                 GameObject star = (GameObject)Instantiate(AssetManager.Instance.Load("Particles/GalakZ/StarPop"), new Vector3(0, 0, -20), new Quaternion());
                 star.transform.SetParent(btn.transform, false);
                 star.SetScale(1f, 1f, 1f);
-                SaveManager.Instance.AddCoins(_prizes[i - 1]);
-                Camera.main.GetComponent<UISceneHandler>().UpdateCoins(_prizes[i - 1]);
-                AnalyticsManager.Instance.LogDailyQuest(i - 1);
+                SaveManager.Instance.AddCoins(_prizes[quest - 1]);
+                Camera.main.GetComponent<UISceneHandler>().UpdateCoins(_prizes[quest - 1]);
+                AnalyticsManager.Instance.LogDailyQuest(quest - 1);
                 FeedbackManager.Instance.NotifSuccess();
                 RectTransform btnrect = btn.GetComponent<RectTransform>();
 
@@ -67,7 +67,7 @@ public class PopupDailyQuestsHandler : MonoBehaviour
                 texrect.sizeDelta = new Vector2(444, 140);
                 Text textComp = texrect.GetComponent<Text>();
                 textComp.alignment = TextAnchor.MiddleCenter;
-                textComp.text = textComp.text + "\n\n+" + _prizes[i-1] + " " + LocalizableText.getLocalTextAt("coins_suffix");
+                textComp.text = textComp.text + "\n\n+" + _prizes[quest-1] + " " + LocalizableText.getLocalTextAt("coins_suffix");
 
                 RectTransform imgrect = gameObject.transform.Find("Image").GetComponent<RectTransform>();
                 imgrect.sizeDelta = new Vector2(640, 550);
@@ -78,7 +78,7 @@ public class PopupDailyQuestsHandler : MonoBehaviour
             }
         } else {
             sprite.sprite = AssetManager.Instance.LoadSprite ("UI/Version6/btn_level_container");
-            text.text = "+" + _prizes[i-1] + "\n" + LocalizableText.getLocalTextAt("coins_suffix");
+            text.text = "+" + _prizes[quest-1] + "\n" + LocalizableText.getLocalTextAt("coins_suffix");
             if (_clearNotification)
             {
                 btn.SetActive(false);
