@@ -93,9 +93,9 @@ public class LevelSelectHandler : MonoBehaviour
 		gameObject.SetActive (false);
 	}
 
-	public void LoadLevel(int i)
+	public void LoadLevel(int level)
 	{
-		_level = i;
+		_level = level;
 		GameManager.Instance.StartNewCampaignGame (_sector, _level);
 	}
 
