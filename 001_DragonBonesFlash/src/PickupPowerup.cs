@@ -22,7 +22,7 @@ public class PickupPowerup : PickUpBase
 		_cc = this.gameObject.GetComponent<CollisionControl2D>();
 
 		//Floating Icon
-		var go = Instantiate(AssetManager.Instance.Load("UI/InGame/FloatingText"), this.gameObject.transform.position + new Vector3(0, 0, 0), new Quaternion()) as GameObject;
+		var floatingText = Instantiate(AssetManager.Instance.Load("UI/InGame/FloatingText"), this.gameObject.transform.position + new Vector3(0, 0, 0), new Quaternion()) as GameObject;
 
 		int rand = Random.Range(0,4);
 
@@ -30,27 +30,27 @@ public class PickupPowerup : PickUpBase
 		{
 			_type = PickUpPowerType.HEALTH;
 			this.gameObject.transform.Find("Icon").gameObject.GetComponent<SpriteRenderer>().sprite = AssetManager.Instance.LoadSprite("Sprites/Powerups/asset_regen");
-			go.GetComponent<FloatingTextScript>().Initialize(this.gameObject, LocalizableText.getLocalTextAt("game_regen"), -1f);
+			floatingText.GetComponent<FloatingTextScript>().Initialize(this.gameObject, LocalizableText.getLocalTextAt("game_regen"), -1f);
 		}
 		else if (rand == 1)
 		{
 			_type = PickUpPowerType.RAPIDFIRE;
 			this.gameObject.transform.Find("Icon").gameObject.GetComponent<SpriteRenderer>().sprite = AssetManager.Instance.LoadSprite("Sprites/Powerups/asset_rapid");
-			go.GetComponent<FloatingTextScript>().Initialize(this.gameObject, LocalizableText.getLocalTextAt("game_rapid"), -1f);
+			floatingText.GetComponent<FloatingTextScript>().Initialize(this.gameObject, LocalizableText.getLocalTextAt("game_rapid"), -1f);
 		}
 
 		else if (rand == 2)
 		{
 			_type = PickUpPowerType.INTERCEPTOR;
 			this.gameObject.transform.Find("Icon").gameObject.GetComponent<SpriteRenderer>().sprite = AssetManager.Instance.LoadSprite("Sprites/Powerups/asset_interceptor");
-			go.GetComponent<FloatingTextScript>().Initialize(this.gameObject, LocalizableText.getLocalTextAt("game_interceptor"), -1f);
+			floatingText.GetComponent<FloatingTextScript>().Initialize(this.gameObject, LocalizableText.getLocalTextAt("game_interceptor"), -1f);
 		}
 
 		else if (rand == 3)
 		{
 			_type = PickUpPowerType.SEEKER;
 			this.gameObject.transform.Find("Icon").gameObject.GetComponent<SpriteRenderer>().sprite = AssetManager.Instance.LoadSprite("Sprites/Powerups/asset_seeker");
-			go.GetComponent<FloatingTextScript>().Initialize(this.gameObject, LocalizableText.getLocalTextAt("game_seeker"), -1f);
+			floatingText.GetComponent<FloatingTextScript>().Initialize(this.gameObject, LocalizableText.getLocalTextAt("game_seeker"), -1f);
 		}
 
 		if (GameManager.Instance.IsTutorial())
@@ -137,8 +137,8 @@ public class PickupPowerup : PickUpBase
 		_owner = go;
 
 		// Buff both the player and all clones
-		List<GameObject> gos = new List<GameObject>();
-		gos.Add(_owner);
+		List<GameObject> targets = new List<GameObject>();
+		targets.Add(_owner);
 		AudioManager.Instance.PlayOneShot((AudioClip)AssetManager.Instance.Load("Audio/powerup"), 1);
 
 		var control = _owner.GetComponent<CharControl>();
@@ -146,14 +146,14 @@ public class PickupPowerup : PickUpBase
 		{
 			foreach(var clone in control.CloneList)
 			{
-				gos.Add(clone);
+				targets.Add(clone);
 			}
 		}
 
-		foreach (var obj in gos)
+		foreach (var target in targets)
 		{
-			var go2 = Instantiate(AssetManager.Instance.Load("YellowExplosion"), obj.transform.position + (Vector3)TargetFunctions.getSpriteOffset(obj), obj.transform.rotation) as GameObject;
-			ParticleSystem particle = go2.GetComponent<ParticleSystem>();
+			var explosion = Instantiate(AssetManager.Instance.Load("YellowExplosion"), target.transform.position + (Vector3)TargetFunctions.getSpriteOffset(target), target.transform.rotation) as GameObject;
+			ParticleSystem particle = explosion.GetComponent<ParticleSystem>();
 			particle.GetComponent<Renderer>().sortingLayerName = "Animations";
 			BuffBase buff = new BuffBase();
 			switch (_type)
@@ -161,7 +161,7 @@ public class PickupPowerup : PickUpBase
 				case PickUpPowerType.HEALTH:
 					particle.startColor = Color.red;
 					buff.AddHealth(100, 0, null);
-					buff.Apply(obj, obj, 0.5f);
+					buff.Apply(target, target, 0.5f);
 					buff.DisplayIcon = (Sprite)AssetManager.Instance.Load("Sprites/Powerups/asset_regen");
 					buff.DisplayText = "100";
 					break;
@@ -170,7 +170,7 @@ public class PickupPowerup : PickUpBase
 			}
 
 			particle.Play();
-			go2.AddComponent<ParticleAutoDestroy>();
+			explosion.AddComponent<ParticleAutoDestroy>();
 		}
 
 		switch (_type) {
