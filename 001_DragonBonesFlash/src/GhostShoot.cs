@@ -86,7 +86,7 @@ public class GhostShoot : ShootBase
 	{
 		AudioManager.Instance.PlayOneShot(_fireAudio, 0.5f);
 		
-		bullet.transform.RotateAroundLocal(Vector3.forward, -1.5707964f);
+		bullet.transform.RotateAroundLocal(Vector3.forward, -Mathf.PI/2);
 		Bullet bulletComp 	= bullet.GetComponent<Bullet>();
 		bulletComp.SpriteAngle 					= -90f;
 		bulletComp.SprRenderer.sprite			= null;
@@ -131,25 +131,25 @@ public class GhostShoot : ShootBase
 	}
 
 
-	private IEnumerator jitter(CollisionControl2D obj)
+	private IEnumerator jitter(CollisionControl2D control)
 	{
 		int i = 0;
 		int multiplier = 1;
 		
-		float angle = Mathf.Atan2(obj.GetVelocity().y, obj.GetVelocity().x) * Mathf.Rad2Deg;
+		float angle = Mathf.Atan2(control.GetVelocity().y, control.GetVelocity().x) * Mathf.Rad2Deg;
 		float sign = Mathf.Sign(Mathf.Cos(angle * Mathf.Deg2Rad));
-		if (sign == -1 && !obj.gameObject.GetComponent<SpriteRenderer>().flipY ) {
-			obj.gameObject.GetComponent<SpriteRenderer>().flipY = true;
+		if (sign == -1 && !control.gameObject.GetComponent<SpriteRenderer>().flipY ) {
+			control.gameObject.GetComponent<SpriteRenderer>().flipY = true;
 		}
 		
 		angle += 60 * sign;
 		
-		while (obj != null)
+		while (control != null)
 		{
-			float vel = obj.GetVelocity().magnitude;
+			float vel = control.GetVelocity().magnitude;
 			angle -= 4 * multiplier * sign;
-			obj.setVelocityX(vel * Mathf.Cos(angle*Mathf.Deg2Rad));
-			obj.setVelocityY(vel * Mathf.Sin(angle*Mathf.Deg2Rad));
+			control.setVelocityX(vel * Mathf.Cos(angle*Mathf.Deg2Rad));
+			control.setVelocityY(vel * Mathf.Sin(angle*Mathf.Deg2Rad));
 
 			i++;
 			if (i > 30)
@@ -223,10 +223,10 @@ public class GhostShoot : ShootBase
 			i_ps.startColor 		= new Color(0.5f, 1f, 0f, 1f);
 
 			Bullet i_b = target.GetComponent<Bullet>();
-			GameObject i_temp = i_b.Source;
+			GameObject i_oldSource = i_b.Source;
 			i_b.Source = gameObject;
-			i_b.Target = i_temp;
-			i_b.Damage = (int)((float)i_b.Damage * 1f);
+			i_b.Target = i_oldSource;
+			i_b.Damage = (int)(i_b.Damage * 1f);
 			i_b.InitSource();
 			i_b.SourceShoot(this);
 			i_b.Homing = 2f;
