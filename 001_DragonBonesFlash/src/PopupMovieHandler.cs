@@ -64,9 +64,9 @@ public partial class PopupMovieHandler : MonoBehaviour {
     public void OpenPopup() {
 
 		// Clear current selection
-		UnityEngine.UI.Navigation _nav = new UnityEngine.UI.Navigation();
-		_nav.mode = UnityEngine.UI.Navigation.Mode.Explicit;
-		((UnityEngine.UI.Selectable)_image.transform.Find("Skip").GetComponent<UnityEngine.UI.Button> ()).navigation = _nav;
+		UnityEngine.UI.Navigation navigation = new UnityEngine.UI.Navigation();
+		navigation.mode = UnityEngine.UI.Navigation.Mode.Explicit;
+		_image.transform.Find("Skip").GetComponent<UnityEngine.UI.Button> ().navigation = navigation;
 		// Set position of skip 
 		UISelectorProp prop = _image.transform.Find("Skip").gameObject.AddComponent<UISelectorProp> ();
 		prop.Position = new Vector3 (0, -350, 0);
