@@ -88,22 +88,22 @@ public class GamePauseHandler : MonoBehaviour
             if (gameStage == null)
                 return;
 
-            Transform[] tArray = gameStage.GetComponentsInChildren<Transform> ();
-            for (int i=0; i<tArray.Length; i++)
+            Transform[] transforms = gameStage.GetComponentsInChildren<Transform> ();
+            for (int i=0; i<transforms.Length; i++)
             {
-                MonoBehaviour[] mbs = tArray [i].gameObject.GetComponents<MonoBehaviour> ();
-                for (int j=0; j<mbs.Length; j++)
+                MonoBehaviour[] behaviours = transforms [i].gameObject.GetComponents<MonoBehaviour> ();
+                for (int j=0; j<behaviours.Length; j++)
                 {
-                    Renderer r = tArray [i].GetComponent<Renderer> ();
+                    Renderer r = transforms [i].GetComponent<Renderer> ();
 
-                    if (mbs [j].enabled && mbs [j] != r)
+                    if (behaviours [j].enabled && behaviours [j] != r)
                     {
-                        _pausedBehaviors.Add (mbs [j]);
-                        mbs [j].enabled = false;
+                        _pausedBehaviors.Add (behaviours [j]);
+                        behaviours [j].enabled = false;
                     }
                 }
                     
-                ParticleSystem ps = tArray [i].GetComponent<ParticleSystem>();
+                ParticleSystem ps = transforms [i].GetComponent<ParticleSystem>();
 
                 if (ps != null)
                 {
@@ -111,11 +111,11 @@ public class GamePauseHandler : MonoBehaviour
                     ps.Pause (true);
                 }
 
-                AnimatorBase a = tArray [i].GetComponent<AnimatorBase> ();
-                if (a != null)
+                AnimatorBase animator = transforms [i].GetComponent<AnimatorBase> ();
+                if (animator != null)
                 {
-                    _pausedAnimatorRigs.Add (a);
-                    a.Resume (false);
+                    _pausedAnimatorRigs.Add (animator);
+                    animator.Resume (false);
                 }
 
             }
@@ -239,12 +239,12 @@ public class GamePauseHandler : MonoBehaviour
         GameObject confirm = (GameObject)GameObject.Instantiate ( AssetManager.Instance.Load ("UI/Popup/PopupConfirm"), Vector3.zero, default(Quaternion)); 
         confirm.transform.SetParent(GameObject.Find ("CanvasTransition").transform, false);
 
-        List<string> _quips = new List<string> ();
-        _quips.Add (LocalizableText.getLocalTextAt ("pause_quit_mes1"));
-        _quips.Add (LocalizableText.getLocalTextAt ("pause_quit_mes2"));
-        _quips.Add (LocalizableText.getLocalTextAt ("pause_quit_mes3"));
-        _quips.Add (LocalizableText.getLocalTextAt ("pause_quit_mes4"));
-        confirm.GetComponent<PopupConfirmHandler> ().SetText (LocalizableText.getLocalTextAt ("pause_quit"), _quips [Random.Range (0, _quips.Count)]);
+        List<string> quips = new List<string> ();
+        quips.Add (LocalizableText.getLocalTextAt ("pause_quit_mes1"));
+        quips.Add (LocalizableText.getLocalTextAt ("pause_quit_mes2"));
+        quips.Add (LocalizableText.getLocalTextAt ("pause_quit_mes3"));
+        quips.Add (LocalizableText.getLocalTextAt ("pause_quit_mes4"));
+        confirm.GetComponent<PopupConfirmHandler> ().SetText (LocalizableText.getLocalTextAt ("pause_quit"), quips [Random.Range (0, quips.Count)]);
 
         confirm.GetComponent<PopupConfirmHandler> ().SetCallBacks (QuitGame, null);
 
@@ -282,12 +282,12 @@ public class GamePauseHandler : MonoBehaviour
         GameObject confirm = (GameObject)GameObject.Instantiate ( AssetManager.Instance.Load ("UI/Popup/PopupConfirm"), Vector3.zero, default(Quaternion)); 
         confirm.transform.SetParent(GameObject.Find ("CanvasTransition").transform, false);
 
-        List<string> _quips = new List<string> ();
-        _quips.Add (LocalizableText.getLocalTextAt ("pause_quit_mes1"));
-        _quips.Add (LocalizableText.getLocalTextAt ("pause_quit_mes2"));
-        _quips.Add (LocalizableText.getLocalTextAt ("pause_quit_mes3"));
-        _quips.Add (LocalizableText.getLocalTextAt ("pause_quit_mes4"));
-        confirm.GetComponent<PopupConfirmHandler> ().SetText ("Restart?", _quips [Random.Range (0, _quips.Count)]);
+        List<string> quips = new List<string> ();
+        quips.Add (LocalizableText.getLocalTextAt ("pause_quit_mes1"));
+        quips.Add (LocalizableText.getLocalTextAt ("pause_quit_mes2"));
+        quips.Add (LocalizableText.getLocalTextAt ("pause_quit_mes3"));
+        quips.Add (LocalizableText.getLocalTextAt ("pause_quit_mes4"));
+        confirm.GetComponent<PopupConfirmHandler> ().SetText ("Restart?", quips [Random.Range (0, quips.Count)]);
 
         confirm.GetComponent<PopupConfirmHandler> ().SetCallBacks (RestartGame, null);
         FeedbackManager.Instance.NotifWarning ();
