@@ -59,17 +59,17 @@ public static class GOMacros {
     }
 
     //sets all children objects that have renderers/image/text as visible or invisible
-    public static void SetVisible(this GameObject o, bool b) {
+    public static void SetVisible(this GameObject o, bool visible) {
         foreach (Renderer child in o.GetComponentsInChildren<Renderer>()) {
-            child.enabled = b;
+            child.enabled = visible;
         }
 
         foreach (Image child in o.GetComponentsInChildren<Image>()) {
-            child.enabled = b;
+            child.enabled = visible;
         }
 
         foreach (Text child in o.GetComponentsInChildren<Text>()) {
-            child.enabled = b;
+            child.enabled = visible;
         }
     }
 

@@ -28,8 +28,8 @@ public class LifebarScript : MonoBehaviour
 			GOMacros.SetScale(ShieldBar, _entity.GetPercShield(), 1, 1);
 	}
 
-	public void SetVisible(bool b)
+	public void SetVisible(bool visible)
 	{
-		GOMacros.SetVisible(gameObject, b);
+		GOMacros.SetVisible(gameObject, visible);
 	}
 }
