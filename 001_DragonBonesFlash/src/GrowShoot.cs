@@ -108,16 +108,16 @@ public class GrowShoot : ShootBase {
         GOMacros.SetColor(gl, 255, 128, 0, 128);
         GOMacros.SetScale(gl, 1.5f, 1.5f, 1);
 
-        GameObject _spinner = new GameObject();
-        _spinner.name = "Spinner";
-        _spinner.transform.SetParent(bullet.transform);
-        _spinner.transform.localPosition = Vector3.zero;
-        _spinner.AddComponent<SpriteRenderer>().sprite = qu;
+        GameObject spinner = new GameObject();
+        spinner.name = "Spinner";
+        spinner.transform.SetParent(bullet.transform);
+        spinner.transform.localPosition = Vector3.zero;
+        spinner.AddComponent<SpriteRenderer>().sprite = qu;
         
-        _spinner.GetComponent<SpriteRenderer>().sortingLayerName = "Animations";
-        _spinner.GetComponent<SpriteRenderer>().sortingOrder = 1;
+        spinner.GetComponent<SpriteRenderer>().sortingLayerName = "Animations";
+        spinner.GetComponent<SpriteRenderer>().sortingOrder = 1;
 
-        StartCoroutine(spin(_spinner, bullet.GetComponent<CollisionControl2D>().GetVelocity().x));
+        StartCoroutine(spin(spinner, bullet.GetComponent<CollisionControl2D>().GetVelocity().x));
     }
 
     private IEnumerator spin(GameObject obj, float vel) {
