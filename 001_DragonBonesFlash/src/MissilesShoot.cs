@@ -110,8 +110,8 @@ public class MissilesShoot : ShootBase {
         blt.Anim.runtimeAnimatorController = _bulletAnimator;
 
         ParticleSystem smk = blt.ParticleSmoke;
-        ParticleSystem.EmissionModule smke = smk.emission;
-        smke.rate = new ParticleSystem.MinMaxCurve(10);
+        ParticleSystem.EmissionModule emission = smk.emission;
+        emission.rate = new ParticleSystem.MinMaxCurve(10);
         smk.startColor = new Color(1f, 0.55f, 0f, 1f);
         smk.startLifetime = 0.75f;
         ParticleSystem trl = blt.ParticleTrail;
