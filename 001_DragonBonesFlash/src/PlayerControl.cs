@@ -81,32 +81,32 @@ public class PlayerControl : MonoBehaviour
         _playerKeys = new Dictionary<int, Dictionary<string, KeyCode>>();
 
         //Player Right 
-        Dictionary<string, KeyCode> _playerKeys1 = new Dictionary<string, KeyCode>();
-        _playerKeys1["up"] = KeyCode.W;
-        _playerKeys1["down"] = KeyCode.S;
-        _playerKeys1["left"] = KeyCode.A;
-        _playerKeys1["right"] = KeyCode.D;
-        _playerKeys1["fire"] = KeyCode.Period;
-        _playerKeys1["swapUp"] = KeyCode.RightShift;
-        _playerKeys1["swapDown"] = KeyCode.RightControl;
-        _playerKeys1["jump"] = KeyCode.Space;
-        _playerKeys1["slash"] = KeyCode.Comma;
-        _playerKeys1["dash"] = KeyCode.Slash;
-        _playerKeys[1] = _playerKeys1;
+        Dictionary<string, KeyCode> playerKeys1 = new Dictionary<string, KeyCode>();
+        playerKeys1["up"] = KeyCode.W;
+        playerKeys1["down"] = KeyCode.S;
+        playerKeys1["left"] = KeyCode.A;
+        playerKeys1["right"] = KeyCode.D;
+        playerKeys1["fire"] = KeyCode.Period;
+        playerKeys1["swapUp"] = KeyCode.RightShift;
+        playerKeys1["swapDown"] = KeyCode.RightControl;
+        playerKeys1["jump"] = KeyCode.Space;
+        playerKeys1["slash"] = KeyCode.Comma;
+        playerKeys1["dash"] = KeyCode.Slash;
+        _playerKeys[1] = playerKeys1;
 
         //Player Left
-        Dictionary<string, KeyCode> _playerKeys2 = new Dictionary<string, KeyCode>();
-        _playerKeys2["up"] = KeyCode.UpArrow;
-        _playerKeys2["down"] = KeyCode.DownArrow;
-        _playerKeys2["left"] = KeyCode.LeftArrow;
-        _playerKeys2["right"] = KeyCode.RightArrow;
-        _playerKeys2["fire"] = KeyCode.Keypad2;
-        _playerKeys2["swapUp"] = KeyCode.KeypadPlus;
-        _playerKeys2["swapDown"] = KeyCode.KeypadEnter;
-        _playerKeys2["jump"] = KeyCode.Keypad0;
-        _playerKeys2["slash"] = KeyCode.Keypad1;
-        _playerKeys2["dash"] = KeyCode.Keypad3;
-        _playerKeys[2] = _playerKeys2;
+        Dictionary<string, KeyCode> playerKeys2 = new Dictionary<string, KeyCode>();
+        playerKeys2["up"] = KeyCode.UpArrow;
+        playerKeys2["down"] = KeyCode.DownArrow;
+        playerKeys2["left"] = KeyCode.LeftArrow;
+        playerKeys2["right"] = KeyCode.RightArrow;
+        playerKeys2["fire"] = KeyCode.Keypad2;
+        playerKeys2["swapUp"] = KeyCode.KeypadPlus;
+        playerKeys2["swapDown"] = KeyCode.KeypadEnter;
+        playerKeys2["jump"] = KeyCode.Keypad0;
+        playerKeys2["slash"] = KeyCode.Keypad1;
+        playerKeys2["dash"] = KeyCode.Keypad3;
+        _playerKeys[2] = playerKeys2;
     }
 
     public bool KeyUp() { return Input.GetKey(_playerKeys[PlayerNumber]["up"]); } // !hidden
