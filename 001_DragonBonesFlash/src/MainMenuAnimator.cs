@@ -51,14 +51,14 @@ public class MainMenuAnimator : MonoBehaviour
 			gameObject.transform.Find("Right").Find("About").gameObject,
 		};
 
-		foreach (GameObject b in buttons)
+		foreach (GameObject button in buttons)
 		{
 			var glow = new GameObject();
-			glow.transform.SetParent(b.gameObject.transform);
+			glow.transform.SetParent(button.gameObject.transform);
 			glow.AddComponent<Image>();
 			glow.name = "Glow";
 			glow.GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
-			glow.GetComponent<Image>().sprite = b.GetComponent<Image>().sprite;
+			glow.GetComponent<Image>().sprite = button.GetComponent<Image>().sprite;
 			glow.SetScale(1f, 1f, 1f);
 			glow.GetComponent<Image>().SetNativeSize();
 			glow.GetComponent<Image>().material = AssetManager.Instance.LoadMaterial("Particles/buttonHexes");
