@@ -16,7 +16,7 @@ public class GrowShoot : ShootBase {
     protected override void preloadVirtual() {
 		_fireAudio = (AudioClip)AssetManager.Instance.Load("Audio/energygun");
 		_hitAudio = (AudioClip)AssetManager.Instance.Load("Audio/energygun_hit");
-		qu = GOMacros.loadSpritefromAtlas(this,"Atlases/Projectiles", "Brick");
+		_bulletSprite = GOMacros.loadSpritefromAtlas(this,"Atlases/Projectiles", "Brick");
 		_impactMaterial = AssetManager.Instance.LoadMaterial("Particles/asset_rocketeer_impact");
         _obstacleGrowth = AssetManager.Instance.Load("Growth");
         if (!GameManager.Instance.GameStarted) {
@@ -92,7 +92,7 @@ public class GrowShoot : ShootBase {
         AudioManager.Instance.PlayOneShot(_fireAudio, .5f);
 
         GOMacros.SetScale(bullet, 1,1,1);
-        bullet.GetComponent<SpriteRenderer>().sprite = qu;
+        bullet.GetComponent<SpriteRenderer>().sprite = _bulletSprite;
         Vector3 _usize = bullet.GetComponent<SpriteRenderer>().sprite.bounds.size;
         //centre colldier and make it small.        
         bullet.GetComponent<BoxCollider2D>().size = new Vector2(1f, 1f);
@@ -112,7 +112,7 @@ public class GrowShoot : ShootBase {
         _spinner.name = "Spinner";
         _spinner.transform.SetParent(bullet.transform);
         _spinner.transform.localPosition = Vector3.zero;
-        _spinner.AddComponent<SpriteRenderer>().sprite = qu;
+        _spinner.AddComponent<SpriteRenderer>().sprite = _bulletSprite;
         
         _spinner.GetComponent<SpriteRenderer>().sortingLayerName = "Animations";
         _spinner.GetComponent<SpriteRenderer>().sortingOrder = 1;

@@ -30,7 +30,7 @@ public class ShootBase : MonoBehaviour, IPreloadable {
 	protected Object _enemyImpact;
 	protected Object _bulletPrefab;
 	protected Object _explodeParticle;
-	protected Sprite qu;
+	protected Sprite _bulletSprite;
 
 	protected float _shotDelay;				// Delay between OnBeforeShoot and the multishots
 	protected float _shotClampAngle;		// Aim snaps to steps of this many degrees

@@ -111,13 +111,13 @@ public class XMaleBossAI : EnemyAIBase
                     }
                     else
                     {
-                        float num = Mathf.Sign(Mathf.Cos(angle));
+                        float side = Mathf.Sign(Mathf.Cos(angle));
                         if (this.WillRun)
                         {
-                            num *= -1f;
+                            side *= -1f;
                         }
                         this._control2D.setVelocityY(16f);
-                        this._walkSpeed = 8f * num;
+                        this._walkSpeed = 8f * side;
                         this._control2D.setVelocityX(this._walkSpeed);
                         this.playAnimation("Jump");
                         this.flipSprite();
@@ -131,35 +131,35 @@ public class XMaleBossAI : EnemyAIBase
                  getTargetYPos > this.RoomCenter.y - 3f &&
                 this._currentTarget.GetComponent<CollisionControl2D>().FrameCollisions.below && !this._isFiring)
             {
-                Vector3 vector = default(Vector3);
-                vector.y = this.RoomCenter.y + 2f;
+                Vector3 teleportPos = default(Vector3);
+                teleportPos.y = this.RoomCenter.y + 2f;
 
                 if (this.WillRun)
                 {
                     if (getTargetXPos < this.RoomCenter.x)
                     {
-                        vector.x = this.RoomCenter.x + 9f;
+                        teleportPos.x = this.RoomCenter.x + 9f;
                     }
                     else
                     {
-                        vector.x = this.RoomCenter.x - 9f;
+                        teleportPos.x = this.RoomCenter.x - 9f;
                     }
                 }
                 else if (this.WillFollow)
                 {
                     if (getTargetXPos < this.RoomCenter.x)
                     {
-                        vector.x = this.RoomCenter.x - 9f;
+                        teleportPos.x = this.RoomCenter.x - 9f;
                     }
                     else
                     {
-                        vector.x = this.RoomCenter.x + 9f;
+                        teleportPos.x = this.RoomCenter.x + 9f;
                     }
                 }
                 this._forcedJump = true;
                 this._jumpCounter = 0f;
-                UnityEngine.Object.Instantiate(this._spawnParticle, vector + base.gameObject.transform.parent.position, default(Quaternion));
-                LeanTween.moveLocal(base.gameObject, vector, 0.016f);
+                UnityEngine.Object.Instantiate(this._spawnParticle, teleportPos + base.gameObject.transform.parent.position, default(Quaternion));
+                LeanTween.moveLocal(base.gameObject, teleportPos, 0.016f);
             }
         }
         else if (this._forcedJump)
@@ -188,8 +188,8 @@ public class XMaleBossAI : EnemyAIBase
         {
             this._resetTime = 1f;
             GOMacros.drawRayTo(base.gameObject, this._currentTarget, Color.red);
-            float num = Mathf.Sign(Mathf.Cos(GOMacros.getAngleTo(base.gameObject, this._currentTarget) * 0.017453292f));
-            this._walkSpeed = Mathf.Abs(this.DefaultWalk) * num;
+            float side = Mathf.Sign(Mathf.Cos(GOMacros.getAngleTo(base.gameObject, this._currentTarget) * Mathf.Deg2Rad));
+            this._walkSpeed = Mathf.Abs(this.DefaultWalk) * side;
             this._control2D.setVelocityX(this._walkSpeed * 0.75f);
             this.flipSprite();
             this.playAnimation("Walk");
@@ -201,16 +201,16 @@ public class XMaleBossAI : EnemyAIBase
         if (!(this._lastTarget == null))
         {
             this._resetTime = 0.2f;
-            float num = Mathf.Sign(this._walkSpeed);
-            float num2 = Mathf.Sign(Mathf.Cos(GOMacros.getAngleTo(base.gameObject, this._lastTarget) * 0.017453292f));
-            if (num != num2)
+            float walkSide = Mathf.Sign(this._walkSpeed);
+            float targetSide = Mathf.Sign(Mathf.Cos(GOMacros.getAngleTo(base.gameObject, this._lastTarget) * Mathf.Deg2Rad));
+            if (walkSide != targetSide)
             {
                 this.reverseWalk();
             }
             if (!this.IsFlying)
             {
                 this._control2D.setVelocityY(16f);
-                this._control2D.setVelocityX(8f * num2);
+                this._control2D.setVelocityX(8f * targetSide);
                 this.playAnimation("Jump");
                 this._forcedJump = true;
                 this._jumpCounter = 0f;
@@ -269,12 +269,12 @@ public class XMaleBossAI : EnemyAIBase
 
     private void CCRightWallCheck(GameObject wall)
     {
-        bool flag = wall.name == "EnemyCollider";
+        bool isEnemyCollider = wall.name == "EnemyCollider";
         if (this._walkSpeed > 0f && !this._hasTarget && this._resetTime == 0f)
         {
             this.reverseWalk();
         }
-        else if (this._hasTarget && this._resetTime == 0f && !flag)
+        else if (this._hasTarget && this._resetTime == 0f && !isEnemyCollider)
         {
             this.jumpChase();
         }
@@ -286,12 +286,12 @@ public class XMaleBossAI : EnemyAIBase
 
     private void CCLeftWallCheck(GameObject wall)
     {
-        bool flag = wall.name == "EnemyCollider";
+        bool isEnemyCollider = wall.name == "EnemyCollider";
         if (this._walkSpeed < 0f && !this._hasTarget && this._resetTime == 0f)
         {
             this.reverseWalk();
         }
-        else if (this._hasTarget && this._resetTime == 0f && !flag)
+        else if (this._hasTarget && this._resetTime == 0f && !isEnemyCollider)
         {
             this.jumpChase();
         }
@@ -307,9 +307,9 @@ public class XMaleBossAI : EnemyAIBase
         {
             return;
         }
-        float num = Mathf.Sign(this._walkSpeed);
-        float num2 = Mathf.Sign(Mathf.Cos(GOMacros.getAngleTo(base.gameObject, this._lastTarget) * 0.017453292f));
-        if (num != num2)
+        float walkSide = Mathf.Sign(this._walkSpeed);
+        float targetSide = Mathf.Sign(Mathf.Cos(GOMacros.getAngleTo(base.gameObject, this._lastTarget) * Mathf.Deg2Rad));
+        if (walkSide != targetSide)
         {
             this.reverseWalk();
         }
@@ -321,9 +321,9 @@ public class XMaleBossAI : EnemyAIBase
         {
             return;
         }
-        float num = Mathf.Sign(this._walkSpeed);
-        float num2 = Mathf.Sign(Mathf.Cos(GOMacros.getAngleTo(base.gameObject, this._lastTarget) * 0.017453292f));
-        if (num != num2)
+        float walkSide = Mathf.Sign(this._walkSpeed);
+        float targetSide = Mathf.Sign(Mathf.Cos(GOMacros.getAngleTo(base.gameObject, this._lastTarget) * Mathf.Deg2Rad));
+        if (walkSide != targetSide)
         {
             this.reverseWalk();
         }

@@ -48,19 +48,19 @@ public class XMaleBossMissile : ShootBase
         float spriteCenterX = base.gameObject.transform.position.x + this._spriteOffset.x;
         float spriteCenterY = base.gameObject.transform.position.y + this._spriteOffset.y;
         Vector2 spriteOffset = TargetFunctions.getSpriteOffset(this._currentTarget);
-        float num = this._currentTarget.transform.position.x + spriteOffset.x;
-        float num2 = this._currentTarget.transform.position.y + spriteOffset.y;
-        float num3 = (float)Math.Atan2((double)(num2 - spriteCenterY), (double)(num - spriteCenterX));
-        spriteCenterX = this._spriteOffset.x + origin.x * Mathf.Sign(Mathf.Cos(num3));
+        float targetX = this._currentTarget.transform.position.x + spriteOffset.x;
+        float targetY = this._currentTarget.transform.position.y + spriteOffset.y;
+        float angle = (float)Math.Atan2(targetY - spriteCenterY, targetX - spriteCenterX);
+        spriteCenterX = this._spriteOffset.x + origin.x * Mathf.Sign(Mathf.Cos(angle));
         spriteCenterY = this._spriteOffset.y + origin.y;
-        GameObject gameObject = UnityEngine.Object.Instantiate(this._particleShoot) as GameObject;
-        gameObject.transform.SetParent(base.gameObject.transform);
-        gameObject.transform.localPosition = new Vector3(spriteCenterX, spriteCenterY);
-        gameObject.name = "EnemyShootParticle";
-        ParticleSystem component = gameObject.GetComponent<ParticleSystem>();
-        component.Play();
-        component.GetComponent<Renderer>().sortingLayerName = "Animations";
-        gameObject.AddComponent<ParticleAutoDestroy>();
+        GameObject shootParticle = UnityEngine.Object.Instantiate(this._particleShoot) as GameObject;
+        shootParticle.transform.SetParent(base.gameObject.transform);
+        shootParticle.transform.localPosition = new Vector3(spriteCenterX, spriteCenterY);
+        shootParticle.name = "EnemyShootParticle";
+        ParticleSystem particles = shootParticle.GetComponent<ParticleSystem>();
+        particles.Play();
+        particles.GetComponent<Renderer>().sortingLayerName = "Animations";
+        shootParticle.AddComponent<ParticleAutoDestroy>();
         base.gameObject.GetComponent<EnemyAIBase>().StopAndFire();
         if (this._currentBurst == 0f)
         {
@@ -71,13 +71,13 @@ public class XMaleBossMissile : ShootBase
     protected override void modifyBullet(GameObject bullet)
     {
         AudioManager.Instance.PlayOneShot(this._fireAudio, 0.5f);
-        bullet.transform.RotateAroundLocal(Vector3.forward, -1.57079637f);
-        Bullet component = bullet.GetComponent<Bullet>();
-        component.SpriteAngle = -90f;
-        component.SprRenderer.sprite = this.qu;
-        component.Anim.enabled = true;
-        component.Anim.runtimeAnimatorController = this._bulletAnimator;
-        ParticleSystem particleSmoke = component.ParticleSmoke;
+        bullet.transform.RotateAroundLocal(Vector3.forward, -TargetFunctions.PA90);
+        Bullet bulletComponent = bullet.GetComponent<Bullet>();
+        bulletComponent.SpriteAngle = -90f;
+        bulletComponent.SprRenderer.sprite = this._bulletSprite;
+        bulletComponent.Anim.enabled = true;
+        bulletComponent.Anim.runtimeAnimatorController = this._bulletAnimator;
+        ParticleSystem particleSmoke = bulletComponent.ParticleSmoke;
         ParticleSystem.EmissionModule emission = particleSmoke.emission;
         emission.rate = new ParticleSystem.MinMaxCurve(12f);
         particleSmoke.startLifetime = 1.25f;
@@ -112,25 +112,24 @@ public class XMaleBossMissile : ShootBase
 
     private void energyBlast(Bullet bullet)
     {
-        Collider2D[] array = Physics2D.OverlapCircleAll(new Vector2(bullet.transform.position.x, bullet.transform.position.y), this._aoe, TargetFunctions.getTargetMask(base.gameObject));
-        int num = array.Length;
-        for (int i = 0; i < num; i++)
+        Collider2D[] hits = Physics2D.OverlapCircleAll(new Vector2(bullet.transform.position.x, bullet.transform.position.y), this._aoe, TargetFunctions.getTargetMask(base.gameObject));
+        for (int i = 0; i < hits.Length; i++)
         {
-            if (array[i].GetComponent<Entity>() != null)
+            if (hits[i].GetComponent<Entity>() != null)
             {
-                array[i].GetComponent<Entity>().TakeDamage(bullet.Damage, bullet, base.gameObject);
-                GameObject gameObject = UnityEngine.Object.Instantiate(this._particleHit, base.gameObject.transform.position, base.gameObject.transform.rotation) as GameObject;
-                gameObject.transform.SetParent(array[i].transform);
-                gameObject.transform.localPosition = TargetFunctions.getSpriteOffset(array[i].gameObject);
-                gameObject.name = "BulletDestroyParticle";
-                UnityEngine.Object.Destroy(gameObject, 3f);
-                base.DoKnockback(bullet.gameObject, array[i].gameObject, 4f, 4f, 0.3f);
+                hits[i].GetComponent<Entity>().TakeDamage(bullet.Damage, bullet, base.gameObject);
+                GameObject hitParticle = UnityEngine.Object.Instantiate(this._particleHit, base.gameObject.transform.position, base.gameObject.transform.rotation) as GameObject;
+                hitParticle.transform.SetParent(hits[i].transform);
+                hitParticle.transform.localPosition = TargetFunctions.getSpriteOffset(hits[i].gameObject);
+                hitParticle.name = "BulletDestroyParticle";
+                UnityEngine.Object.Destroy(hitParticle, 3f);
+                base.DoKnockback(bullet.gameObject, hits[i].gameObject, 4f, 4f, 0.3f);
             }
         }
-        GameObject gameObject2 = UnityEngine.Object.Instantiate(this._particleBlast, bullet.transform.position, bullet.transform.rotation) as GameObject;
-        gameObject2.name = "EnergyBlastParticle";
-        GOMacros.SetScale(gameObject2, this._expScale, this._expScale, this._expScale);
-        UnityEngine.Object.Destroy(gameObject2, 3f);
+        GameObject blastParticle = UnityEngine.Object.Instantiate(this._particleBlast, bullet.transform.position, bullet.transform.rotation) as GameObject;
+        blastParticle.name = "EnergyBlastParticle";
+        GOMacros.SetScale(blastParticle, this._expScale, this._expScale, this._expScale);
+        UnityEngine.Object.Destroy(blastParticle, 3f);
     }
 
     public override void OnAfterShoot()
@@ -139,13 +138,13 @@ public class XMaleBossMissile : ShootBase
         this.PlayShootAnimator("LaunchIdle");
     }
 
-    public void Activate(bool b)
+    public void Activate(bool active)
     {
-        this._isActive = b;
+        this._isActive = active;
         this._currentCooldown = this.Cooldown;
         this._currentBurst = 0f;
         this._currentRate = this.FireRate;
-        if (b)
+        if (active)
         {
             base.gameObject.GetComponent<EnemyAIBase>().ResumeAfterFire();
         }
@@ -165,7 +164,7 @@ public class XMaleBossMissile : ShootBase
 
     protected override void preloadVirtual()
     {
-        this.qu = GOMacros.loadSpritefromAtlas(this, "Atlases/Projectiles", "boss_rocket");
+        this._bulletSprite = GOMacros.loadSpritefromAtlas(this, "Atlases/Projectiles", "boss_rocket");
         this._fireAudio = (AudioClip)AssetManager.Instance.Load("Audio/alienmissile");
         this._hitAudio = (AudioClip)AssetManager.Instance.Load("Audio/alienmissile_hit");
         this._bulletAnimator = AssetManager.Instance.LoadRuntimeAnimatorController("Particles/boss_rocket/boss_rocket");
@@ -175,10 +174,10 @@ public class XMaleBossMissile : ShootBase
         this._particleBlast = AssetManager.Instance.Load("Particles/GalakZ/EnemyBulletExp");
         if (!GameManager.Instance.GameStarted)
         {
-            GameObject gameObject = UnityEngine.Object.Instantiate(this._particleHit) as GameObject;
-            UnityEngine.Object.Destroy(gameObject, 0.016f);
-            GameObject gameObject2 = UnityEngine.Object.Instantiate(this._particleBlast) as GameObject;
-            UnityEngine.Object.Destroy(gameObject2, 0.016f);
+            GameObject hitParticle = UnityEngine.Object.Instantiate(this._particleHit) as GameObject;
+            UnityEngine.Object.Destroy(hitParticle, 0.016f);
+            GameObject blastParticle = UnityEngine.Object.Instantiate(this._particleBlast) as GameObject;
+            UnityEngine.Object.Destroy(blastParticle, 0.016f);
         }
     }
 }

@@ -51,35 +51,35 @@ public class XMaleBossShotgun : ShootBase
         float spriteCenterX = base.gameObject.transform.position.x + this._spriteOffset.x;
         float spriteCenterY = base.gameObject.transform.position.y + this._spriteOffset.y;
         Vector2 spriteOffset = TargetFunctions.getSpriteOffset(this._currentTarget);
-        float num = this._currentTarget.transform.position.x + spriteOffset.x;
-        float num2 = this._currentTarget.transform.position.y + spriteOffset.y;
-        float num3 = (float)Math.Atan2((double)(num2 - spriteCenterY), (double)(num - spriteCenterX));
-        spriteCenterX = this._spriteOffset.x + origin.x * Mathf.Sign(Mathf.Cos(num3));
+        float targetX = this._currentTarget.transform.position.x + spriteOffset.x;
+        float targetY = this._currentTarget.transform.position.y + spriteOffset.y;
+        float angle = (float)Math.Atan2(targetY - spriteCenterY, targetX - spriteCenterX);
+        spriteCenterX = this._spriteOffset.x + origin.x * Mathf.Sign(Mathf.Cos(angle));
         spriteCenterY = this._spriteOffset.y + origin.y;
-        GameObject gameObject = UnityEngine.Object.Instantiate(this._particleShoot) as GameObject;
-        gameObject.transform.SetParent(base.gameObject.transform);
-        gameObject.transform.localPosition = new Vector3(spriteCenterX, spriteCenterY);
-        gameObject.name = "EnemyShootParticle";
-        ParticleSystem component = gameObject.GetComponent<ParticleSystem>();
-        component.Play();
-        component.GetComponent<Renderer>().sortingLayerName = "Animations";
-        gameObject.AddComponent<ParticleAutoDestroy>();
+        GameObject shootParticle = UnityEngine.Object.Instantiate(this._particleShoot) as GameObject;
+        shootParticle.transform.SetParent(base.gameObject.transform);
+        shootParticle.transform.localPosition = new Vector3(spriteCenterX, spriteCenterY);
+        shootParticle.name = "EnemyShootParticle";
+        ParticleSystem particles = shootParticle.GetComponent<ParticleSystem>();
+        particles.Play();
+        particles.GetComponent<Renderer>().sortingLayerName = "Animations";
+        shootParticle.AddComponent<ParticleAutoDestroy>();
         base.gameObject.GetComponent<EnemyAIBase>().StopAndFire();
         this.PlayShootAnimator("ShotgunHold");
     }
 
     protected override void modifyBullet(GameObject bullet)
     {
-        bullet.transform.RotateAroundLocal(Vector3.forward, -1.57079637f);
-        Bullet component = bullet.GetComponent<Bullet>();
-        component.SpriteAngle = -90f;
-        component.SprRenderer.sprite = this._spriteBullet;
-        component.Anim.enabled = true;
-        component.Anim.runtimeAnimatorController = this._bulletAnimator;
-        component.ParticleSmoke.Stop();
-        component.ParticleSmoke.Clear();
-        component.ParticleTrail.Stop();
-        component.ParticleTrail.Clear();
+        bullet.transform.RotateAroundLocal(Vector3.forward, -TargetFunctions.PA90);
+        Bullet bulletComponent = bullet.GetComponent<Bullet>();
+        bulletComponent.SpriteAngle = -90f;
+        bulletComponent.SprRenderer.sprite = this._spriteBullet;
+        bulletComponent.Anim.enabled = true;
+        bulletComponent.Anim.runtimeAnimatorController = this._bulletAnimator;
+        bulletComponent.ParticleSmoke.Stop();
+        bulletComponent.ParticleSmoke.Clear();
+        bulletComponent.ParticleTrail.Stop();
+        bulletComponent.ParticleTrail.Clear();
         GOMacros.SetScale(bullet.gameObject, 1.2f, 1.2f, 1.2f);
         AudioManager.Instance.PlayOneShot(this._fireAudio, 0.3f);
         bullet.AddComponent<FlashSpriteColor>();
@@ -92,13 +92,13 @@ public class XMaleBossShotgun : ShootBase
         this.PlayShootAnimator("ShotgunIdle");
     }
 
-    public void Activate(bool b)
+    public void Activate(bool active)
     {
-        this._isActive = b;
+        this._isActive = active;
         this._currentCooldown = this.Cooldown;
         this._currentBurst = 0f;
         this._currentRate = this.FireRate;
-        if (b)
+        if (active)
         {
             base.gameObject.GetComponent<EnemyAIBase>().ResumeAfterFire();
         }
@@ -128,9 +128,9 @@ public class XMaleBossShotgun : ShootBase
         this._particleShoot = AssetManager.Instance.Load("Particles/EnemyShoot");
         if (!GameManager.Instance.GameStarted)
         {
-            GameObject gameObject = UnityEngine.Object.Instantiate(this._particleShoot) as GameObject;
-            UnityEngine.Object.Destroy(gameObject.GetComponent<AudioSource>());
-            UnityEngine.Object.Destroy(gameObject, 0.016f);
+            GameObject shootParticle = UnityEngine.Object.Instantiate(this._particleShoot) as GameObject;
+            UnityEngine.Object.Destroy(shootParticle.GetComponent<AudioSource>());
+            UnityEngine.Object.Destroy(shootParticle, 0.016f);
         }
     }
 }
