@@ -104,7 +104,7 @@ public class RazorSlash : ShootBase {
 		b.ParticleTrail.Stop ();
 		b.ParticleTrail.Clear();
 
-		GameObject glow = (GameObject) bullet.transform.Find ("Glow").gameObject;
+		GameObject glow = bullet.transform.Find ("Glow").gameObject;
 		GOMacros.SetColor (glow, 255,128,0, 255);
 		GOMacros.SetScale (glow, 1.5f, 0.75f, 1f);
 		glow.transform.localPosition = new Vector3 (0.5f, 0f);
@@ -139,7 +139,7 @@ public class RazorSlash : ShootBase {
 
 			for (int i = 0; i < jumps; i++) {
 				float angle = offset + ((360 / jumps) * i);
-				jumpSpike (0.017453292f * angle);
+				jumpSpike (Mathf.Deg2Rad * angle);
 			}
 		}
 	}
@@ -183,7 +183,7 @@ public class RazorSlash : ShootBase {
 		bull.ParticleTrail.Stop ();
 		bull.ParticleTrail.Clear();
 		
-		GameObject glow = (GameObject) bullet.transform.Find ("Glow").gameObject;
+		GameObject glow = bullet.transform.Find ("Glow").gameObject;
 		GOMacros.SetColor (glow, 255,128,0, 255);
 		GOMacros.SetScale (glow, 1.5f, 0.75f, 1f);
 		glow.transform.localPosition = new Vector3 (0.5f, 0f);
