@@ -57,8 +57,8 @@ public class PostStoryHandler : MonoBehaviour
         GameObject canvas = GameObject.Find("CanvasTransition");
         canvas.GetComponent<Canvas>().renderMode = RenderMode.ScreenSpaceCamera;
         canvas.GetComponent<Canvas>().worldCamera = Camera.main;
-        GameObject background = GameObject.Find("CanvasTransition").transform.Find("LoadingFade/Text").gameObject;
-        background.SetActive(false);
+        GameObject loadingText = GameObject.Find("CanvasTransition").transform.Find("LoadingFade/Text").gameObject;
+        loadingText.SetActive(false);
 
         canvas = GameObject.Find("CanvasUI");
         canvas.GetComponent<Canvas>().renderMode = RenderMode.ScreenSpaceCamera;
@@ -349,18 +349,18 @@ public class PostStoryHandler : MonoBehaviour
         GOMacros.translateLocal(_popup.transform.Find("GameOverPopup").gameObject, 120, 0, 0);
         GOMacros.translateLocal(_popup.transform.Find("PostStoryPopup").gameObject, 120, 0, 0);
 
-        bool active1 = _popup.transform.Find("PostStoryPopup/Quit").gameObject.activeSelf;
-        bool active2 = _popup.transform.Find("PostStoryPopup/Restart").gameObject.activeSelf;
-        bool active3 = _popup.transform.Find("PostStoryPopup/Next").gameObject.activeSelf;
+        bool quitActive = _popup.transform.Find("PostStoryPopup/Quit").gameObject.activeSelf;
+        bool restartActive = _popup.transform.Find("PostStoryPopup/Restart").gameObject.activeSelf;
+        bool nextActive = _popup.transform.Find("PostStoryPopup/Next").gameObject.activeSelf;
         _popup.transform.Find("PostStoryPopup/Quit").gameObject.SetActive(false);
         _popup.transform.Find("PostStoryPopup/Restart").gameObject.SetActive(false);
         _popup.transform.Find("PostStoryPopup/Next").gameObject.SetActive(false);
         _popup.transform.Find("PostStoryPopup").gameObject.GetComponent<ShareScreenHandler> ().OnShare ();
 
         LeanTween.delayedCall(1.0f, () => {
-            _popup.transform.Find("PostStoryPopup/Quit").gameObject.SetActive(active1);
-            _popup.transform.Find("PostStoryPopup/Restart").gameObject.SetActive(active2);
-            _popup.transform.Find("PostStoryPopup/Next").gameObject.SetActive(active3);
+            _popup.transform.Find("PostStoryPopup/Quit").gameObject.SetActive(quitActive);
+            _popup.transform.Find("PostStoryPopup/Restart").gameObject.SetActive(restartActive);
+            _popup.transform.Find("PostStoryPopup/Next").gameObject.SetActive(nextActive);
             links.SetActive(false);
             ehdi.SetActive(false);
 
