@@ -53,9 +53,9 @@ public class PulseSprite : MonoBehaviour {
 		}
 	}
 
-	public void SetDuration(float f)
+	public void SetDuration(float duration)
 	{
 		curTime = 0;
-		Duration = f;
+		Duration = duration;
 	}
 }
