@@ -94,11 +94,11 @@ public class RoomBehaviour : MonoBehaviour
 	{
 		if (Manager == null || Manager.EnemyList == null) return;
 		float rng = Random.Range(0f, 1f);
-		float val = 0f;
+		float chanceSum = 0f;
 		foreach (RoomManager.EnemySpawn spawn in Manager.EnemyList)
 		{
-			val += spawn.chance;
-			if (rng >= val) continue;
+			chanceSum += spawn.chance;
+			if (rng >= chanceSum) continue;
 			GameObject enemy = (GameObject)Instantiate(AssetManager.Instance.Load(spawn.path));
 			enemy.transform.SetParent(transform);
 			enemy.transform.localPosition = MakeObjectiveLoc(0.8f);

@@ -33,12 +33,12 @@ public class RoomSpawnRuntime : MonoBehaviour
 	{
         string enemyId = "";
         float rng = UnityEngine.Random.Range(0f, 1f);
-        float val = 0f;
+        float chanceSum = 0f;
 		foreach (RoomManager.EnemySpawn spawn in _behaviour.Manager.EnemyList)
 		{
-            val += spawn.chance;
+            chanceSum += spawn.chance;
             enemyId = spawn.path;
-            if (rng < val)
+            if (rng < chanceSum)
 			{
                 break;
 			}
