@@ -135,20 +135,19 @@ public class RoomZoomControl : MonoBehaviour
             float t          = _currentTime;
             float duration   = _zoomTime;
             float change     = _targetZoom - _prevZoom;
-            float b          = _prevZoom;
-            float r          = 0f;
+            float start      = _prevZoom;
+            float zoom       = 0f;
             t               /= duration / 2f;
             if (t < 1) 
             {
-                r = change / 2 * t * t + b;
+                zoom = change / 2 * t * t + start;
             } 
             else 
             {
-                float s = t;
-                t = s - 1;
-                r = -change / 2 * ((t) * (t - 2) - 1) + b;
+                t = t - 1;
+                zoom = -change / 2 * ((t) * (t - 2) - 1) + start;
             }
-            _camComponent.orthographicSize = r;
+            _camComponent.orthographicSize = zoom;
         } 
         else 
         {
