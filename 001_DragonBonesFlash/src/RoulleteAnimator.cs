@@ -185,16 +185,16 @@ public class RoulleteAnimator : MonoBehaviour {
   void updateAlienIcon(){
     GameObject wheel = this.gameObject.transform.Find("Wheel").gameObject;
 
-    Image _iconAlien = wheel.transform.Find("0").Find("Image").gameObject.GetComponent<Image>();
+    Image alienIcon = wheel.transform.Find("0").Find("Image").gameObject.GetComponent<Image>();
     Text coinsLabel = wheel.transform.Find("0").Find("Coins").gameObject.GetComponent<Text>();
 
     _alienIndex = 0;
     
-    int max = 0;
+    int attempts = 0;
     while(true){
       _alienIndex = UnityEngine.Random.Range(0, 12);
-      max++;
-      if(max > 50){
+      attempts++;
+      if(attempts > 50){
         _alienIndex = -1;
         break;
       }
@@ -203,9 +203,9 @@ public class RoulleteAnimator : MonoBehaviour {
       }
     }
     if(_alienIndex != -1){
-      _iconAlien.sprite = AssetManager.Instance.LoadSprite("UI/Images/select_"+_alienIndex);
+      alienIcon.sprite = AssetManager.Instance.LoadSprite("UI/Images/select_"+_alienIndex);
     } else {
-      _iconAlien.sprite = AssetManager.Instance.LoadSprite("Sprites/coins");
+      alienIcon.sprite = AssetManager.Instance.LoadSprite("Sprites/coins");
       coinsLabel.text = "+1500\nCoins";
     }
   }
