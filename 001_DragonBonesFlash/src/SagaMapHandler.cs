@@ -26,9 +26,9 @@ public class SagaMapHandler : MonoBehaviour {
 		}
 
 		if (SagaMapManager.Instance.TriggerEpilogue) {
-			GameObject research = (GameObject)Instantiate(AssetManager.Instance.Load("UI/Popup/PopupMovie/6_End"));
-			research.transform.SetParent(GameObject.Find("Canvas").transform);
-			research.SetScale(1f, 1f, 1f);
+			GameObject epilogue = (GameObject)Instantiate(AssetManager.Instance.Load("UI/Popup/PopupMovie/6_End"));
+			epilogue.transform.SetParent(GameObject.Find("Canvas").transform);
+			epilogue.SetScale(1f, 1f, 1f);
 		}
 
 		DailyManager.Instance.PopupDailyQuests(false);
@@ -104,13 +104,13 @@ public class SagaMapHandler : MonoBehaviour {
 	}
 
 	public void SelectNode(int i) {
-		for (int now = 0; now < MapNodes.Count; now++) {
-			if (now == i-1) {
-				MapNodes[now].transform.Find("Ring").gameObject.SetActive(true);
-				MapNodes[now].transform.Find("Glow").gameObject.SetActive(true);
+		for (int node = 0; node < MapNodes.Count; node++) {
+			if (node == i-1) {
+				MapNodes[node].transform.Find("Ring").gameObject.SetActive(true);
+				MapNodes[node].transform.Find("Glow").gameObject.SetActive(true);
 			} else {
-				MapNodes[now].transform.Find("Ring").gameObject.SetActive(false);
-				MapNodes[now].transform.Find("Glow").gameObject.SetActive(false);
+				MapNodes[node].transform.Find("Ring").gameObject.SetActive(false);
+				MapNodes[node].transform.Find("Glow").gameObject.SetActive(false);
 			}
 		}
 	}
@@ -130,7 +130,7 @@ public class SagaMapHandler : MonoBehaviour {
 	public void AdvanceLevel () {
 		int id = SagaMapManager.Instance.LastSector;
 		int nextLevel = SagaMapManager.Instance.Sectors[id-1].lastLevel + 1;
-		if (nextLevel <= 11) {
+		if (nextLevel <= SagaMapManager.LEVEL_COUNT) {
 			SagaMapManager.SectorData changedSector = SagaMapManager.Instance.Sectors[id-1];
 			SagaMapManager.LevelData changedLevel = changedSector.levels[nextLevel-1];
 
@@ -146,7 +146,7 @@ public class SagaMapHandler : MonoBehaviour {
 			changedSector.levels[nextLevel-1] = changedLevel;
 			SagaMapManager.Instance.Sectors[id-1] = changedSector;
 		}
-		if (nextLevel > 11 && id != 6) {
+		if (nextLevel > SagaMapManager.LEVEL_COUNT && id != SagaMapManager.SECTOR_COUNT) {
 			nextLevel = 1;
 			int arrayId = id++;
 			SagaMapManager.SectorData changedSector = SagaMapManager.Instance.Sectors[arrayId];
