@@ -1288,9 +1288,9 @@ public class SaveManager
     {
         return DataMaskManager.GetDecryptedInt(GAMEPAD, 2);
     }
-    public void SetGamepad(int b)
+    public void SetGamepad(int padSize)
     {
-        DataMaskManager.SetEncryptedInt(GAMEPAD, b);
+        DataMaskManager.SetEncryptedInt(GAMEPAD, padSize);
     }
 
     public int GetUpgradeForUnit(int unitIndex, int upgradeIndex)
