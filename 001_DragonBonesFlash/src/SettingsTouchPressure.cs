@@ -16,8 +16,7 @@ public class SettingsTouchPressure : MonoBehaviour {
 	}
 
 	public void DoToggleTouch() {
-		bool currentTouch = SaveManager.Instance.TouchPressure;
-		SaveManager.Instance.TouchPressure = !currentTouch;
+		SaveManager.Instance.TouchPressure = !SaveManager.Instance.TouchPressure;
 		updateTouchIcon ();
 	}
 
