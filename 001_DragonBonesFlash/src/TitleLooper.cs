@@ -64,9 +64,9 @@ public class TitleLooper : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        foreach (var obj in _rooms)
+        foreach (var room in _rooms)
         {
-            var pos = obj.transform.localPosition;
+            var pos = room.transform.localPosition;
             pos.x -= 5f * Time.deltaTime;
 
             if (pos.x <= -25f)
@@ -74,16 +74,16 @@ public class TitleLooper : MonoBehaviour
                 pos.x = 32f;
             }
 
-            obj.transform.localPosition = pos;
+            room.transform.localPosition = pos;
         }
 
-        foreach (var obj in _backgrounds)
+        foreach (var background in _backgrounds)
         {
-            var pos = obj.transform.localPosition;
+            var pos = background.transform.localPosition;
             pos.x -= 5f * Time.deltaTime;
 
 
-            obj.transform.localPosition = pos;
+            background.transform.localPosition = pos;
         }
     }
 }
