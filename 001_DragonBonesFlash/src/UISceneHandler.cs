@@ -22,7 +22,7 @@ public class UISceneHandler : MonoBehaviour
             fps = 60;
 
             Application.targetFrameRate = fps;
-            Screen.SetResolution(res, (int)((float)res / factor), true, fps);
+            Screen.SetResolution(res, (int)(res / factor), true, fps);
 
         }
         else
