@@ -86,38 +86,38 @@ public class UITextJustify : MonoBehaviour
             {
 
 
-                List<string> tempList = new List<string>();
+                List<string> lineWords = new List<string>();
 
                 int lineChars = 0;
 
                 string justifiedLine = "";
 
-                while (words.Count > 0 && (tempList.Count == 0 || lineChars + words[0].Length < CharsPerLine))
+                while (words.Count > 0 && (lineWords.Count == 0 || lineChars + words[0].Length < CharsPerLine))
                 {
-                    tempList.Add(words[0]);
+                    lineWords.Add(words[0]);
                     lineChars += words[0].Length + 1;
                     words.RemoveAt(0);
                 }
 
                 charCount += lineChars;
 
-                int seperatorsToAdd = CharsPerLine - lineChars + tempList.Count;
+                int seperatorsToAdd = CharsPerLine - lineChars + lineWords.Count;
 
                 int solvedSeperators = 0;
 
-                for (int i = tempList.Count - 1; i >= 0; i--)
+                for (int i = lineWords.Count - 1; i >= 0; i--)
                 {
                     if (i == 0)
-                        justifiedLine = tempList[i] + justifiedLine;
+                        justifiedLine = lineWords[i] + justifiedLine;
                     else
-                        justifiedLine = " " + tempList[i] + justifiedLine;
+                        justifiedLine = " " + lineWords[i] + justifiedLine;
 
                     if ((paragraph.Length - charCount) > (CharsPerLine * 0.33f) && i != 0)                    
                     {
-                        int newSpaces = seperatorsToAdd / tempList.Count;
+                        int newSpaces = seperatorsToAdd / lineWords.Count;
                         for (int j = 0; j < newSpaces; j++)
                         {
-                            if (totalLength(tempList) + solvedSeperators < CharsPerLine - averageLength(tempList) / 2)
+                            if (totalLength(lineWords) + solvedSeperators < CharsPerLine - averageLength(lineWords) / 2)
                             {
                                 justifiedLine = " " + justifiedLine;
                                 solvedSeperators++;
