@@ -30,9 +30,9 @@ public class WhatsNew : MonoBehaviour
 		
 		GameObject content = popup.transform.Find("Image").gameObject;
 		
-		content.GetComponent<RectTransform>().sizeDelta = new Vector2((float)640, (float)510);
+		content.GetComponent<RectTransform>().sizeDelta = new Vector2(640, 510);
 		
-		TextAnchor localTextAlignment = content.transform.Find("Text").gameObject.GetComponent<Text>().alignment = TextAnchor.MiddleLeft;
+		content.transform.Find("Text").gameObject.GetComponent<Text>().alignment = TextAnchor.MiddleLeft;
 		
 		string changes = "- Updated with the free Alien, Raz.\n- Updated Survival Mode with 3 new maps.\n- Multiple UI fixes.";
 		
