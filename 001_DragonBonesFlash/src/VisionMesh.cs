@@ -148,23 +148,23 @@ public class VisionMesh : MonoBehaviour {
 			if( validAngle ) { 
 				// Corners are inset by 0.05 and converted to local space, and those local
 				// positions are used as ray directions from the world position.
-				Vector3 dofdf  = transform.InverseTransformPoint( new Vector2( target.bounds.min.x+0.05f, target.bounds.min.y+0.05f) );
-				Vector3 don  = transform.InverseTransformPoint( new Vector2( target.bounds.min.x+0.05f, target.bounds.max.y-0.05f) );
-				Vector3 doc = transform.InverseTransformPoint( new Vector2( target.bounds.max.x-0.05f, target.bounds.min.y+0.05f) );
-				Vector3 dossc = transform.InverseTransformPoint( new Vector2( target.bounds.max.x-0.05f, target.bounds.max.y-0.05f) );
+				Vector3 bottomLeft  = transform.InverseTransformPoint( new Vector2( target.bounds.min.x+0.05f, target.bounds.min.y+0.05f) );
+				Vector3 topLeft  = transform.InverseTransformPoint( new Vector2( target.bounds.min.x+0.05f, target.bounds.max.y-0.05f) );
+				Vector3 bottomRight = transform.InverseTransformPoint( new Vector2( target.bounds.max.x-0.05f, target.bounds.min.y+0.05f) );
+				Vector3 topRight = transform.InverseTransformPoint( new Vector2( target.bounds.max.x-0.05f, target.bounds.max.y-0.05f) );
 
-				RaycastHit2D r1 = Physics2D.Raycast( pos, (Vector2)dofdf , _radius, obstacleMask);
-				RaycastHit2D r2 = Physics2D.Raycast( pos, (Vector2)don , _radius, obstacleMask);
-				RaycastHit2D r3 = Physics2D.Raycast( pos, (Vector2)doc , _radius, obstacleMask);
-				RaycastHit2D r4 = Physics2D.Raycast( pos, (Vector2)dossc , _radius, obstacleMask);
+				RaycastHit2D bottomLeftHit = Physics2D.Raycast( pos, (Vector2)bottomLeft , _radius, obstacleMask);
+				RaycastHit2D topLeftHit = Physics2D.Raycast( pos, (Vector2)topLeft , _radius, obstacleMask);
+				RaycastHit2D bottomRightHit = Physics2D.Raycast( pos, (Vector2)bottomRight , _radius, obstacleMask);
+				RaycastHit2D topRightHit = Physics2D.Raycast( pos, (Vector2)topRight , _radius, obstacleMask);
 				// A vertex is added only when a ray actually reaches this collider and not
 				// something in front of it.
-				if (r1.collider == target) _vertex.Add( (Vector2) transform.InverseTransformPoint((Vector3)(r1.point )) );
-				if (r2.collider == target) _vertex.Add( (Vector2) transform.InverseTransformPoint((Vector3)(r2.point )) );
-				if (r3.collider == target) _vertex.Add( (Vector2) transform.InverseTransformPoint((Vector3)(r3.point )) );
-				if (r4.collider == target) _vertex.Add( (Vector2) transform.InverseTransformPoint((Vector3)(r4.point )) );
+				if (bottomLeftHit.collider == target) _vertex.Add( (Vector2) transform.InverseTransformPoint((Vector3)(bottomLeftHit.point )) );
+				if (topLeftHit.collider == target) _vertex.Add( (Vector2) transform.InverseTransformPoint((Vector3)(topLeftHit.point )) );
+				if (bottomRightHit.collider == target) _vertex.Add( (Vector2) transform.InverseTransformPoint((Vector3)(bottomRightHit.point )) );
+				if (topRightHit.collider == target) _vertex.Add( (Vector2) transform.InverseTransformPoint((Vector3)(topRightHit.point )) );
 				// targeted
-				if ( (r1.collider == target || r2.collider == target || r3.collider == target  || r4.collider == target ) &&  target.gameObject.layer == LayerMask.NameToLayer("Players") && _currentTarget == null)  {
+				if ( (bottomLeftHit.collider == target || topLeftHit.collider == target || bottomRightHit.collider == target  || topRightHit.collider == target ) &&  target.gameObject.layer == LayerMask.NameToLayer("Players") && _currentTarget == null)  {
 					setCurrentTarget( target.gameObject );
 				}
 			}
@@ -180,7 +180,7 @@ public class VisionMesh : MonoBehaviour {
 		/* Triangles
 		 */
 		
-		int trisSize = (int) (_vArray.Length - 2) * 3;
+		int trisSize = (_vArray.Length - 2) * 3;
 		_tris = new int[trisSize];
 		int ptr = 0;
 		
