@@ -82,16 +82,16 @@ public class XMaleBossAI : EnemyAIBase
         if (!this._isFiring && !(this._currentTarget == null) && !this._forcedJump)
         {
             this._aiRange = 12f;
-            float getSpriteXPos = base.gameObject.transform.localPosition.x;
-            float getSpriteYPos = base.gameObject.transform.localPosition.y;
+            float spriteX = base.gameObject.transform.localPosition.x;
+            float spriteY = base.gameObject.transform.localPosition.y;
 
-            float getTargetXPos = base.gameObject.transform.parent.InverseTransformPoint(this._currentTarget.transform.position).x;
-            float getTargetYPos = base.gameObject.transform.parent.InverseTransformPoint(this._currentTarget.transform.position).y;
+            float targetX = base.gameObject.transform.parent.InverseTransformPoint(this._currentTarget.transform.position).x;
+            float targetY = base.gameObject.transform.parent.InverseTransformPoint(this._currentTarget.transform.position).y;
 
-            float angle = (float)Math.Atan2(getTargetYPos - getSpriteYPos, getTargetXPos - getSpriteXPos);
+            float angle = (float)Math.Atan2(targetY - spriteY, targetX - spriteX);
             float distanceX = GOMacros.getDistanceTo(base.gameObject, this._currentTarget);
 
-            distanceX = Mathf.Abs(getSpriteXPos - getTargetXPos);
+            distanceX = Mathf.Abs(spriteX - targetX);
             float diff = distanceX - this.RangeToTarget;
 
             if (this.WillRun && diff < 0f || this.WillFollow && diff > 0f)
@@ -127,8 +127,8 @@ public class XMaleBossAI : EnemyAIBase
                 });
             }
 
-            if (this.WillPlatform && getSpriteYPos < this.RoomCenter.y - 3f &&
-                 getTargetYPos > this.RoomCenter.y - 3f &&
+            if (this.WillPlatform && spriteY < this.RoomCenter.y - 3f &&
+                 targetY > this.RoomCenter.y - 3f &&
                 this._currentTarget.GetComponent<CollisionControl2D>().FrameCollisions.below && !this._isFiring)
             {
                 Vector3 teleportPos = default(Vector3);
@@ -136,7 +136,7 @@ public class XMaleBossAI : EnemyAIBase
 
                 if (this.WillRun)
                 {
-                    if (getTargetXPos < this.RoomCenter.x)
+                    if (targetX < this.RoomCenter.x)
                     {
                         teleportPos.x = this.RoomCenter.x + 9f;
                     }
@@ -147,7 +147,7 @@ public class XMaleBossAI : EnemyAIBase
                 }
                 else if (this.WillFollow)
                 {
-                    if (getTargetXPos < this.RoomCenter.x)
+                    if (targetX < this.RoomCenter.x)
                     {
                         teleportPos.x = this.RoomCenter.x - 9f;
                     }
