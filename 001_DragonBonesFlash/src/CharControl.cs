@@ -137,14 +137,13 @@ public class CharControl : MonoBehaviour, IPreloadable
 
     _collider2d.setVelocityY(18.0f);
 
-    Sequence s = new Sequence();
+    Sequence sequence = new Sequence();
 
-    s.PushBack(LeanTween.scale(gameObject, new Vector3(1.3f, 1.3f, 1.3f), 0.4f));
-    s.PushBack(LeanTween.scale(gameObject, new Vector3(0.0f, 0.0f, 0.0f), 0.1f));
-    s.Run();
+    sequence.PushBack(LeanTween.scale(gameObject, new Vector3(1.3f, 1.3f, 1.3f), 0.4f));
+    sequence.PushBack(LeanTween.scale(gameObject, new Vector3(0.0f, 0.0f, 0.0f), 0.1f));
+    sequence.Run();
 
-    GameObject p = AlienRig.PivotObject;
-    LeanTween.rotateAround(p, Vector3.forward, 360.0f * Mathf.Sign(_walkSpeed), 0.4f);
+    LeanTween.rotateAround(AlienRig.PivotObject, Vector3.forward, 360.0f * Mathf.Sign(_walkSpeed), 0.4f);
 
     LeanTween.delayedCall(0.5f, () => {
       GameObject deathEffect = Instantiate(_alienDeathEffect) as GameObject;
@@ -163,8 +162,7 @@ public class CharControl : MonoBehaviour, IPreloadable
 
   private void doStopWalkSpeed()
   {
-    float des = 0.0f;
-    _walkSpeed = Mathf.SmoothDamp(_walkSpeed, des, ref _walkAccel, 0.1f);
+    _walkSpeed = Mathf.SmoothDamp(_walkSpeed, 0.0f, ref _walkAccel, 0.1f);
 
     if (_knockbackCounter <= 0)
     {
@@ -219,18 +217,18 @@ public class CharControl : MonoBehaviour, IPreloadable
     if (_walkSpeed == 0.0f)
       return;
     
-    bool f = Mathf.Sign(_walkSpeed) < 0.0f;
+    bool flipX = Mathf.Sign(_walkSpeed) < 0.0f;
     if (WallStick && AlienRig.IsCurrentStateName("Shoot"))
-      f = !f;
+      flipX = !flipX;
 
-    StartCoroutine(flipDelayed(f));
+    StartCoroutine(flipDelayed(flipX));
     StartCoroutine(cloneFlip());
   }
 
-  private IEnumerator flipDelayed(bool f)
+  private IEnumerator flipDelayed(bool flipX)
   {
     yield return new WaitForEndOfFrame();
-    AlienRig.SprRenderer.flipX = f;
+    AlienRig.SprRenderer.flipX = flipX;
   }
 
   private void initSprites()
@@ -314,14 +312,14 @@ public class CharControl : MonoBehaviour, IPreloadable
     // Update Camera target and UIIcon
     //
     GameObject camera = GameObject.FindWithTag("MainCamera");
-    CameraTarget ct = camera.GetComponent<CameraTarget>();
-    if (ct != null) 
-      ct.TargetObject = newPlayer;
+    CameraTarget cameraTarget = camera.GetComponent<CameraTarget>();
+    if (cameraTarget != null) 
+      cameraTarget.TargetObject = newPlayer;
 
-    Sequence s = new Sequence();
-    s.PushBack(LeanTween.scale(newPlayer.GetComponent<CharControl>().AlienRig.PivotObject, new Vector3(1.2f, 1.2f, 1.0f), 0.2f));
-    s.PushBack(LeanTween.scale(newPlayer.GetComponent<CharControl>().AlienRig.PivotObject, new Vector3(1.0f, 1.0f, 1.0f), 0.2f));
-    s.Run();
+    Sequence sequence = new Sequence();
+    sequence.PushBack(LeanTween.scale(newPlayer.GetComponent<CharControl>().AlienRig.PivotObject, new Vector3(1.2f, 1.2f, 1.0f), 0.2f));
+    sequence.PushBack(LeanTween.scale(newPlayer.GetComponent<CharControl>().AlienRig.PivotObject, new Vector3(1.0f, 1.0f, 1.0f), 0.2f));
+    sequence.Run();
 
     Transform powerList = GameObject.Find("CanvasUI").transform.Find("Power List");
     powerList.GetComponent<PowerListHandler>().AddSource(newPlayer);
@@ -334,43 +332,43 @@ public class CharControl : MonoBehaviour, IPreloadable
     CloneInit();
   }
 
-  IEnumerator cloneJumpCoroutine(GameObject crC, float crDelay)
+  IEnumerator cloneJumpCoroutine(GameObject clone, float delay)
   {
-    yield return new WaitForSeconds(crDelay);
-    crC.GetComponent<CharControl>().DoJump(true);
+    yield return new WaitForSeconds(delay);
+    clone.GetComponent<CharControl>().DoJump(true);
   }
   
   private void cloneJump()
   {
     float delay = 0.05f;
-    foreach (GameObject c in CloneList)
+    foreach (GameObject clone in CloneList)
     {
-      if (c == null)
+      if (clone == null)
         continue;
-      c.GetComponent<CharControl>().CloneJumps = MaxJumps;
-      c.GetComponent<CharControl>().CurrentJumps = CurrentJumps;
-      StartCoroutine(cloneJumpCoroutine(c, delay));
+      clone.GetComponent<CharControl>().CloneJumps = MaxJumps;
+      clone.GetComponent<CharControl>().CurrentJumps = CurrentJumps;
+      StartCoroutine(cloneJumpCoroutine(clone, delay));
       delay += 0.05f;
     }
   }
 
   private void cloneJumpHold()
   {
-    foreach (GameObject c in CloneList)
+    foreach (GameObject clone in CloneList)
     {
-      if (c == null)
+      if (clone == null)
         continue;
-      c.GetComponent<CharControl>().DoJumpHold();
+      clone.GetComponent<CharControl>().DoJumpHold();
     }
   }
 
   private void cloneDetachGlide()
   {
-    foreach (GameObject c in CloneList)
+    foreach (GameObject clone in CloneList)
     {
-      if (c == null)
+      if (clone == null)
         continue;
-      c.GetComponent<CharControl>().DetachGlideParticle();
+      clone.GetComponent<CharControl>().DetachGlideParticle();
     }
   }
   
@@ -378,21 +376,21 @@ public class CharControl : MonoBehaviour, IPreloadable
   {
     yield return new WaitForSeconds(0.1f);
     
-    foreach (GameObject c in CloneList)
+    foreach (GameObject clone in CloneList)
     {
-      if (c == null)
+      if (clone == null)
         continue;
-      c.GetComponent<CharControl>().AlienRig.SprRenderer.flipX = AlienRig.SprRenderer.flipX;
+      clone.GetComponent<CharControl>().AlienRig.SprRenderer.flipX = AlienRig.SprRenderer.flipX;
     }
   }
 
   private void cloneWallJump()
   {
-    foreach (GameObject c in CloneList)
+    foreach (GameObject clone in CloneList)
     {
-      if (c == null)
+      if (clone == null)
         continue;
-      c.GetComponent<CharControl>().CCWallJump(null);
+      clone.GetComponent<CharControl>().CCWallJump(null);
     }
   }
   
@@ -810,8 +808,8 @@ public class CharControl : MonoBehaviour, IPreloadable
     if (CurrentJumps < MaxJumps || wallJump || fromClone)
     {
       GameObject head = AlienRig.PivotObject;
-      int m = fromClone ? CloneJumps : MaxJumps;
-      float h = 1.0f - ((float)CurrentJumps / (float)m) * 0.55f;
+      int maxJumps = fromClone ? CloneJumps : MaxJumps;
+      float heightFactor = 1.0f - ((float)CurrentJumps / maxJumps) * 0.55f;
       
       bool didExit = false;
       if (CurrentJumps != 0)
@@ -823,11 +821,11 @@ public class CharControl : MonoBehaviour, IPreloadable
       { 
 
         Collider2D[] colliders = Physics2D.OverlapCircleAll(GOMacros.getGlobalPos(gameObject), 1.0f, 1 << LayerMask.NameToLayer("Doodads"));
-        foreach (Collider2D c in colliders)
+        foreach (Collider2D doodad in colliders)
         {
-          if (c != null && c.gameObject.GetComponent<PickUpExit>() != null)
+          if (doodad != null && doodad.gameObject.GetComponent<PickUpExit>() != null)
           {
-            if (c.gameObject.GetComponent<PickUpExit>().doExit())
+            if (doodad.gameObject.GetComponent<PickUpExit>().doExit())
             {
               didExit = true;
             }
@@ -838,7 +836,7 @@ public class CharControl : MonoBehaviour, IPreloadable
 
       if (!didExit)
       {
-        _collider2d.setVelocityY(_collider2d.jumpVelocity * h * 0.8f);
+        _collider2d.setVelocityY(_collider2d.jumpVelocity * heightFactor * 0.8f);
       }
 
       if (_didWallJump)
@@ -868,14 +866,14 @@ public class CharControl : MonoBehaviour, IPreloadable
         }
         );
 
-      Sequence s = new Sequence();
-      s.PushBack(LeanTween.scale(head, new Vector3(1.0f, 1.0f, 1.0f), 0.016f), _flipTween);
-      s.PushBack(() => {
+      Sequence sequence = new Sequence();
+      sequence.PushBack(LeanTween.scale(head, new Vector3(1.0f, 1.0f, 1.0f), 0.016f), _flipTween);
+      sequence.PushBack(() => {
         _jumping = true;
         _fallCounter = 0;
         CurrentJumps++;
       });
-      s.Run();
+      sequence.Run();
 
       AudioManager.Instance.PlayOneShot(_jumpAudio, 0.5f);
 
@@ -928,8 +926,8 @@ public class CharControl : MonoBehaviour, IPreloadable
   private void makeWallJumpParticle()
   { 
     GameObject newJumpObj;
-    Vector3 iPos = Vector3.zero;
-    Vector3 iRot = Vector3.zero;
+    Vector3 offset = Vector3.zero;
+    Vector3 direction = Vector3.zero;
 
     bool rightWall = _collider2d.FrameCollisions.left;
     if (_turnWallJump)
@@ -937,40 +935,40 @@ public class CharControl : MonoBehaviour, IPreloadable
 
     if (rightWall)
     {
-      iPos.x = 0.2f;
-      iRot.z = 300.0f;
+      offset.x = 0.2f;
+      direction.z = 300.0f;
     }
     else
     {
-      iPos.x = -0.2f;
-      iRot.z = 30.0f;
+      offset.x = -0.2f;
+      direction.z = 30.0f;
     }
 
-    newJumpObj = (Instantiate(_jumpParticle, _wallIndicator.transform.position + iPos, gameObject.transform.rotation)) as GameObject;
+    newJumpObj = (Instantiate(_jumpParticle, _wallIndicator.transform.position + offset, gameObject.transform.rotation)) as GameObject;
     newJumpObj.transform.eulerAngles = new Vector3(0.0f, 0.0f, 90.0f);
     ParticleSystem jumpEffect = newJumpObj.GetComponent<ParticleSystem>();
 
-    newJumpObj.transform.Find("Direction").eulerAngles = iRot;
+    newJumpObj.transform.Find("Direction").eulerAngles = direction;
 
     if (rightWall)
     {
-      newJumpObj.transform.Find("SpriteBot").gameObject.GetComponent<ParticleSystem>().startRotation = 1.5707964f;
+      newJumpObj.transform.Find("SpriteBot").gameObject.GetComponent<ParticleSystem>().startRotation = TargetFunctions.PA90;
       newJumpObj.transform.Find("SpriteBot").gameObject.GetComponent<ParticleSystem>().startSize = 3.0f;
       GOMacros.SetScale(newJumpObj.transform.Find("SpriteBot").gameObject, 0.5f, 1.0f, 1.0f);
       newJumpObj.transform.Find("SpriteBot").gameObject.transform.localPosition = new Vector3(0.0f, -1.25f, 0.0f);
       
-      newJumpObj.transform.Find("SpriteDirection").gameObject.GetComponent<ParticleSystem>().startRotation = 1.5707964f;
+      newJumpObj.transform.Find("SpriteDirection").gameObject.GetComponent<ParticleSystem>().startRotation = TargetFunctions.PA90;
       GOMacros.SetScale(newJumpObj.transform.Find("SpriteDirection").gameObject, -1.0f, 1.0f, 1.0f);
       newJumpObj.transform.Find("SpriteDirection").gameObject.transform.localPosition = new Vector3(0.0f, -0.15f, 0.0f);
     }
     else
     {
-      newJumpObj.transform.Find("SpriteBot").gameObject.GetComponent<ParticleSystem>().startRotation = 1.5707964f;
+      newJumpObj.transform.Find("SpriteBot").gameObject.GetComponent<ParticleSystem>().startRotation = TargetFunctions.PA90;
       newJumpObj.transform.Find("SpriteBot").gameObject.GetComponent<ParticleSystem>().startSize = 3.0f;
       GOMacros.SetScale(newJumpObj.transform.Find("SpriteBot").gameObject, -0.5f, 1.0f, 1.0f);
       newJumpObj.transform.Find("SpriteBot").gameObject.transform.localPosition = new Vector3(0.0f, 1.25f, 0.0f);
       
-      newJumpObj.transform.Find("SpriteDirection").gameObject.GetComponent<ParticleSystem>().startRotation = 1.5707964f;
+      newJumpObj.transform.Find("SpriteDirection").gameObject.GetComponent<ParticleSystem>().startRotation = TargetFunctions.PA90;
       GOMacros.SetScale(newJumpObj.transform.Find("SpriteDirection").gameObject, 1.0f, 1.0f, 1.0f);
       newJumpObj.transform.Find("SpriteDirection").gameObject.transform.localPosition = new Vector3(0.0f, 0.15f, 0.0f);
     }
@@ -984,28 +982,28 @@ public class CharControl : MonoBehaviour, IPreloadable
   {
     if (!_collider2d.FrameCollisions.above && !_collider2d.FrameCollisions.below)
     {
-        float f = 35.0f * Time.deltaTime * _playerControl.JumpForce;
-        _collider2d.AddVelocity(new Vector3(0.0f, f, 0.0f));
+        float lift = 35.0f * Time.deltaTime * _playerControl.JumpForce;
+        _collider2d.AddVelocity(new Vector3(0.0f, lift, 0.0f));
     }
 
     _jumpHoldTime += Time.deltaTime;
 
     if (_glideTrail == null && _jumpHoldTime > 0.1f)
     {
-      GameObject newJumpObj = (Instantiate(_jetParticle, gameObject.transform.position, gameObject.transform.rotation)) as GameObject;
-      newJumpObj.name = "PlayerJetTrail";
+      GameObject jetTrail = (Instantiate(_jetParticle, gameObject.transform.position, gameObject.transform.rotation)) as GameObject;
+      jetTrail.name = "PlayerJetTrail";
 
-      newJumpObj.transform.SetParent(gameObject.transform);
-      Vector3 np = newJumpObj.transform.localPosition;
-      np.y = 0.7f;
-      newJumpObj.transform.localPosition = np;
+      jetTrail.transform.SetParent(gameObject.transform);
+      Vector3 localPos = jetTrail.transform.localPosition;
+      localPos.y = 0.7f;
+      jetTrail.transform.localPosition = localPos;
 
-      ParticleSystem pAnim = newJumpObj.GetComponent<ParticleSystem>();
-      pAnim.Play();
-      pAnim.GetComponent<Renderer>().sortingLayerName = "Characters";
-      pAnim.GetComponent<Renderer>().sortingOrder = -10;
+      ParticleSystem particle = jetTrail.GetComponent<ParticleSystem>();
+      particle.Play();
+      particle.GetComponent<Renderer>().sortingLayerName = "Characters";
+      particle.GetComponent<Renderer>().sortingOrder = -10;
 
-      _glideTrail = newJumpObj;
+      _glideTrail = jetTrail;
     }
 
     cloneJumpHold();
@@ -1015,26 +1013,26 @@ public class CharControl : MonoBehaviour, IPreloadable
   {
     if (_glideTrail != null)
     { 
-      ParticleSystem p = _glideTrail.GetComponentInChildren<ParticleSystem>();
+      ParticleSystem particle = _glideTrail.GetComponentInChildren<ParticleSystem>();
       _glideTrail.transform.SetParent(null);
-      ParticleSystem.EmissionModule PSEM = p.emission;
-      PSEM.enabled = false;
-      PSEM.rate = new ParticleSystem.MinMaxCurve(0.0f);
+      ParticleSystem.EmissionModule emission = particle.emission;
+      emission.enabled = false;
+      emission.rate = new ParticleSystem.MinMaxCurve(0.0f);
       Destroy(_glideTrail, 1.0f);
       _glideTrail = null;
     }
   }
 
-  public void AddKnockback(float f)
+  public void AddKnockback(float duration)
   {
     _jumping = true;
     CurrentJumps = 1;
-    _knockbackCounter = f;
+    _knockbackCounter = duration;
   }
 
-  public void SetCanMove(bool b)
+  public void SetCanMove(bool canMove)
   {
-    _canMove = b;
+    _canMove = canMove;
   }
 
   public bool GetCanMove()
