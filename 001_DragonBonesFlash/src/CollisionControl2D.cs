@@ -210,9 +210,9 @@ public class CollisionControl2D : MonoBehaviour
         
     }
 
-    public void setUseGravity(bool b)
+    public void setUseGravity(bool useGravity)
     {
-        UseGravity = b;
+        UseGravity = useGravity;
     }
 
     public void setVelocityX(float x)
@@ -283,12 +283,11 @@ public class CollisionControl2D : MonoBehaviour
             rayOrigin += Vector2.right * (_vRaySpacing * i + velocity.x); //Spreading the rays along the box width
 
             _boxCollider.enabled = false; //Turn off the collider so the Raycast doesn't hit its own collider
-            var myHit = Physics2D.Raycast(rayOrigin, Vector2.up * _dirY, _rayLength, CollisionMask); //Me? Being a hit?
+            RaycastHit2D hit = Physics2D.Raycast(rayOrigin, Vector2.up * _dirY, _rayLength, CollisionMask); //Me? Being a hit?
             _boxCollider.enabled = true; //Turn on the collider again
             
             //Use this for debugging
             Debug.DrawRay(rayOrigin, Vector2.up * (_rayLength * _dirY), Color.red); //I've made the ray draw as red color so you can confirm it is working or not
-            RaycastHit2D hit = myHit;
 
             if (hit.collider != null) //Raycast touched any collision? YES
             {
@@ -363,15 +362,15 @@ public class CollisionControl2D : MonoBehaviour
             CCCeilingCheck(FrameCollisions.objectY);
     }
     
-    void onEdgeCheck(bool[] e)
+    void onEdgeCheck(bool[] edges)
     {
-        if (e[0] && !e[1])
+        if (edges[0] && !edges[1])
         {
             if(CCRightEdgeCheck != null)
                 CCRightEdgeCheck(null);
         }
             
-        else if (!e[0] && e[1]){
+        else if (!edges[0] && edges[1]){
             if(CCLeftEdgeCheck != null)
                 CCLeftEdgeCheck(null);
         }   
@@ -394,11 +393,10 @@ public class CollisionControl2D : MonoBehaviour
             rayOrigin += Vector2.up * (_hRaySpacing * i);
 
             _boxCollider.enabled = false;
-            var myHit = Physics2D.Raycast(rayOrigin, Vector2.right * _dirX, _rayLength, CollisionMask); 
+            RaycastHit2D hit = Physics2D.Raycast(rayOrigin, Vector2.right * _dirX, _rayLength, CollisionMask); 
             _boxCollider.enabled = true;
             
             Debug.DrawRay(rayOrigin, Vector2.right * (_rayLength * _dirX), Color.red);
-            RaycastHit2D hit = myHit;
 
             if (hit.collider != null)
             {
@@ -473,7 +471,7 @@ public class CollisionControl2D : MonoBehaviour
             }
             _platformDiffs.y += FrameCollisions.platformY.DeltaPos.y;
             velocity.x += FrameCollisions.platformY.DeltaPos.x; //Getting the platform movement acceleration
-            var temp = Mathf.Sign(velocity.x);
+            var sign = Mathf.Sign(velocity.x);
             velocity.x = Mathf.Abs(velocity.x);
             if ((int)_velocity.x != 0)
             {
@@ -482,7 +480,7 @@ public class CollisionControl2D : MonoBehaviour
                 velocity.x = Mathf.Max(Mathf.Abs(_velocity.x * Time.fixedDeltaTime), velocity.x);
             }
 
-            velocity.x *= temp;
+            velocity.x *= sign;
             _onPlatformVertical = true; //Yes, it is!
         }
         
