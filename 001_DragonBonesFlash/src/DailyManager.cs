@@ -106,7 +106,7 @@ public class DailyManager
     /// </summary>
     void getNetworkTimeNow(Action<string,float> callback, string key, float hours)
     {
-        Action<bool, string, DateTime> CallBack = delegate (bool success, string error, DateTime netTime) {
+        Action<bool, string, DateTime> onUtcTime = delegate (bool success, string error, DateTime netTime) {
 
             if (success)
             {
@@ -130,7 +130,7 @@ public class DailyManager
             }
         };
 
-        UTime.GetUtcTimeAsync(CallBack);
+        UTime.GetUtcTimeAsync(onUtcTime);
     }
 
     /// <summary>
@@ -141,42 +141,42 @@ public class DailyManager
     {
         Action<string,float> CallBack = delegate (string k, float h) {
 
-            DateTime Today = GetNetworkTimeSaved();
+            DateTime now = GetNetworkTimeSaved();
 
-            // TemporalY becomes midnight of the cached date, built by subtracting its hour, minute
-            // and second.
-            DateTime TemporalY = GetNetworkTimeSaved();
-            TemporalY = TemporalY.AddHours(-TemporalY.Hour);
-            TemporalY = TemporalY.AddMinutes(-TemporalY.Minute);
-            TemporalY = TemporalY.AddSeconds(-TemporalY.Second);
+            // midnight is the start of the cached date, built by subtracting its hour, minute and
+            // second.
+            DateTime midnight = GetNetworkTimeSaved();
+            midnight = midnight.AddHours(-midnight.Hour);
+            midnight = midnight.AddMinutes(-midnight.Minute);
+            midnight = midnight.AddSeconds(-midnight.Second);
 
-            DateTime TemporalX = GetNetworkTimeSaved();
-            TemporalX = TemporalX.AddHours(-TemporalX.Hour);
-            TemporalX = TemporalX.AddMinutes(-TemporalX.Minute);
-            TemporalX = TemporalX.AddSeconds(-TemporalX.Second);
+            DateTime boundary = GetNetworkTimeSaved();
+            boundary = boundary.AddHours(-boundary.Hour);
+            boundary = boundary.AddMinutes(-boundary.Minute);
+            boundary = boundary.AddSeconds(-boundary.Second);
 
-            int Hours = 0;
+            int hoursPassed = 0;
 
             //if DAILY Reset Spotted
-            string LastDaily = DataMaskManager.GetDecryptedString(k, TemporalY.Ticks.ToString());
-            DateTime LastStringTime = (new DateTime(long.Parse(LastDaily)));
+            string lastTicks = DataMaskManager.GetDecryptedString(k, midnight.Ticks.ToString());
+            DateTime lastBoundary = (new DateTime(long.Parse(lastTicks)));
 
             // A stored boundary from a different day of the year is replaced by today's midnight
             // before hours are compared.
-            if (LastStringTime.DayOfYear != TemporalY.DayOfYear)
+            if (lastBoundary.DayOfYear != midnight.DayOfYear)
             {
-                LastDaily = TemporalY.Ticks.ToString();
-                DataMaskManager.SetEncryptedString(k, LastDaily);
-                LastStringTime = (new DateTime(long.Parse(LastDaily)));
+                lastTicks = midnight.Ticks.ToString();
+                DataMaskManager.SetEncryptedString(k, lastTicks);
+                lastBoundary = (new DateTime(long.Parse(lastTicks)));
             }
 
-            while (Today.Ticks > TemporalX.Ticks)
+            while (now.Ticks > boundary.Ticks)
             {
-                Hours = TemporalX.Hour - LastStringTime.Hour;
-                TemporalX = TemporalX.AddHours(h);
+                hoursPassed = boundary.Hour - lastBoundary.Hour;
+                boundary = boundary.AddHours(h);
             }
 
-            if (Hours >= hours)
+            if (hoursPassed >= hours)
             {
                 DataMaskManager.SetEncryptedInt(k + "_ACTIVE", 0);
             }
@@ -193,29 +193,27 @@ public class DailyManager
     {
         Action<string,float> CallBack = delegate (string k, float h) {
 
-            DateTime Today = GetNetworkTimeSaved();
+            DateTime now = GetNetworkTimeSaved();
 
-            DateTime TemporalY = GetNetworkTimeSaved();
-            TemporalY = TemporalY.AddHours(-TemporalY.Hour);
-            TemporalY = TemporalY.AddMinutes(-TemporalY.Minute);
-            TemporalY = TemporalY.AddSeconds(-TemporalY.Second);
+            DateTime midnight = GetNetworkTimeSaved();
+            midnight = midnight.AddHours(-midnight.Hour);
+            midnight = midnight.AddMinutes(-midnight.Minute);
+            midnight = midnight.AddSeconds(-midnight.Second);
 
-            DateTime TemporalX = GetNetworkTimeSaved();
-            TemporalX = TemporalX.AddHours(-TemporalX.Hour);
-            TemporalX = TemporalX.AddMinutes(-TemporalX.Minute);
-            TemporalX = TemporalX.AddSeconds(-TemporalX.Second);
+            DateTime boundary = GetNetworkTimeSaved();
+            boundary = boundary.AddHours(-boundary.Hour);
+            boundary = boundary.AddMinutes(-boundary.Minute);
+            boundary = boundary.AddSeconds(-boundary.Second);
 
-            DateTime CompareTime = Today;
-
-            while (CompareTime.Ticks > TemporalX.Ticks)
+            while (now.Ticks > boundary.Ticks)
             {
-                DataMaskManager.SetEncryptedString(k, TemporalX.Ticks.ToString());
-                TemporalX = TemporalX.AddHours(h);
+                DataMaskManager.SetEncryptedString(k, boundary.Ticks.ToString());
+                boundary = boundary.AddHours(h);
 
             }
 
             DataMaskManager.SetEncryptedInt(k + "_ACTIVE", 1);
-            Trace.Log("Next Daily " + k + " will be on " + TemporalX.ToLongDateString());
+            Trace.Log("Next Daily " + k + " will be on " + boundary.ToLongDateString());
         };
 
         getNetworkTimeNow(CallBack, key, hours);
@@ -229,19 +227,19 @@ public class DailyManager
     /// </summary>
     TimeSpan dailyTimeLeftNetwork(string key, float hours)
     {
-        DateTime Today = GetNetworkTimeSaved();
+        DateTime now = GetNetworkTimeSaved();
 
-        DateTime TemporalY = GetNetworkTimeSaved();
-        TemporalY = TemporalY.AddHours(-TemporalY.Hour);
-        TemporalY = TemporalY.AddMinutes(-TemporalY.Minute);
-        TemporalY = TemporalY.AddSeconds(-TemporalY.Second);
+        DateTime midnight = GetNetworkTimeSaved();
+        midnight = midnight.AddHours(-midnight.Hour);
+        midnight = midnight.AddMinutes(-midnight.Minute);
+        midnight = midnight.AddSeconds(-midnight.Second);
 
-        string Dater = DataMaskManager.GetDecryptedString(key, TemporalY.Ticks.ToString());
+        string lastTicks = DataMaskManager.GetDecryptedString(key, midnight.Ticks.ToString());
 
-        DateTime LastString = (new DateTime(long.Parse(Dater)));
+        DateTime lastBoundary = (new DateTime(long.Parse(lastTicks)));
 
-        LastString = LastString.AddHours(hours);
-        return LastString - Today;
+        lastBoundary = lastBoundary.AddHours(hours);
+        return lastBoundary - now;
     }
 
     /// <summary>
@@ -255,18 +253,18 @@ public class DailyManager
         Today = Today.AddMinutes(-Today.Minute);
         Today = Today.AddSeconds(-Today.Second);
 
-        string Dater = DataMaskManager.GetDecryptedString(key, Today.Ticks.ToString());
-        DateTime LastString = (new DateTime(long.Parse(Dater)));
+        string lastTicks = DataMaskManager.GetDecryptedString(key, Today.Ticks.ToString());
+        DateTime lastBoundary = (new DateTime(long.Parse(lastTicks)));
 
-        if (LastString.DayOfYear != Today.DayOfYear)
+        if (lastBoundary.DayOfYear != Today.DayOfYear)
         {
-            Dater = Today.Ticks.ToString();
-            DataMaskManager.SetEncryptedString(key, Dater);
-            LastString = (new DateTime(long.Parse(Dater)));
+            lastTicks = Today.Ticks.ToString();
+            DataMaskManager.SetEncryptedString(key, lastTicks);
+            lastBoundary = (new DateTime(long.Parse(lastTicks)));
 
         }
 
-        return LastString.Hour + ((float)LastString.Minute / 60f);
+        return lastBoundary.Hour + (lastBoundary.Minute / 60f);
     }
 
 
@@ -282,19 +280,19 @@ public class DailyManager
     {
         Action<string, float> CallBack = delegate (string k, float h) {
 
-            DateTime TemporalY = GetNetworkTimeSaved();
-            TemporalY = TemporalY.AddHours(-TemporalY.Hour);
-            TemporalY = TemporalY.AddMinutes(-TemporalY.Minute);
-            TemporalY = TemporalY.AddSeconds(-TemporalY.Second);
+            DateTime midnight = GetNetworkTimeSaved();
+            midnight = midnight.AddHours(-midnight.Hour);
+            midnight = midnight.AddMinutes(-midnight.Minute);
+            midnight = midnight.AddSeconds(-midnight.Second);
 
             //if DAILY Reset Spotted
-            string LastDaily = DataMaskManager.GetDecryptedString(k, TemporalY.Ticks.ToString());
-            DateTime LastStringTime = (new DateTime(long.Parse(LastDaily)));
+            string lastTicks = DataMaskManager.GetDecryptedString(k, midnight.Ticks.ToString());
+            DateTime lastBoundary = (new DateTime(long.Parse(lastTicks)));
 
-            if (LastStringTime.DayOfYear != TemporalY.DayOfYear)
+            if (lastBoundary.DayOfYear != midnight.DayOfYear)
             {
-                LastDaily = TemporalY.Ticks.ToString();
-                DataMaskManager.SetEncryptedString(k, LastDaily);
+                lastTicks = midnight.Ticks.ToString();
+                DataMaskManager.SetEncryptedString(k, lastTicks);
 
 
                 //reset
@@ -325,33 +323,33 @@ public class DailyManager
     void checkDailyReset(string key, float hours)
     {
         DateTime Today = DateTime.Today;
-        DateTime temp = DateTime.Now;
-        DateTime TemporalX = DateTime.Today;
-        int Hours = 0;
+        DateTime now = DateTime.Now;
+        DateTime boundary = DateTime.Today;
+        int hoursPassed = 0;
 
         //if DAILY Reset Spotted
-        string LastDaily = DataMaskManager.GetDecryptedString(key, Today.Ticks.ToString());
-        DateTime LastStringTime = (new DateTime(long.Parse(LastDaily)));
+        string lastTicks = DataMaskManager.GetDecryptedString(key, Today.Ticks.ToString());
+        DateTime lastBoundary = (new DateTime(long.Parse(lastTicks)));
 
-        if (LastStringTime.DayOfYear != Today.DayOfYear)
+        if (lastBoundary.DayOfYear != Today.DayOfYear)
         {
-            LastDaily = Today.Ticks.ToString();
-            DataMaskManager.SetEncryptedString(key, LastDaily);
-            LastStringTime = (new DateTime(long.Parse(LastDaily)));
+            lastTicks = Today.Ticks.ToString();
+            DataMaskManager.SetEncryptedString(key, lastTicks);
+            lastBoundary = (new DateTime(long.Parse(lastTicks)));
         }
 
         // Example with hours 0.5 and a stored boundary of 10:30: at 10:40 the last boundary
-        // visited is 10:30, giving Hours 0, so the flag stays. At 11:10 the last boundary is
-        // 11:00, giving Hours 1 ≥ 0.5, so the flag is cleared.
-        while (temp.Ticks > TemporalX.Ticks)
+        // visited is 10:30, giving hoursPassed 0, so the flag stays. At 11:10 the last boundary is
+        // 11:00, giving hoursPassed 1 ≥ 0.5, so the flag is cleared.
+        while (now.Ticks > boundary.Ticks)
         {
-            Hours = TemporalX.Hour - LastStringTime.Hour;
-            TemporalX = TemporalX.AddHours(hours);
+            hoursPassed = boundary.Hour - lastBoundary.Hour;
+            boundary = boundary.AddHours(hours);
         }
 
-        // Hours holds whole-hour differences only, so with half-hour steps the flag clears once
+        // hoursPassed holds whole-hour differences only, so with half-hour steps the flag clears once
         // the boundary's hour passes the stored hour, not after exactly 30 minutes.
-        if (Hours >= hours)
+        if (hoursPassed >= hours)
         {
             DataMaskManager.SetEncryptedInt(key + "_ACTIVE", 0);
         }
@@ -395,13 +393,13 @@ public class DailyManager
         DateTime Today = DateTime.Today;
 
         //if DAILY Reset Spotted
-        string LastDaily = DataMaskManager.GetDecryptedString(DAILY_MULTIADS, Today.Ticks.ToString());
-        DateTime LastStringTime = (new DateTime(long.Parse(LastDaily)));
+        string lastTicks = DataMaskManager.GetDecryptedString(DAILY_MULTIADS, Today.Ticks.ToString());
+        DateTime lastBoundary = (new DateTime(long.Parse(lastTicks)));
 
-        if (LastStringTime.DayOfYear != Today.DayOfYear)
+        if (lastBoundary.DayOfYear != Today.DayOfYear)
         {
-            LastDaily = Today.Ticks.ToString();
-            DataMaskManager.SetEncryptedString(DAILY_MULTIADS, LastDaily);
+            lastTicks = Today.Ticks.ToString();
+            DataMaskManager.SetEncryptedString(DAILY_MULTIADS, lastTicks);
             DataMaskManager.SetEncryptedInt(DAILY_MULTIADS + "_ACTIVE", 0);
         }
     }
@@ -490,19 +488,19 @@ public class DailyManager
         // The loop stores each boundary until it passes now, so the key ends at the last boundary
         // before now. Example: hours 0.5 at 10:40 stores 10:30 and logs 11:00. Exactly at midnight
         // the loop does not run and the key is left as it was.
-        DateTime temp = DateTime.Now;
-        DateTime TemporalX = DateTime.Today;
+        DateTime now = DateTime.Now;
+        DateTime boundary = DateTime.Today;
 
-        while (temp.Ticks > TemporalX.Ticks)
+        while (now.Ticks > boundary.Ticks)
         {
-            DataMaskManager.SetEncryptedString(key, TemporalX.Ticks.ToString());
+            DataMaskManager.SetEncryptedString(key, boundary.Ticks.ToString());
 
-            TemporalX = TemporalX.AddHours(hours);
+            boundary = boundary.AddHours(hours);
 
         }
 
         DataMaskManager.SetEncryptedInt(key + "_ACTIVE", 1);
-        Trace.Log("Next Daily " + key + " will be on " + TemporalX.ToLongDateString());
+        Trace.Log("Next Daily " + key + " will be on " + boundary.ToLongDateString());
     }
     /// <summary>
     /// A missing key reads as 0, so a cooldown that was never activated counts as inactive.
@@ -518,15 +516,15 @@ public class DailyManager
     TimeSpan dailyTimeLeft(string key, float hours)
     {
         DateTime today = DateTime.Today;
-        DateTime temp = DateTime.Now;
+        DateTime now = DateTime.Now;
 
-        string myStringFile = DataMaskManager.GetDecryptedString(key, today.Ticks.ToString());
+        string lastTicks = DataMaskManager.GetDecryptedString(key, today.Ticks.ToString());
 
-        DateTime daily = (new DateTime(long.Parse(myStringFile)));
+        DateTime daily = (new DateTime(long.Parse(lastTicks)));
 
         daily = daily.AddHours(hours);
 
-        return daily - temp;
+        return daily - now;
     }
 
     /// <summary>
@@ -538,17 +536,17 @@ public class DailyManager
         DateTime Today = DateTime.Today;
 
 
-        string Dater = DataMaskManager.GetDecryptedString(key, Today.Ticks.ToString());
-        DateTime LastString = (new DateTime(long.Parse(Dater)));
+        string lastTicks = DataMaskManager.GetDecryptedString(key, Today.Ticks.ToString());
+        DateTime lastBoundary = (new DateTime(long.Parse(lastTicks)));
 
-        if (LastString.DayOfYear != Today.DayOfYear)
+        if (lastBoundary.DayOfYear != Today.DayOfYear)
         {
-            Dater = Today.Ticks.ToString();
-            DataMaskManager.SetEncryptedString(key, Dater);
-            LastString = (new DateTime(long.Parse(Dater)));
+            lastTicks = Today.Ticks.ToString();
+            DataMaskManager.SetEncryptedString(key, lastTicks);
+            lastBoundary = (new DateTime(long.Parse(lastTicks)));
         }
 
-        return LastString.Hour + ((float)LastString.Minute / 60f);
+        return lastBoundary.Hour + (lastBoundary.Minute / 60f);
     }
     #endregion
     #endregion
@@ -561,9 +559,9 @@ public class DailyManager
         {
             // Popups are parented to the scene object named CanvasTransition with
             // worldPositionStays false, so that object must exist when this runs.
-            GameObject obj = (GameObject)UnityEngine.Object.Instantiate(AssetManager.Instance.Load("UI/Popup/PopupDailyQuests"), Vector3.zero, default(Quaternion));
-            obj.transform.SetParent(GameObject.Find("CanvasTransition").transform, false);
-            obj.GetComponent<PopupConfirmHandler>().SetCallBacks(null, null);
+            GameObject popup = (GameObject)UnityEngine.Object.Instantiate(AssetManager.Instance.Load("UI/Popup/PopupDailyQuests"), Vector3.zero, default(Quaternion));
+            popup.transform.SetParent(GameObject.Find("CanvasTransition").transform, false);
+            popup.GetComponent<PopupConfirmHandler>().SetCallBacks(null, null);
         }
     }
 
@@ -641,9 +639,9 @@ public class DailyManager
 
     public void PopupDailyLogin()
     {
-        GameObject obj = (GameObject)UnityEngine.Object.Instantiate(AssetManager.Instance.Load("UI/Popup/PopupDailyLogin"), Vector3.zero, default(Quaternion));
-        obj.transform.SetParent(GameObject.Find("CanvasTransition").transform, false);
-        obj.GetComponent<PopupConfirmHandler>().SetCallBacks(null, null);
+        GameObject popup = (GameObject)UnityEngine.Object.Instantiate(AssetManager.Instance.Load("UI/Popup/PopupDailyLogin"), Vector3.zero, default(Quaternion));
+        popup.transform.SetParent(GameObject.Find("CanvasTransition").transform, false);
+        popup.GetComponent<PopupConfirmHandler>().SetCallBacks(null, null);
     }
 
     /// <summary>
@@ -688,9 +686,7 @@ public class DailyManager
         if (CurrentRoulette > 0)
         {
 
-            DateTime Now = DateTime.Now;
-
-            DataMaskManager.SetEncryptedString(DAILY_ROULETTE + "_LAST", Now.Ticks.ToString());
+            DataMaskManager.SetEncryptedString(DAILY_ROULETTE + "_LAST", DateTime.Now.Ticks.ToString());
 
             LocalNotification.CancelNotification(DAILY_ROULETTE_NOTIF);
             // Scheduling is deferred 0.16 s through LeanTween, so it runs after the cancel above.
@@ -707,29 +703,28 @@ public class DailyManager
     public TimeSpan RouletteTimeLeft()
     {
         string key = DAILY_ROULETTE + "_LAST";
-        int Hours = 4;//Hours delay
+        int delayHours = 4;//Hours delay
 
-        DateTime Now = DateTime.Now;
-        DateTime Today = default(DateTime);
+        DateTime now = DateTime.Now;
         // With no stored spin, the default parses to tick 0, and every path then returns zero.
-        string myStringFile = DataMaskManager.GetDecryptedString(key, Today.Ticks.ToString());
-        DateTime daily = (new DateTime(long.Parse(myStringFile)));
+        string lastTicks = DataMaskManager.GetDecryptedString(key, default(DateTime).Ticks.ToString());
+        DateTime daily = (new DateTime(long.Parse(lastTicks)));
 
-        DateTime dailyEnd = daily.AddHours(Hours);
+        DateTime dailyEnd = daily.AddHours(delayHours);
 
-        if (daily.DayOfYear != Now.DayOfYear)
+        if (daily.DayOfYear != now.DayOfYear)
         {
             return new TimeSpan(0);
         }
-        else if (daily.Ticks == Now.Ticks)
+        else if (daily.Ticks == now.Ticks)
         {
-            return dailyEnd - Now;
+            return dailyEnd - now;
         }
         else
         {
-            if (Now.Ticks < dailyEnd.Ticks)//too fast to ask for a roulette yet.
+            if (now.Ticks < dailyEnd.Ticks)//too fast to ask for a roulette yet.
             {
-                return dailyEnd - Now;
+                return dailyEnd - now;
             }
             else
             {
@@ -746,18 +741,18 @@ public class DailyManager
     {
         if (CurrentRoulette > 0)
         {
-            GameObject obj = (GameObject)UnityEngine.Object.Instantiate(AssetManager.Instance.Load("UI/Popup/PopupRoullete"), Vector3.zero, default(Quaternion));
-            obj.transform.SetParent(GameObject.Find("CanvasTransition").transform, false);
-            obj.GetComponent<PopupConfirmHandler>().SetCallBacks(null, null);
-            obj.GetComponent<PopupConfirmHandler>().SetCancelOut(false);
+            GameObject popup = (GameObject)UnityEngine.Object.Instantiate(AssetManager.Instance.Load("UI/Popup/PopupRoullete"), Vector3.zero, default(Quaternion));
+            popup.transform.SetParent(GameObject.Find("CanvasTransition").transform, false);
+            popup.GetComponent<PopupConfirmHandler>().SetCallBacks(null, null);
+            popup.GetComponent<PopupConfirmHandler>().SetCancelOut(false);
         }
         else
         {
-            GameObject obj = (GameObject)UnityEngine.Object.Instantiate(AssetManager.Instance.Load("UI/Popup/PopupNotif"), new Vector3(0, 0, -40), default(Quaternion));
-            obj.transform.SetParent(GameObject.Find("CanvasTransition").transform, false);
-            obj.GetComponent<PopupConfirmHandler>().SetText(LocalizableText.getLocalTextAt("roulette_no_spins"), LocalizableText.getLocalTextAt("roulette_no_spins_mes"));
-            obj.GetComponent<PopupConfirmHandler>().SetCancelOut(true);
-            obj.GetComponent<PopupConfirmHandler>().SetCallBacks(null, null);
+            GameObject popup = (GameObject)UnityEngine.Object.Instantiate(AssetManager.Instance.Load("UI/Popup/PopupNotif"), new Vector3(0, 0, -40), default(Quaternion));
+            popup.transform.SetParent(GameObject.Find("CanvasTransition").transform, false);
+            popup.GetComponent<PopupConfirmHandler>().SetText(LocalizableText.getLocalTextAt("roulette_no_spins"), LocalizableText.getLocalTextAt("roulette_no_spins_mes"));
+            popup.GetComponent<PopupConfirmHandler>().SetCancelOut(true);
+            popup.GetComponent<PopupConfirmHandler>().SetCallBacks(null, null);
             FeedbackManager.Instance.NotifWarning();
         }
     }
