@@ -193,11 +193,11 @@ public class CustomAd : MonoBehaviour
     void OnEnable() {
         WillDisplayAd = false;
 
-        var localPath = localManifestPath;
+        var manifestPath = localManifestPath;
 
-        if(!File.Exists(localPath)){
+        if(!File.Exists(manifestPath)){
             // Copy local manfiest to path
-            InitFiles(localPath);
+            InitFiles(manifestPath);
         }
 
         _downloaderFinished = true;
@@ -218,22 +218,22 @@ public class CustomAd : MonoBehaviour
         }
 
         // Select ad!
-        var selectedNode = Json.Deserialize(File.ReadAllText(localPath)) as List<object>;
-        if(selectedNode.Count == 0){
+        var manifest = Json.Deserialize(File.ReadAllText(manifestPath)) as List<object>;
+        if(manifest.Count == 0){
             gameObject.SetActive(false);
             return;
         }
 
-        var nextAd = selectedNode[0] as Dictionary<string, object>;
+        var nextAd = manifest[0] as Dictionary<string, object>;
 
-        for(int i = 0; i < selectedNode.Count; i++){
-            var node = selectedNode[i] as Dictionary<string, object>;
+        for(int i = 0; i < manifest.Count; i++){
+            var node = manifest[i] as Dictionary<string, object>;
 
             object retrievedObj = null;
             node.TryGetValue(jsonFilenameIndex, out retrievedObj);
 
             if(retrievedObj as string == lastShownFile){
-                nextAd = selectedNode[(i + 1) % selectedNode.Count] as Dictionary<string, object>;
+                nextAd = manifest[(i + 1) % manifest.Count] as Dictionary<string, object>;
                 break;
             }
         }
@@ -279,19 +279,19 @@ public class CustomAd : MonoBehaviour
             yield break;
         }
 
-        var t = www.texture;
-        var sprite = Sprite.Create(t, new Rect(0, 0, t.width, t.height), Vector2.one * .5f );
+        var texture = www.texture;
+        var sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.one * .5f );
 
-        var www2 = new WWW(srcXPath);
-        yield return www2;
+        var iconWWW = new WWW(srcXPath);
+        yield return iconWWW;
 
-        if(www2.error != null){
-            Debug.LogError("[CustomAd] Error loading x sprite image: " + srcXPath + "\n" + www2.error);
+        if(iconWWW.error != null){
+            Debug.LogError("[CustomAd] Error loading x sprite image: " + srcXPath + "\n" + iconWWW.error);
             gameObject.SetActive(false);
             yield break;
         }
-        t = www2.texture;
-        var sprite_close = Sprite.Create(t, new Rect(0, 0, t.width, t.height), Vector2.one * .5f );
+        texture = iconWWW.texture;
+        var sprite_close = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.one * .5f );
 
 
         // Load textures into link button
