@@ -56,8 +56,8 @@ public class CrystalShoot : ShootBase {
 		base.Start ();
 		Damage += 2 * SaveManager.Instance.GetUpgradeForUnit(9, 3);
 		Damage += 2 * SaveManager.Instance.GetUpgradeForUnit(9, 4);
-		Entity en = gameObject.GetComponent<Entity>();
-		en.health += 3 * SaveManager.Instance.GetUpgradeForUnit(9, 5);
+		Entity entity = gameObject.GetComponent<Entity>();
+		entity.health += 3 * SaveManager.Instance.GetUpgradeForUnit(9, 5);
 		TargetRange += 1f * SaveManager.Instance.GetUpgradeForUnit(9, 6);
 		gameObject.GetComponent<Entity>().ResetEntity();
 	}
@@ -71,20 +71,20 @@ public class CrystalShoot : ShootBase {
 
 	protected override void modifyBullet(GameObject bullet) {
 		bullet.transform.RotateAroundLocal(Vector3.forward, -TargetFunctions.PA90);
-		Bullet blt = bullet.GetComponent<Bullet>();
-		blt.SpriteAngle = -90f;
-		blt.Anim.enabled = true;
-		blt.Anim.runtimeAnimatorController = _bulletAnimator;
-		blt.ParticleSmoke.startColor = Color.magenta;
-		blt.ParticleTrail.startColor = Color.magenta;
+		Bullet bulletObject = bullet.GetComponent<Bullet>();
+		bulletObject.SpriteAngle = -90f;
+		bulletObject.Anim.enabled = true;
+		bulletObject.Anim.runtimeAnimatorController = _bulletAnimator;
+		bulletObject.ParticleSmoke.startColor = Color.magenta;
+		bulletObject.ParticleTrail.startColor = Color.magenta;
 
 		// lobbed in an arc
-		CollisionControl2D col = bullet.GetComponent<CollisionControl2D>();
-		col.setUseGravity(true);
-		col.jumpHeight = 2;
-		col.timeToApex = 0.6f;
-		col.calculateGravity();
-		col.AddVelocity(new Vector3(0, col.jumpVelocity));
+		CollisionControl2D collision = bullet.GetComponent<CollisionControl2D>();
+		collision.setUseGravity(true);
+		collision.jumpHeight = 2;
+		collision.timeToApex = 0.6f;
+		collision.calculateGravity();
+		collision.AddVelocity(new Vector3(0, collision.jumpVelocity));
 
 		AudioManager.Instance.PlayOneShot(_fireAudio, 0.4f);
 		gameObject.GetComponent<CharControl> ().AnimateSpriteState ("Shoot");
@@ -112,9 +112,9 @@ public class CrystalShoot : ShootBase {
 	private void crystalBlast(Bullet bullet, GameObject unit) {
 		Collider2D[] hits = Physics2D.OverlapCircleAll(new Vector2(bullet.transform.position.x, bullet.transform.position.y), _aoe, TargetFunctions.getTargetMask(gameObject));
 		foreach (Collider2D hit in hits) {
-			Entity en = hit.GetComponent<Entity>();
-			if (hit.gameObject != unit && en != null && en.GetHealth() > 0) {
-				en.TakeDamage(bullet.Damage, bullet, gameObject);
+			Entity entity = hit.GetComponent<Entity>();
+			if (hit.gameObject != unit && entity != null && entity.GetHealth() > 0) {
+				entity.TakeDamage(bullet.Damage, bullet, gameObject);
 				DoKnockback(bullet.gameObject, hit.gameObject, 4f, 4f, 0.1f);
 			}
 		}
