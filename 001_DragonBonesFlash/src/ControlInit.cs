@@ -7,11 +7,11 @@ public class ControlInit : MonoBehaviour {
 	{
 		if (SaveManager.Instance.FirstPlay())
 		{
-			GameObject _go = (GameObject)Instantiate(AssetManager.Instance.Load("UI/Popup/PopupControls"), Vector3.zero, new Quaternion());
-			_go.name = "PopupControls";
-			_go.transform.SetParent(GameObject.Find("CanvasTransition").transform, false);
-			_go.GetComponent<PopupConfirmHandler>().SetCallBacks(doTutorial, null);
-			_go.GetComponent<PopupConfirmHandler>().SetCancelOut(false);
+			GameObject popup = (GameObject)Instantiate(AssetManager.Instance.Load("UI/Popup/PopupControls"), Vector3.zero, new Quaternion());
+			popup.name = "PopupControls";
+			popup.transform.SetParent(GameObject.Find("CanvasTransition").transform, false);
+			popup.GetComponent<PopupConfirmHandler>().SetCallBacks(doTutorial, null);
+			popup.GetComponent<PopupConfirmHandler>().SetCancelOut(false);
 		}
 	}
 

@@ -60,10 +60,10 @@ public class DailyScreenHandler : MonoBehaviour
 
 	public void DoNews()
 	{
-		GameObject gameObject = UnityEngine.Object.Instantiate(AssetManager.Instance.Load("NewsFeed/PopupNewsFeed"), Vector3.zero, default(Quaternion)) as GameObject;
-		gameObject.transform.SetParent(GameObject.Find("CanvasTransition").transform, false);
-		gameObject.GetComponent<PopupConfirmHandler>().SetCallBacks(null, null);
-		gameObject.GetComponent<PopupConfirmHandler>().SetCancelOut(true);
+		GameObject popup = UnityEngine.Object.Instantiate(AssetManager.Instance.Load("NewsFeed/PopupNewsFeed"), Vector3.zero, default(Quaternion)) as GameObject;
+		popup.transform.SetParent(GameObject.Find("CanvasTransition").transform, false);
+		popup.GetComponent<PopupConfirmHandler>().SetCallBacks(null, null);
+		popup.GetComponent<PopupConfirmHandler>().SetCancelOut(true);
 	}
 
 	public void DoWhatsNew()
