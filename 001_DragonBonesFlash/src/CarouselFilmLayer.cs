@@ -330,7 +330,7 @@ public class CarouselFilmLayer : MonoBehaviour {
       betweenTotal = _viewTransform.rect.width / PageSize;
     }
 
-    float index = (float)totalDiff / (float)betweenTotal;
+    float index = totalDiff / betweenTotal;
 
     setButtonsEnabled(true);
 
