@@ -182,9 +182,9 @@ public class CharacterScrollerHandler : MonoBehaviour
 
 		if (SceneManager.GetActiveScene().name == "CharacterSelect" && GameManager.Instance.Mode != GameMode.CAMPAIGN)
 		{
-			Button _tut = GameObject.Find("Canvas/UIBackButton/Button").GetComponent<Button>();
-			_tut.onClick.RemoveAllListeners();
-            _tut.onClick.AddListener(() =>
+			Button _backButton = GameObject.Find("Canvas/UIBackButton/Button").GetComponent<Button>();
+			_backButton.onClick.RemoveAllListeners();
+            _backButton.onClick.AddListener(() =>
 				Camera.main.GetComponent<UISceneHandler>().LoadNewSceneWithTransition("GamesScreen"));
 		}
 	}
@@ -274,25 +274,25 @@ public class CharacterScrollerHandler : MonoBehaviour
 
 	public void ButtonSelect(int index)
 	{
-		List<GameObject> moves = new List<GameObject>();
-		moves.AddRange(CharButtons);
+		List<GameObject> buttons = new List<GameObject>();
+		buttons.AddRange(CharButtons);
 
-		GameObject item = moves[index];
+		GameObject item = buttons[index];
 
 		int itemCounter = 0;
 		int selectedChild = 0;
-		foreach (GameObject move in moves)
+		foreach (GameObject button in buttons)
 		{
-			if (move == item)
+			if (button == item)
 			{
-				move.GetComponent<Image>().sprite = _selectSprite;
-				GOMacros.SetColor(move.transform.Find("Image").gameObject, 255, 255, 255, 255);
+				button.GetComponent<Image>().sprite = _selectSprite;
+				GOMacros.SetColor(button.transform.Find("Image").gameObject, 255, 255, 255, 255);
 				selectedChild = itemCounter;
 			}
 			else
 			{
-				move.GetComponent<Image>().sprite = _deselectSprite;
-				GOMacros.SetColor(move.transform.Find("Image").gameObject, 64, 64, 64, 255);
+				button.GetComponent<Image>().sprite = _deselectSprite;
+				GOMacros.SetColor(button.transform.Find("Image").gameObject, 64, 64, 64, 255);
 			}
 
 			itemCounter++;
@@ -400,10 +400,10 @@ public class CharacterScrollerHandler : MonoBehaviour
 
 		if(!_firstUpgrade && SaveManager.Instance.GetCoins() >= 100)
 		{
-			GameObject _newCharacter = (GameObject)Instantiate(AssetManager.Instance.Load("UI/Popup/PopupNotif"), Vector3.zero, new Quaternion());
-			_newCharacter.transform.SetParent(GameObject.Find("CanvasTransition").transform, false);
-			_newCharacter.GetComponent<PopupConfirmHandler>().SetText(LocalizableText.getLocalTextAt("tutorial_upgrade"), LocalizableText.getLocalTextAt("tutorial_upgrade_mes"));
-			_newCharacter.GetComponent<PopupConfirmHandler>().SetCallBacks(null, null);
+			GameObject _upgradePopup = (GameObject)Instantiate(AssetManager.Instance.Load("UI/Popup/PopupNotif"), Vector3.zero, new Quaternion());
+			_upgradePopup.transform.SetParent(GameObject.Find("CanvasTransition").transform, false);
+			_upgradePopup.GetComponent<PopupConfirmHandler>().SetText(LocalizableText.getLocalTextAt("tutorial_upgrade"), LocalizableText.getLocalTextAt("tutorial_upgrade_mes"));
+			_upgradePopup.GetComponent<PopupConfirmHandler>().SetCallBacks(null, null);
             GameObject.Find("UpgradesButton").GetComponent<NotifIconHandler>().AddIcon();
 
 			SaveManager.Instance.FirstUpgrade = true;
@@ -415,9 +415,9 @@ public class CharacterScrollerHandler : MonoBehaviour
 
 	bool checkFirstCharacter()
 	{
-		bool _firstCcharacter = SaveManager.Instance.FirstCharacter;
+		bool _firstCharacter = SaveManager.Instance.FirstCharacter;
 
-		if (!_firstCcharacter && SaveManager.Instance.GetCoins() > 500)
+		if (!_firstCharacter && SaveManager.Instance.GetCoins() > 500)
 		{
 			GameObject _newCharacter = (GameObject)Instantiate(AssetManager.Instance.Load("UI/Popup/PopupNotif"), Vector3.zero, new Quaternion());
 			_newCharacter.transform.SetParent(GameObject.Find("CanvasTransition").transform, false);
@@ -428,6 +428,6 @@ public class CharacterScrollerHandler : MonoBehaviour
 			FeedbackManager.Instance.NotifWarning();
 		}
 
-		return _firstCcharacter;
+		return _firstCharacter;
 	}
 }
