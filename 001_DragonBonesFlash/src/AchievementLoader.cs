@@ -39,10 +39,10 @@ public class AchievementLoader : MonoBehaviour
             {
                 continue;
             }
-            GameObject unit = (GameObject)Instantiate(slotPrefab);
-            unit.transform.SetParent(_content.transform);
-            GOMacros.SetScale(unit, 1, 1, 1);
-            AchievementManager.Instance.UpdatePrefab(unit, pair.Value.id);
+            GameObject slot = (GameObject)Instantiate(slotPrefab);
+            slot.transform.SetParent(_content.transform);
+            GOMacros.SetScale(slot, 1, 1, 1);
+            AchievementManager.Instance.UpdatePrefab(slot, pair.Value.id);
             count++;
             if(count==3 && SortingType != (int)SortType.ORDERED)
             {

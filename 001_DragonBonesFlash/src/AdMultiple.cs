@@ -44,10 +44,10 @@ public class AdMultiple : MonoBehaviour {
   }
 
   /// <summary>
-  /// i is the number of ads to play, and it must be a key of _rewards for the payout to work.
+  /// adCount is the number of ads to play, and it must be a key of _rewards for the payout to work.
   /// </summary>
-  public void DoTryMultipleAds(int i) {
-    _max = i;
+  public void DoTryMultipleAds(int adCount) {
+    _max = adCount;
     _current = 0;
     startShowAds();
   }

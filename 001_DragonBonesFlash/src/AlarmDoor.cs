@@ -18,12 +18,12 @@ public class AlarmDoor : MonoBehaviour {
 
 	void Start () {
         //when a door dies in the levels, the rooms should open up
-        Entity e = this.gameObject.GetComponent<Entity> ();
+        Entity entity = this.gameObject.GetComponent<Entity> ();
 		// Example: LevelScale 7 gives floor(7/3) = 2, so health rises by 6 and shield by 4; scales
 		// below 3 add nothing.
-		e.health += (int)( Mathf.Floor (GameManager.Instance.LevelScale () / 3f) * 3f ); //3, 6, 9
-		e = this.gameObject.GetComponent<Entity> ();
-		e.shield += (int)( Mathf.Floor (GameManager.Instance.LevelScale () / 3f) * 2f ) ; //2, 4, 6
+		entity.health += (int)( Mathf.Floor (GameManager.Instance.LevelScale () / 3f) * 3f ); //3, 6, 9
+		entity = this.gameObject.GetComponent<Entity> ();
+		entity.shield += (int)( Mathf.Floor (GameManager.Instance.LevelScale () / 3f) * 2f ) ; //2, 4, 6
 
         this.gameObject.GetComponent<Entity> ().ResetEntity ();    //to have proper full health at the start.
 
