@@ -166,8 +166,7 @@ public class AnalyticsManager
 
 	private void logScreenDuration()
 	{
-		float currTime = Time.time;
-		float diff = currTime - _prevTime;
+		float diff = Time.time - _prevTime;
 		_prevTime = Time.time;
 
 		_sdk.LogTiming (new TimingHitBuilder().SetTimingCategory(CatScreenDuration).SetTimingInterval((long)(diff*1000L)).SetTimingName(_currentScene));
@@ -196,8 +195,7 @@ public class AnalyticsManager
 
 	public void LogShopDown()
 	{
-		float currTime = Time.time;
-		float diff = currTime - _shopTime;
+		float diff = Time.time - _shopTime;
 		_shopTime = Time.time;
 	
 		_sdk.LogTiming (new TimingHitBuilder().SetTimingCategory(CatScreenDuration).SetTimingInterval((long)(diff*1000L)).SetTimingName("ShopPopup"));
@@ -363,9 +361,7 @@ public class AnalyticsManager
 	int dayDifference()
 	{
 		DateTime installDate = SaveManager.Instance.GetInstallTime ();
-		DateTime currDate = DateTime.Today;
-
-		return (currDate - installDate).Days + 1;
+		return (DateTime.Today - installDate).Days + 1;
 	}
 
 	void logWeeklyActivity()
