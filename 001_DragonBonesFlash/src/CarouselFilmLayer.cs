@@ -211,8 +211,7 @@ public class CarouselFilmLayer : MonoBehaviour {
 
   public void snapNext(int i){
     if(!isLastItem()){
-      int newIndex = Mathf.Min(lastIndex(), _currentIndex + i);
-      _currentIndex = newIndex;
+      _currentIndex = Mathf.Min(lastIndex(), _currentIndex + i);
     } 
     else if(isLastItem()){
       _currentIndex = 0; // reset to first index
