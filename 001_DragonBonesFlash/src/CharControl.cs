@@ -662,8 +662,7 @@ public class CharControl : MonoBehaviour, IPreloadable
       float angle = Mathf.Atan2(_playerControl.TouchMoving.y - _playerControl.TouchStart.y, _playerControl.TouchMoving.x - _playerControl.TouchStart.x);
       // entry: -pi, -pi/2, 0, pi/2, pi ro -180, -90, 0, 90, 180
 
-      float cosf = Mathf.Cos(angle);
-      doButtonWalk(cosf);
+      doButtonWalk(Mathf.Cos(angle));
     }
   }
 
@@ -672,9 +671,9 @@ public class CharControl : MonoBehaviour, IPreloadable
     if (!_canMove)
       return;
 
-    float des = _maxSpeed * Mathf.Sign(x);
-    des *= _playerControl.MoveForce;
-    _walkSpeed = Mathf.SmoothDamp(_walkSpeed, des, ref _walkAccel, 0.02f);
+    float targetSpeed = _maxSpeed * Mathf.Sign(x);
+    targetSpeed *= _playerControl.MoveForce;
+    _walkSpeed = Mathf.SmoothDamp(_walkSpeed, targetSpeed, ref _walkAccel, 0.02f);
     
     if (_wallIndicator.activeSelf && _nextWallJump && towardWall())
     {
