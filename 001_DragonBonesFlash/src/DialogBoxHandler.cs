@@ -60,57 +60,55 @@ public class DialogBoxHandler : MonoBehaviour
 
 	private void splitText(int chars, int lines)
 	{
-		string text = " ";
+		string separator = " ";
 		if (LocalizableText.getCurrentLanguage() == SystemLanguage.ChineseSimplified.ToString())
 		{
-			text = "，";
+			separator = "，";
 		}
-		int num = chars;
-		int num2 = lines;
-		List<string> list = new List<string>(_textObject.GetComponent<Text>().text.Split(new string[1] { text }, StringSplitOptions.RemoveEmptyEntries));
-		List<string> list2 = new List<string>();
-		string text2 = "";
-		while (list.Count > 0)
+		List<string> words = new List<string>(_textObject.GetComponent<Text>().text.Split(new string[1] { separator }, StringSplitOptions.RemoveEmptyEntries));
+		List<string> pageLines = new List<string>();
+		string page = "";
+		while (words.Count > 0)
 		{
-			string text3 = "";
-			while (list.Count > 0 && (text3.Length == 0 || text3.Length + list[0].Length < num))
+			string line = "";
+			while (words.Count > 0 && (line.Length == 0 || line.Length + words[0].Length < chars))
 			{
-				text3 = ((text3.Length <= 0) ? list[0] : (text3 + text + list[0]));
-				list.RemoveAt(0);
+				line = ((line.Length <= 0) ? words[0] : (line + separator + words[0]));
+				words.RemoveAt(0);
 			}
-			list2.Add(text3);
-			if (list2.Count != num2)
+			pageLines.Add(line);
+			if (pageLines.Count != lines)
 			{
 				continue;
 			}
-			text2 = "";
-			for (int i = 0; i < num2; i++)
+			page = "";
+			for (int i = 0; i < lines; i++)
 			{
-				text2 += list2[i];
-				if (i < num2 - 1)
+				page += pageLines[i];
+				if (i < lines - 1)
 				{
-					text2 += "\n";
+					page += "\n";
 				}
 			}
-			list2.Clear();
-			list2.TrimExcess();
-			Trace.Log(text2);
-			_allText.Add(text2);
+			pageLines.Clear();
+			pageLines.TrimExcess();
+			Trace.Log(page);
+			_allText.Add(page);
 		}
-		if (list2.Count > 0)
+		if (pageLines.Count > 0)
 		{
-			text2 = "";
-			for (int j = 0; j < list2.Count; j++)
+			page = "";
+			for (int j = 0; j < pageLines.Count; j++)
 			{
-				text2 += list2[j];
-				if (j < num2 - 1)
+				page += pageLines[j];
+				if (j < lines - 1)
 				{
-					text2 += "\n";
+					page += "\n";
 				}
 			}
-			list2.Clear();
-			list2.TrimExcess();
-			_allText.Add(text2);
+			pageLines.Clear();
+			pageLines.TrimExcess();
+			_allText.Add(page);
 		}
 		_currentText = 0;
 	}

@@ -42,7 +42,7 @@ public class DialogManager
 
 	public DialogBoxHandler CreateDialog(GameObject parent, string portrait, string message)
 	{
-		if ((bool)GameObject.Find("CanvasUI"))
+		if (GameObject.Find("CanvasUI"))
 		{
 			_pauseHandler = GameObject.Find("CanvasUI").GetComponent<GamePauseHandler>();
 		}
@@ -50,23 +50,23 @@ public class DialogManager
 		{
 			_pauseHandler = null;
 		}
-		GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(AssetManager.Instance.Load("UI/Dialog/Dialog"));
-		GameObject gameObject2 = gameObject.transform.Find("Box").Find("Avatar").gameObject;
-		GameObject gameObject3 = gameObject.transform.Find("Box").Find("Text").gameObject;
-		gameObject2.GetComponent<Image>().sprite = AssetManager.Instance.LoadSprite(portrait);
-		gameObject3.GetComponent<Text>().text = message;
-		gameObject.transform.localScale = new Vector3(1f, 1f, 1f);
-		gameObject.transform.SetParent(parent.transform, false);
+		GameObject dialog = (GameObject)UnityEngine.Object.Instantiate(AssetManager.Instance.Load("UI/Dialog/Dialog"));
+		GameObject avatar = dialog.transform.Find("Box").Find("Avatar").gameObject;
+		GameObject textObject = dialog.transform.Find("Box").Find("Text").gameObject;
+		avatar.GetComponent<Image>().sprite = AssetManager.Instance.LoadSprite(portrait);
+		textObject.GetComponent<Text>().text = message;
+		dialog.transform.localScale = new Vector3(1f, 1f, 1f);
+		dialog.transform.SetParent(parent.transform, false);
 		if (DialogStack.Count == 0)
 		{
-			DialogStack.Add(gameObject);
+			DialogStack.Add(dialog);
 		}
 		else
 		{
-			DialogStack.Add(gameObject);
-			gameObject.SetActive(false);
+			DialogStack.Add(dialog);
+			dialog.SetActive(false);
 		}
-		return gameObject.GetComponent<DialogBoxHandler>();
+		return dialog.GetComponent<DialogBoxHandler>();
 	}
 
 	public void Unload(GameObject dialog)
