@@ -61,7 +61,7 @@ public class DragonBonesFactory {
 			TextAsset ta = (TextAsset) Resources.Load (path + "/skeleton", typeof(TextAsset));
 			TextReader tr = new StringReader (ta.text);
 			Dictionary<string, object> skeletonData = Json.Deserialize (tr) as Dictionary<string, object>;
-			DragonBonesData temp = ObjectDataParser.ParseSkeletonData (skeletonData);
+			DragonBonesData parsedData = ObjectDataParser.ParseSkeletonData (skeletonData);
 
 			Texture tex = AssetManager.Instance.LoadTexture (path + "/texture");
 
@@ -70,13 +70,13 @@ public class DragonBonesFactory {
 			Dictionary<string, object> atlasData = Json.Deserialize (tr) as Dictionary<string, object>;
 			TextureAtlasData atlas = AtlasDataParser.ParseAtlasData (atlasData);
 
-			TextureAtlas ta2 = new TextureAtlas (tex, atlas);
+			TextureAtlas textureAtlas = new TextureAtlas (tex, atlas);
 
-			_factory.addDragonBonesData (temp, path);
-			_factory.addTextureAtlas (ta2, path);
+			_factory.addDragonBonesData (parsedData, path);
+			_factory.addTextureAtlas (textureAtlas, path);
 
-			dbData = temp;
-			_factoryData [path] = temp;
+			dbData = parsedData;
+			_factoryData [path] = parsedData;
 		}
 
 		// Always builds the first armature in the data. advanceTime(0) poses it before it is first

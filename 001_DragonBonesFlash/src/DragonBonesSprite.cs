@@ -38,7 +38,7 @@ public class DragonBonesSprite : MonoBehaviour {
 	/// <summary>
 	/// Holds 1 or -1 and multiplies Scale.x, so the armature mirrors the parent sprite's flipX.
 	/// </summary>
-	private float _isFlipped;
+	private float _flipSign;
 
 	private Vector3 _flipScale = new Vector3();
 
@@ -98,7 +98,7 @@ public class DragonBonesSprite : MonoBehaviour {
 		_armatureRenderer = _armatureObject.GetComponent<Renderer>();
 		_animator = gameObject.GetComponent<Animator>();
 		if (_animator != null) {
-			_controller = _animator.runtimeAnimatorController as RuntimeAnimatorController;
+			_controller = _animator.runtimeAnimatorController;
 		}
 
 		_blendTimes = -1;
@@ -163,12 +163,12 @@ public class DragonBonesSprite : MonoBehaviour {
 	/// changes. Only the still-current request plays next, with a 0.05 fade-in, and then clears the
 	/// counter.
 	/// </summary>
-	IEnumerator waitAnimation(string current, string next, int i) {
-		while (!_dbArmature.getAnimation().getLastAnimationState().getIsComplete () && (_queuedAnimations == i)) {
+	IEnumerator waitAnimation(string current, string next, int token) {
+		while (!_dbArmature.getAnimation().getLastAnimationState().getIsComplete () && (_queuedAnimations == token)) {
 			yield return new WaitForEndOfFrame ();
 		}
 
-		if (_queuedAnimations == i) {
+		if (_queuedAnimations == token) {
 			_queuedAnimations = 0;
 			_lastAnimation = next;
 			_dbArmature.getAnimation ().gotoAndPlay (next, 0.05f, -1, -1);
@@ -216,8 +216,8 @@ public class DragonBonesSprite : MonoBehaviour {
 		SetArmatureVisible(false);
 	}
 
-	public void SetArmatureVisible(bool b) {
-		GOMacros.SetVisible (_armatureObject, b);
+	public void SetArmatureVisible(bool visible) {
+		GOMacros.SetVisible (_armatureObject, visible);
 		GOMacros.SetColor (_armatureObject, 0, 0, 0, 0);
 	}
 
@@ -231,8 +231,8 @@ public class DragonBonesSprite : MonoBehaviour {
 	/// Adding the armature to the WorldClock or removing it resumes or pauses it. The Animator
 	/// speed is set to 1 or 0 to match, so the state machine pauses along with it.
 	/// </summary>
-	public void EnableWorldClock(bool b) {
-		if (b) {
+	public void EnableWorldClock(bool enable) {
+		if (enable) {
 			WorldClock.clock.add (_dbArmature);
 
 			if (_animator != null) {
@@ -259,9 +259,9 @@ public class DragonBonesSprite : MonoBehaviour {
 		}
 
 		// Example: with flipX true and Scale.x of 2, the armature's local x scale becomes -2.
-		_isFlipped = _parentSprite.flipX ? -1 : 1;
+		_flipSign = _parentSprite.flipX ? -1 : 1;
 
-		_flipScale.x = Scale.x * _isFlipped;
+		_flipScale.x = Scale.x * _flipSign;
 		_flipScale.y = Scale.y;
 		_flipScale.z = 1;
 		_armatureObject.transform.localScale = _flipScale;
@@ -300,8 +300,8 @@ public class DragonBonesSprite : MonoBehaviour {
 		return _lastAnimation;
 	}
 
-	public void SetBlendTimes(float f) {
-		_blendTimes = f;
+	public void SetBlendTimes(float blendTimes) {
+		_blendTimes = blendTimes;
 	}
 
 	public GameObject GetArmatureObject () {

@@ -121,34 +121,34 @@ namespace DragonBonesFlash
                 _triangleIndex = -(i + 1) * 6;
 
                 // Positions are scaled down by 100.
-                _vertices[_vertexIndex].x = (float)_slotVertices[0] / 100f;
-                _vertices[_vertexIndex].y = (float)_slotVertices[1] / 100f;
+                _vertices[_vertexIndex].x = _slotVertices[0] / 100f;
+                _vertices[_vertexIndex].y = _slotVertices[1] / 100f;
                 // Depth is the negated z order times 0.001: z order 3 gives -0.003.
                 _vertices[_vertexIndex].z = -_slot.getZOrder() * 0.001f;
 
-                _vertices[_vertexIndex + 1].x = (float)_slotVertices[2] / 100f;
-                _vertices[_vertexIndex + 1].y = (float)_slotVertices[3] / 100f;
+                _vertices[_vertexIndex + 1].x = _slotVertices[2] / 100f;
+                _vertices[_vertexIndex + 1].y = _slotVertices[3] / 100f;
                 _vertices[_vertexIndex + 1].z = -_slot.getZOrder() * 0.001f;
 
-                _vertices[_vertexIndex + 2].x = (float)_slotVertices[4] / 100f;
-                _vertices[_vertexIndex + 2].y = (float)_slotVertices[5] / 100f;
+                _vertices[_vertexIndex + 2].x = _slotVertices[4] / 100f;
+                _vertices[_vertexIndex + 2].y = _slotVertices[5] / 100f;
                 _vertices[_vertexIndex + 2].z = -_slot.getZOrder() * 0.001f;
 
-                _vertices[_vertexIndex + 3].x = (float)_slotVertices[6] / 100f;
-                _vertices[_vertexIndex + 3].y = (float)_slotVertices[7] / 100f;
+                _vertices[_vertexIndex + 3].x = _slotVertices[6] / 100f;
+                _vertices[_vertexIndex + 3].y = _slotVertices[7] / 100f;
                 _vertices[_vertexIndex + 3].z = -_slot.getZOrder() * 0.001f;
 
-                _uvs[_vertexIndex].x = (float)_slotUVs[0];
-                _uvs[_vertexIndex].y = (float)_slotUVs[1];
+                _uvs[_vertexIndex].x = _slotUVs[0];
+                _uvs[_vertexIndex].y = _slotUVs[1];
 
-                _uvs[_vertexIndex + 1].x = (float)_slotUVs[2];
-                _uvs[_vertexIndex + 1].y = (float)_slotUVs[3];
+                _uvs[_vertexIndex + 1].x = _slotUVs[2];
+                _uvs[_vertexIndex + 1].y = _slotUVs[3];
 
-                _uvs[_vertexIndex + 2].x = (float)_slotUVs[4];
-                _uvs[_vertexIndex + 2].y = (float)_slotUVs[5];
+                _uvs[_vertexIndex + 2].x = _slotUVs[4];
+                _uvs[_vertexIndex + 2].y = _slotUVs[5];
 
-                _uvs[_vertexIndex + 3].x = (float)_slotUVs[6];
-                _uvs[_vertexIndex + 3].y = (float)_slotUVs[7];
+                _uvs[_vertexIndex + 3].x = _slotUVs[6];
+                _uvs[_vertexIndex + 3].y = _slotUVs[7];
 
                 // Corners 0,1,2 and 2,3,0 split the quad into two triangles sharing the 0–2
                 // diagonal.
