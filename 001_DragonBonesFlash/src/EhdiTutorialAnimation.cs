@@ -56,35 +56,35 @@ public class EhdiTutorialAnimation : MonoBehaviour {
 	{
 		yield return new WaitForSeconds(0.02f);
 
-		Vector3 _startPos = _ehdiTransform.anchoredPosition3D;
+		Vector3 startPos = _ehdiTransform.anchoredPosition3D;
 
 		while (gameObject != null)
 		{
 			_ehdiAnim.SprRenderer.flipX = false;
 			_ehdiAnim.DBSprite.PlayAnimationLoop("walk");
 			animWalk(true);
-			LeanTween.move(_ehdiTransform, _startPos + new Vector3(150, 0, 0), 0.7f);
+			LeanTween.move(_ehdiTransform, startPos + new Vector3(150, 0, 0), 0.7f);
 			yield return new WaitForSeconds(0.8f);
 
 			_ehdiAnim.SprRenderer.flipX = true;
 			_ehdiAnim.DBSprite.PlayAnimationLoop("walk");
 			animWalk(false);
-			LeanTween.move(_ehdiTransform, _startPos + new Vector3(-150, 0, 0), 1.4f);
+			LeanTween.move(_ehdiTransform, startPos + new Vector3(-150, 0, 0), 1.4f);
 			yield return new WaitForSeconds(1.5f);
 
 			_ehdiAnim.SprRenderer.flipX = false;
 			_ehdiAnim.DBSprite.PlayAnimationLoop("walk");
 			animWalk(true);
-			LeanTween.move(_ehdiTransform, _startPos + new Vector3(0, 0, 0), 0.7f);
+			LeanTween.move(_ehdiTransform, startPos + new Vector3(0, 0, 0), 0.7f);
 			yield return new WaitForSeconds(0.8f);
 
 			_ehdiAnim.DBSprite.StopAnimation();
 			_ehdiAnim.DBSprite.PlayAnimation("jump");
 			animJump();
-			LeanTween.move(_ehdiTransform, _startPos + new Vector3(0, 80, 0), 0.3f);
+			LeanTween.move(_ehdiTransform, startPos + new Vector3(0, 80, 0), 0.3f);
 			yield return new WaitForSeconds(0.4f);
 
-			LeanTween.move(_ehdiTransform, _startPos + new Vector3(0, 0, 0), 0.25f);
+			LeanTween.move(_ehdiTransform, startPos + new Vector3(0, 0, 0), 0.25f);
 			yield return new WaitForSeconds(0.5f);
 		}
 	}

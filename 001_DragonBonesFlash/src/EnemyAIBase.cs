@@ -221,16 +221,16 @@ public class EnemyAIBase : MonoBehaviour {
 
 	// Play target animation
 	protected void playAnimation(string anim) {
-		bool flag = anim != "Death";
-		flag = flag && (gameObject.GetComponent<Entity>() && gameObject.GetComponent<Entity>().IsDead());
+		bool skip = anim != "Death";
+		skip = skip && (gameObject.GetComponent<Entity>() && gameObject.GetComponent<Entity>().IsDead());
 		
-		if (flag) { return; }
+		if (skip) { return; }
 
 		if (_animatorRig && anim != "Hit") {
-			bool flag2 = !_animatorRig.IsCurrentStateName("Jump") && !_animatorRig.IsCurrentStateName("Death");
-			flag2 = flag2 || anim == "Death";
+			bool canPlay = !_animatorRig.IsCurrentStateName("Jump") && !_animatorRig.IsCurrentStateName("Death");
+			canPlay = canPlay || anim == "Death";
 			
-			if (flag2) {
+			if (canPlay) {
 				_animatorRig.Play(anim);
 			}
 		}

@@ -108,19 +108,19 @@ public class EnemyAIChase : EnemyAIBase {
 
 	// Check for collision with right wall
 	private void CCRightWallCheck(GameObject wall) {
-		bool flag = wall.name == "EnemyCollider";
+		bool hitEnemy = wall.name == "EnemyCollider";
 		
 		if (_walkSpeed > 0.0f && !_hasTarget) { reverseWalk(); }
-		else if (_hasTarget && _resetTime == 0.0f && !flag) { jumpChase(); }
+		else if (_hasTarget && _resetTime == 0.0f && !hitEnemy) { jumpChase(); }
 		else { reverseWalk(); }
 	}
 
 	// Check for collision with left wall
 	private void CCLeftWallCheck(GameObject wall) {
-		bool flag = wall.name == "EnemyCollider";
+		bool hitEnemy = wall.name == "EnemyCollider";
 
 		if (_walkSpeed < 0.0f && !_hasTarget) { reverseWalk(); }
-		else if (_hasTarget && _resetTime == 0.0f && !flag) { jumpChase(); }
+		else if (_hasTarget && _resetTime == 0.0f && !hitEnemy) { jumpChase(); }
 		else { reverseWalk(); }
 	}
 	

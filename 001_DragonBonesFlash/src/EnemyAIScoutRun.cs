@@ -148,21 +148,21 @@ public class EnemyAIScoutRun : EnemyAIBase {
 	
 	// Check for collision with right wall
 	private void CCRightWallCheck(GameObject wall) {
-		bool flag = wall.name == "EnemyCollider";
+		bool hitEnemy = wall.name == "EnemyCollider";
 		
 		// Chasing player, hit wall while running away - turn back and follow player
 		if (_walkSpeed > 0.0f) { reverseWalk(); }
-		if (_hasTarget && _resetTime == 0.0f && !flag) { jumpRun(); }
+		if (_hasTarget && _resetTime == 0.0f && !hitEnemy) { jumpRun(); }
 		else { reverseWalk(); }
 	}
 	
 	// Check for collision with left wall
 	private void CCLeftWallCheck(GameObject wall) {
-		bool flag = wall.name == "EnemyCollider";
+		bool hitEnemy = wall.name == "EnemyCollider";
 		
 		// Chasing player, hit wall while running away - turn back and follow player
 		if (_walkSpeed < 0.0f) { reverseWalk(); }
-		if (_hasTarget && _resetTime == 0.0f && !flag) { jumpRun(); }
+		if (_hasTarget && _resetTime == 0.0f && !hitEnemy) { jumpRun(); }
 		else { reverseWalk(); }
 	}
 	

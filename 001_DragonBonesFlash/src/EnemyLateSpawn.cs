@@ -41,15 +41,15 @@ public class EnemyLateSpawn : MonoBehaviour {
 		StartCoroutine( searchLoop() );
 	}
 	
-	private void enableEntity( bool b ) {
-		_animatorRig.Resume( b );
+	private void enableEntity( bool enable ) {
+		_animatorRig.Resume( enable );
 		
-		if( gameObject.GetComponent<ShootBase>() != null ) gameObject.GetComponent<ShootBase>().enabled = b;
-		if( gameObject.GetComponent<CollisionControl2D>() != null ) gameObject.GetComponent<CollisionControl2D>().enabled = b;
-		if( gameObject.GetComponent<Entity>() != null ) gameObject.GetComponent<Entity>().enabled = b;
-		if( gameObject.GetComponent<BoxCollider2D>() != null ) gameObject.GetComponent<BoxCollider2D>().enabled = b;
+		if( gameObject.GetComponent<ShootBase>() != null ) gameObject.GetComponent<ShootBase>().enabled = enable;
+		if( gameObject.GetComponent<CollisionControl2D>() != null ) gameObject.GetComponent<CollisionControl2D>().enabled = enable;
+		if( gameObject.GetComponent<Entity>() != null ) gameObject.GetComponent<Entity>().enabled = enable;
+		if( gameObject.GetComponent<BoxCollider2D>() != null ) gameObject.GetComponent<BoxCollider2D>().enabled = enable;
 		if( gameObject.GetComponent<EnemyAIBase>() != null ) {
-			gameObject.GetComponent<EnemyAIBase>().enabled = b;
+			gameObject.GetComponent<EnemyAIBase>().enabled = enable;
 			gameObject.GetComponent<EnemyAIBase>().ResumeAfterFire();
 		}
 		
@@ -65,7 +65,7 @@ public class EnemyLateSpawn : MonoBehaviour {
 		}
 		
 		
-		GOMacros.SetVisible (gameObject, b);
+		GOMacros.SetVisible (gameObject, enable);
 	}
 	
 	IEnumerator searchLoop () {
@@ -135,8 +135,8 @@ public class EnemyLateSpawn : MonoBehaviour {
 		
 		yield return new WaitForEndOfFrame();
 		
-		GameObject _spawnPoof = ( GameObject ) Instantiate( _spawnParticle, gameObject.transform.position, new Quaternion() );
-		_spawnPoof.transform.SetParent( GameObject.Find("GameStage").transform );
+		GameObject spawnPoof = ( GameObject ) Instantiate( _spawnParticle, gameObject.transform.position, new Quaternion() );
+		spawnPoof.transform.SetParent( GameObject.Find("GameStage").transform );
 		
 		EnemyAIBase enemyAI = gameObject.GetComponent<EnemyAIBase> ();
 		

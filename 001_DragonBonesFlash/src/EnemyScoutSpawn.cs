@@ -82,11 +82,11 @@ public class EnemyScoutSpawn : MonoBehaviour {
 			
 			for( int i =0; i < Summoned; i++ ) {
 				
-				GameObject g = ( GameObject ) Instantiate( AssetManager.Instance.Load ( Enemies[ Random.Range(0, Enemies.Count) ]) );
-				g.GetComponent<Entity>().timeOut = -1;
-				g.transform.SetParent( GameObject.Find("GameStage").transform );
-				g.SetActive( false );
-				_summons.Add( g );
+				GameObject summon = ( GameObject ) Instantiate( AssetManager.Instance.Load ( Enemies[ Random.Range(0, Enemies.Count) ]) );
+				summon.GetComponent<Entity>().timeOut = -1;
+				summon.transform.SetParent( GameObject.Find("GameStage").transform );
+				summon.SetActive( false );
+				_summons.Add( summon );
 			}
 			
 			
@@ -127,10 +127,10 @@ public class EnemyScoutSpawn : MonoBehaviour {
 		
 		if( this != null && this.gameObject != null ) {
 			
-			GameObject _spawnPoof = ( GameObject ) Instantiate( _spawnParticle, offset + gameObject.transform.position, new Quaternion() );
+			GameObject spawnPoof = ( GameObject ) Instantiate( _spawnParticle, offset + gameObject.transform.position, new Quaternion() );
 			_pos.Add( offset + gameObject.transform.position );
-			_spawnPoof.transform.SetParent( GameObject.Find("GameStage").transform );
-			_spawnPoof = null;
+			spawnPoof.transform.SetParent( GameObject.Find("GameStage").transform );
+			spawnPoof = null;
 			
 		}
 		
@@ -141,11 +141,11 @@ public class EnemyScoutSpawn : MonoBehaviour {
 		}
 		
 		if( this != null && this.gameObject != null ) {
-			GameObject g = _summons[ index ];
-			g.SetActive( true );
-			g.transform.position = _pos[index];
+			GameObject summon = _summons[ index ];
+			summon.SetActive( true );
+			summon.transform.position = _pos[index];
 			
-			EnemyAIBase enemyAI = g.GetComponent<EnemyAIBase> ();
+			EnemyAIBase enemyAI = summon.GetComponent<EnemyAIBase> ();
 			
 			if( enemyAI != null ) {
 				
@@ -154,10 +154,10 @@ public class EnemyScoutSpawn : MonoBehaviour {
 			}
 			
 			//scout push-back
-			Collider2D[] hitTargets = Physics2D.OverlapCircleAll( g.transform.position, 2f, 1 << LayerMask.NameToLayer("Players") );
+			Collider2D[] hitTargets = Physics2D.OverlapCircleAll( summon.transform.position, 2f, 1 << LayerMask.NameToLayer("Players") );
 			
 			foreach( Collider2D target in hitTargets ) {
-				float angleBetween = GOMacros.getAngleTo( g,target.gameObject);
+				float angleBetween = GOMacros.getAngleTo( summon,target.gameObject);
 				float d = Mathf.Sign( Mathf.Cos( Mathf.Deg2Rad * angleBetween ) );
 				
 				target.gameObject.GetComponent<CollisionControl2D>().setVelocityX( d * 4f );

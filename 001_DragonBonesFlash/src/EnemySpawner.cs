@@ -71,10 +71,10 @@ public class EnemySpawner : MonoBehaviour {
 					}
 						
 					Vector3 offset = gameObject.transform.position + new Vector3( Random.Range( -1f, 1f ), Random.Range(1f, 2f), 0 );
-					GameObject _spawnPoof = ( GameObject ) Instantiate( AssetManager.Instance.Load ( "Particles/teleport/teleport_anim" ), offset, new Quaternion() );
-					_spawnPoof.transform.SetParent( GameObject.Find("Enemies").transform );
+					GameObject spawnPoof = ( GameObject ) Instantiate( AssetManager.Instance.Load ( "Particles/teleport/teleport_anim" ), offset, new Quaternion() );
+					spawnPoof.transform.SetParent( GameObject.Find("Enemies").transform );
 					
-					string p = "";
+					string path = "";
 					
 					if( InheritSpawns ) {
 						
@@ -92,13 +92,13 @@ public class EnemySpawner : MonoBehaviour {
 							} else continue;
 						}
 						
-						p = chosen;
+						path = chosen;
 						chosen = null;
 						
 						
 					} else {
 					
-						p = Pool[ Random.Range( 0, Pool.Count ) ];
+						path = Pool[ Random.Range( 0, Pool.Count ) ];
 					
 					}
 					
@@ -112,13 +112,13 @@ public class EnemySpawner : MonoBehaviour {
 						yield return new WaitForEndOfFrame();
 					}
 					
-					GameObject enemy = ( GameObject ) Instantiate( AssetManager.Instance.Load( p ), offset, new Quaternion() );
+					GameObject enemy = ( GameObject ) Instantiate( AssetManager.Instance.Load( path ), offset, new Quaternion() );
 					CurrentSpawns.Add( enemy );
 					enemy.transform.SetParent( GameObject.Find("Enemies").transform );
 					
 					offset = new Vector3();
-					_spawnPoof = null;
-					p = null;
+					spawnPoof = null;
+					path = null;
 					enemy = null;
 					
 				}

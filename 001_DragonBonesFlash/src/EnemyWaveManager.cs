@@ -22,10 +22,10 @@ public class EnemyWaveManager : MonoBehaviour {
 	IEnumerator checkWaves(){
 
 		while(gameObject!=null){
-			bool flag1=true;
+			bool allCleared=true;
 			foreach(EnemySpawner spawn in Spawners){
 				if(spawn.CurrentSpawns.Count!=0 || spawn.SubWaves!=0){
-					flag1=false;
+					allCleared=false;
 				}
 			}
 			
@@ -35,7 +35,7 @@ public class EnemyWaveManager : MonoBehaviour {
 			
 			yield return new WaitForSeconds(1);
 			
-			if(flag1){
+			if(allCleared){
 
 				yield return StartCoroutine(nextWave());
 			}
