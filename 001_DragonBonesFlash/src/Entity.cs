@@ -311,8 +311,7 @@ public class Entity : MonoBehaviour, IPreloadable {
 						if(gameObject.GetComponent<FillSpriteColor>()!=null){
 							Destroy(gameObject.GetComponent<FillSpriteColor>());
 						}
-						FillSpriteColor f = gameObject.AddComponent<FillSpriteColor>();
-						f.Init(new Color(1.0f,0.33f,0,0.95f),0.66f ); //saturate color
+						gameObject.AddComponent<FillSpriteColor>().Init(new Color(1.0f,0.33f,0,0.95f),0.66f ); //saturate color
 					}
 				}
 
@@ -354,9 +353,8 @@ public class Entity : MonoBehaviour, IPreloadable {
 		private void killedByObject(GameObject killer){
 			if(_charControl!=null){
 
-				string str = killer.name;
-				string[] array = str.Split(new string[]{"("},System.StringSplitOptions.None);
-				AnalyticsService.Manager.LogAlienDeath(this.gameObject.name,array[0],(int)GameManager.Instance.Mode,GameManager.Instance.GetGameModeLevel());
+				string[] nameParts = killer.name.Split(new string[]{"("},System.StringSplitOptions.None);
+				AnalyticsService.Manager.LogAlienDeath(this.gameObject.name,nameParts[0],(int)GameManager.Instance.Mode,GameManager.Instance.GetGameModeLevel());
 			}
 		}
 
@@ -384,8 +382,8 @@ public class Entity : MonoBehaviour, IPreloadable {
 					clone.GetComponent<CollisionControl2D>().AddVelocity(new Vector3(Random.Range(-2.5f,2.5f),Random.Range(5.0f,15.0f),0));
 				} else if (this.gameObject.tag=="Enemy") {
 					//spawn coins
-					int sp = GameManager.Instance.CoinSpawnRate(this.gameObject.transform.position);
-					for(int count=0; count<sp; count++){
+					int coinCount = GameManager.Instance.CoinSpawnRate(this.gameObject.transform.position);
+					for(int count=0; count<coinCount; count++){
 				GameObject clone =(GameObject)GameObject.Instantiate(_coin);
 				clone.GetComponent<PickUpCoin>().Temporary = true;
 						clone.transform.SetParent(GameObject.Find("GameStage").transform);

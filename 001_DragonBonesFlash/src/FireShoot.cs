@@ -21,13 +21,13 @@ public class FireShoot : ShootBase
 		_particleBlast = AssetManager.Instance.Load("FireBlast");
 	
 		if (!GameManager.Instance.GameStarted) {
-			GameObject i_blastObj = (GameObject)GameObject.Instantiate(_particleHit);
+			GameObject i_hitObj = (GameObject)GameObject.Instantiate(_particleHit);
+			Destroy(i_hitObj.GetComponent<AudioSource>());
+			Destroy(i_hitObj, 0.016f);
+			
+			GameObject i_blastObj = (GameObject)GameObject.Instantiate(_particleBlast);
 			Destroy(i_blastObj.GetComponent<AudioSource>());
 			Destroy(i_blastObj, 0.016f);
-			
-			GameObject i_destroyParticle = (GameObject)GameObject.Instantiate(_particleBlast);
-			Destroy(i_destroyParticle.GetComponent<AudioSource>());
-			Destroy(i_destroyParticle, 0.016f);
 		}
 	}
 
@@ -88,7 +88,7 @@ public class FireShoot : ShootBase
 	{
 		AudioManager.Instance.PlayOneShot(_fireAudio, 0.5f);
 		
-		bullet.transform.RotateAroundLocal(Vector3.forward, -1.5707964f);
+		bullet.transform.RotateAroundLocal(Vector3.forward, -TargetFunctions.PA90);
 		Bullet bulletComp 	= bullet.GetComponent<Bullet>();
 		bulletComp.SpriteAngle 					= -90f;
 		bulletComp.SprRenderer.sprite			= null;

@@ -40,8 +40,8 @@ public class FlashSprite : MonoBehaviour {
 
 	}
 
-	public void SetDuration(float f){
+	public void SetDuration(float duration){
 		curTime=0;
-		Duration=f;
+		Duration=duration;
 	}
 }

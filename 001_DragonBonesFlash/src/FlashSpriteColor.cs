@@ -50,8 +50,8 @@ public class FlashSpriteColor : MonoBehaviour {
 		
 	}
 	
-	public void SetDuration(float f){
+	public void SetDuration(float duration){
 		curTime=0;
-		Duration=f;
+		Duration=duration;
 	}
 }
