@@ -185,84 +185,84 @@ public class GameManager
 		alien.GetComponentInChildren<Animator>(true).enabled = true;
 		alien.GetComponentInChildren<SpriteRenderer>(true).sprite = null;
 
-		DragonBonesSprite d = alien.transform.Find("HeadRotation").Find("PlayerSprite").gameObject.AddComponent<DragonBonesSprite>();
+		DragonBonesSprite dbSprite = alien.transform.Find("HeadRotation").Find("PlayerSprite").gameObject.AddComponent<DragonBonesSprite>();
 		if(index == 0)
 		{
-			d.DragonBonesPath = "Sprites/Aliens/Eddie/DragonBones";
-			d.OffsetPos = new Vector3(0.0f, -1.25f, 0.0f);
-			d.Scale = new Vector3(0.8f, 0.8f, 0.0f);
+			dbSprite.DragonBonesPath = "Sprites/Aliens/Eddie/DragonBones";
+			dbSprite.OffsetPos = new Vector3(0.0f, -1.25f, 0.0f);
+			dbSprite.Scale = new Vector3(0.8f, 0.8f, 0.0f);
 		}
 		if(index == 1)
 		{
-			d.DragonBonesPath = "Sprites/Aliens/Rifle/DragonBones";
-			d.OffsetPos = new Vector3(0.0f, -1.25f, 0.0f);
-			d.Scale = new Vector3(0.8f, 0.8f, 0.0f);
+			dbSprite.DragonBonesPath = "Sprites/Aliens/Rifle/DragonBones";
+			dbSprite.OffsetPos = new Vector3(0.0f, -1.25f, 0.0f);
+			dbSprite.Scale = new Vector3(0.8f, 0.8f, 0.0f);
 		}
 		if(index == 2)
 		{
-			d.DragonBonesPath = "Sprites/Aliens/Missile/DragonBones";
-			d.OffsetPos = new Vector3(0.0f, -1.25f, 0.0f);
-			d.Scale = new Vector3(0.8f, 0.8f, 0.0f);
+			dbSprite.DragonBonesPath = "Sprites/Aliens/Missile/DragonBones";
+			dbSprite.OffsetPos = new Vector3(0.0f, -1.25f, 0.0f);
+			dbSprite.Scale = new Vector3(0.8f, 0.8f, 0.0f);
 		}
 		if(index == 3)
 		{
-			d.DragonBonesPath = "Sprites/Aliens/Tank/DragonBones";
-			d.OffsetPos = new Vector3(0.0f, -1.35f, 0.0f);
-			d.Scale = new Vector3(0.8f, 0.8f, 0.0f);
+			dbSprite.DragonBonesPath = "Sprites/Aliens/Tank/DragonBones";
+			dbSprite.OffsetPos = new Vector3(0.0f, -1.35f, 0.0f);
+			dbSprite.Scale = new Vector3(0.8f, 0.8f, 0.0f);
 		}
 		if(index == 4)
 		{
-			d.DragonBonesPath = "Sprites/Aliens/Sniper/DragonBones";
-			d.OffsetPos = new Vector3(0.0f, -1.25f, 0.0f);
-			d.Scale = new Vector3(0.8f, 0.8f, 0.0f);
+			dbSprite.DragonBonesPath = "Sprites/Aliens/Sniper/DragonBones";
+			dbSprite.OffsetPos = new Vector3(0.0f, -1.25f, 0.0f);
+			dbSprite.Scale = new Vector3(0.8f, 0.8f, 0.0f);
 		}
 		if(index == 5)
 		{
-			d.DragonBonesPath = "Sprites/Aliens/Energy/DragonBones";
-			d.OffsetPos = new Vector3(0.0f, -1.3f, 0.0f);
-			d.Scale = new Vector3(0.6f, 0.6f, 0.0f);
+			dbSprite.DragonBonesPath = "Sprites/Aliens/Energy/DragonBones";
+			dbSprite.OffsetPos = new Vector3(0.0f, -1.3f, 0.0f);
+			dbSprite.Scale = new Vector3(0.6f, 0.6f, 0.0f);
 		}
 		if(index == 6)
 		{
-			d.DragonBonesPath = "Sprites/Aliens/Geist/DragonBones";
-			d.OffsetPos = new Vector3(0.0f, -1.3f, 0.0f);
-			d.Scale = new Vector3(0.8f, 0.8f, 0.0f);
+			dbSprite.DragonBonesPath = "Sprites/Aliens/Geist/DragonBones";
+			dbSprite.OffsetPos = new Vector3(0.0f, -1.3f, 0.0f);
+			dbSprite.Scale = new Vector3(0.8f, 0.8f, 0.0f);
 		}
 		if(index == 7)
 		{
-			d.DragonBonesPath = "Sprites/Aliens/Cov/DragonBones";
-			d.OffsetPos = new Vector3(0.0f, -1.35f, 0.0f);
-			d.Scale = new Vector3(0.8f, 0.8f, 0.0f);
+			dbSprite.DragonBonesPath = "Sprites/Aliens/Cov/DragonBones";
+			dbSprite.OffsetPos = new Vector3(0.0f, -1.35f, 0.0f);
+			dbSprite.Scale = new Vector3(0.8f, 0.8f, 0.0f);
 		}
 		if(index == 8)
 		{
-			d.DragonBonesPath = "Sprites/Aliens/Fire/DragonBones";
-			d.OffsetPos = new Vector3(0.0f, -1.3f, 0.0f);
-			d.Scale = new Vector3(0.8f, 0.8f, 0.0f);
+			dbSprite.DragonBonesPath = "Sprites/Aliens/Fire/DragonBones";
+			dbSprite.OffsetPos = new Vector3(0.0f, -1.3f, 0.0f);
+			dbSprite.Scale = new Vector3(0.8f, 0.8f, 0.0f);
 		}
 		if(index == 9)
 		{
-			d.DragonBonesPath = "Sprites/Aliens/Bomb/DragonBones";
-			d.OffsetPos = new Vector3(0.0f, -1.2f, 0.0f);
-			d.Scale = new Vector3(0.8f, 0.8f, 0.0f);
+			dbSprite.DragonBonesPath = "Sprites/Aliens/Bomb/DragonBones";
+			dbSprite.OffsetPos = new Vector3(0.0f, -1.2f, 0.0f);
+			dbSprite.Scale = new Vector3(0.8f, 0.8f, 0.0f);
 		}
 		if(index == 10)
 		{
-			d.DragonBonesPath = "Sprites/Aliens/Buzz/DragonBones";
-			d.OffsetPos = new Vector3(0.0f, -1.25f, 0.0f);
-			d.Scale = new Vector3(0.7f, 0.7f, 0.0f);
+			dbSprite.DragonBonesPath = "Sprites/Aliens/Buzz/DragonBones";
+			dbSprite.OffsetPos = new Vector3(0.0f, -1.25f, 0.0f);
+			dbSprite.Scale = new Vector3(0.7f, 0.7f, 0.0f);
 		}
 		if(index == 11)
 		{
-			d.DragonBonesPath = "Sprites/Aliens/Razor/DragonBones";
-			d.OffsetPos = new Vector3(0.0f, -1.3f, 0.0f);
-			d.Scale = new Vector3(0.8f, 0.8f, 0.0f);
+			dbSprite.DragonBonesPath = "Sprites/Aliens/Razor/DragonBones";
+			dbSprite.OffsetPos = new Vector3(0.0f, -1.3f, 0.0f);
+			dbSprite.Scale = new Vector3(0.8f, 0.8f, 0.0f);
 		}
 		if(index == 12)
 		{
-			d.DragonBonesPath = "Sprites/Aliens/Tron/DragonBones";
-			d.OffsetPos = new Vector3(0.0f, -1.3f, 0.0f);
-			d.Scale = new Vector3(0.9f, 0.9f, 0.0f);
+			dbSprite.DragonBonesPath = "Sprites/Aliens/Tron/DragonBones";
+			dbSprite.OffsetPos = new Vector3(0.0f, -1.3f, 0.0f);
+			dbSprite.Scale = new Vector3(0.9f, 0.9f, 0.0f);
 		}
 
 		return alien;
@@ -631,13 +631,13 @@ public class GameManager
 		GameObject.Find("Backgrounds/OuterArea/Image").GetComponent<Image>().sprite = AssetManager.Instance.LoadSprite(outerPath);
 		GameObject.Find("Backgrounds/InnerArea/Image").GetComponent<MeshRenderer>().material.mainTexture = AssetManager.Instance.LoadTexture(innerPath);
 
-		Dictionary<string, Sprite> _atlas = new Dictionary<string, Sprite>();
+		Dictionary<string, Sprite> spritesByName = new Dictionary<string, Sprite>();
 
 		Sprite[] atlas = AssetManager.Instance.LoadSpriteAtlas(atlasPath);
 
 		foreach (Sprite s in atlas)
 		{
-			_atlas.Add(s.name, s);
+			spritesByName.Add(s.name, s);
 		}
 
 		List<GameObject> activeTiles = new List<GameObject>
@@ -657,7 +657,7 @@ public class GameManager
 					string name = wall.sprite.name;
 					Sprite replacement = null;
 
-					if (_atlas.TryGetValue(name, out replacement))
+					if (spritesByName.TryGetValue(name, out replacement))
 					{
 						// Yay!
 						wall.sprite = replacement;
@@ -689,13 +689,13 @@ public class GameManager
 
 			LeanTween.delayedCall(_aliens[0], 0.016f, () =>
 			{
-				GameObject r = (GameObject)GameObject.Instantiate(AssetManager.Instance.Load("RescuedUnit"));
-				r.transform.SetParent(GameObject.Find("GameStage/Objects").transform);
-				r.transform.localPosition = _entrance;
-				r.GetComponent<CollisionControl2D>().enabled = true; // Activate physics
-				r.GetComponent<CollisionControl2D>().setUseGravity(true);
+				GameObject rescued = (GameObject)GameObject.Instantiate(AssetManager.Instance.Load("RescuedUnit"));
+				rescued.transform.SetParent(GameObject.Find("GameStage/Objects").transform);
+				rescued.transform.localPosition = _entrance;
+				rescued.GetComponent<CollisionControl2D>().enabled = true; // Activate physics
+				rescued.GetComponent<CollisionControl2D>().setUseGravity(true);
 
-				r.name = "RescuedUnit";
+				rescued.name = "RescuedUnit";
 			});
 
 			// Generate a civilian (with a time out).
@@ -720,80 +720,80 @@ public class GameManager
 
 	void generateCurrentRoom()
 	{
-		RoomManager g = GameObject.FindGameObjectWithTag("MainCamera").GetComponent<RoomManager>();
+		RoomManager roomManager = GameObject.FindGameObjectWithTag("MainCamera").GetComponent<RoomManager>();
 
 		// Do some rng level/sector gfx
 		if (Mode == GameMode.BOSSRUSH)
 		{
-			 g.MakeStageAssets(UnityEngine.Random.Range(1, 6));
+			 roomManager.MakeStageAssets(UnityEngine.Random.Range(1, 6));
 		} else {
-			g.MakeStageAssets(TileSet);
+			roomManager.MakeStageAssets(TileSet);
 		}
 
-		g.EnemyBias = EnemyBias;
-		g.EnemyList = EnemyList;
-		g.SpawnMin = SpawnMin;
-		g.SpawnMax = SpawnMax;
-		g.SensorBias = SensorBias;
-		g.ReactorBias = ReactorBias;
-		g.WidthMin = WidthMin;
-		g.WidthMax = WidthMax;
-		g.HeightMin = HeightMin;
-		g.HeightMax = HeightMax;
-		g.RoomsMin = RoomsMin;
-		g.RoomsMax = RoomsMax;
-		g.EnemiesMin = EnemiesMin;
-		g.EnemiesMax = EnemiesMax;
-		g.ObstacleBias = ObstacleBias;
-		g.HorizontalRoomBias = HorizontalRoomBias;
+		roomManager.EnemyBias = EnemyBias;
+		roomManager.EnemyList = EnemyList;
+		roomManager.SpawnMin = SpawnMin;
+		roomManager.SpawnMax = SpawnMax;
+		roomManager.SensorBias = SensorBias;
+		roomManager.ReactorBias = ReactorBias;
+		roomManager.WidthMin = WidthMin;
+		roomManager.WidthMax = WidthMax;
+		roomManager.HeightMin = HeightMin;
+		roomManager.HeightMax = HeightMax;
+		roomManager.RoomsMin = RoomsMin;
+		roomManager.RoomsMax = RoomsMax;
+		roomManager.EnemiesMin = EnemiesMin;
+		roomManager.EnemiesMax = EnemiesMax;
+		roomManager.ObstacleBias = ObstacleBias;
+		roomManager.HorizontalRoomBias = HorizontalRoomBias;
 		
 		if (Mode == GameMode.BOSSRUSH || IsCampaignBoss())
 		{
 			// Boss rush mode.
-			g.RescueBias = 1.0f;
+			roomManager.RescueBias = 1.0f;
 
-			g.SpawnMin = 0;
-			g.SpawnMax = 0;
-			g.SensorBias = 0.25f;
-			g.EnemiesMin = 0;
-			g.EnemiesMax = 0;
+			roomManager.SpawnMin = 0;
+			roomManager.SpawnMax = 0;
+			roomManager.SensorBias = 0.25f;
+			roomManager.EnemiesMin = 0;
+			roomManager.EnemiesMax = 0;
 
-			g.RoomsMin = 8;
-			g.RoomsMax = 8;
-			g.HorizontalRoomBias = 0.5f;
+			roomManager.RoomsMin = 8;
+			roomManager.RoomsMax = 8;
+			roomManager.HorizontalRoomBias = 0.5f;
 		} else
 		{
-			g.RescueBias = RescueBias;
+			roomManager.RescueBias = RescueBias;
 		}
 
-		g.Generate(GameObject.Find("GameStage"));
-		_entrance = g.EntrancePos;
+		roomManager.Generate(GameObject.Find("GameStage"));
+		_entrance = roomManager.EntrancePos;
 		LastCheckpoint = _entrance;
 	}
 
 	public List<GameObject> ListAllPreloadables()
 	{
-		List<GameObject> r = new List<GameObject>();
+		List<GameObject> preloadables = new List<GameObject>();
 
 		foreach(GameObject a in _aliens)
 		{
 			if(a != null)
-				r.Add(GameObject.Instantiate(a));
+				preloadables.Add(GameObject.Instantiate(a));
 		}
 
-		foreach (RoomManager.EnemySpawn c in EnemyList)
+		foreach (RoomManager.EnemySpawn spawn in EnemyList)
 		{
-			r.Add((GameObject)GameObject.Instantiate(Resources.Load(c.path)));
+			preloadables.Add((GameObject)GameObject.Instantiate(Resources.Load(spawn.path)));
 		}
 
-		r.Add((GameObject)GameObject.Instantiate(AssetManager.Instance.Load("Civilian")));
-		r.Add((GameObject)GameObject.Instantiate(AssetManager.Instance.Load("DoodadFire")));
-		r.Add((GameObject)GameObject.Instantiate(AssetManager.Instance.Load("Particles/GalakZ/GalakZ")));
-		r.Add((GameObject)GameObject.Instantiate(AssetManager.Instance.Load("Particles/abduct/abduct_anim")));
-		r.Add((GameObject)GameObject.Instantiate(AssetManager.Instance.Load("Particles/teleport/teleport_anim")));
-		r.Add((GameObject)GameObject.Instantiate(AssetManager.Instance.Load("Particles/teleport_weld/tp_anim")));
+		preloadables.Add((GameObject)GameObject.Instantiate(AssetManager.Instance.Load("Civilian")));
+		preloadables.Add((GameObject)GameObject.Instantiate(AssetManager.Instance.Load("DoodadFire")));
+		preloadables.Add((GameObject)GameObject.Instantiate(AssetManager.Instance.Load("Particles/GalakZ/GalakZ")));
+		preloadables.Add((GameObject)GameObject.Instantiate(AssetManager.Instance.Load("Particles/abduct/abduct_anim")));
+		preloadables.Add((GameObject)GameObject.Instantiate(AssetManager.Instance.Load("Particles/teleport/teleport_anim")));
+		preloadables.Add((GameObject)GameObject.Instantiate(AssetManager.Instance.Load("Particles/teleport_weld/tp_anim")));
 
-		return r;
+		return preloadables;
 	}
 
 	public void OnSceneStart()
@@ -863,10 +863,10 @@ public class GameManager
 		if (IsTutorial())
 		{
 			GameObject.Find("CanvasUI").transform.Find("LVL").gameObject.GetComponent<Text>().text = LocalizableText.getLocalTextAt("main_tutorial");
-			GameObject g = GameObject.Find("CanvasUI").transform.Find("LVL").gameObject;
-			Vector2 pos = g.GetComponent<RectTransform>().anchoredPosition;
+			GameObject levelLabel = GameObject.Find("CanvasUI").transform.Find("LVL").gameObject;
+			Vector2 pos = levelLabel.GetComponent<RectTransform>().anchoredPosition;
 			pos.x = 390;
-			g.GetComponent<RectTransform>().anchoredPosition = pos;
+			levelLabel.GetComponent<RectTransform>().anchoredPosition = pos;
 
 			GameObject player = GameObject.Find("GameStage/PlayerControl");
 			GameObject.FindGameObjectWithTag("MainCamera").GetComponent<CameraTarget>().TargetObject = player;
